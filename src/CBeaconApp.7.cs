@@ -9,7 +9,7 @@ using System.Security;
 
 using System.Reflection.Emit;
 
-using communicationcontroller;
+using CommunicationController;
 using custom_exception;
 
 namespace cpservices

@@ -4,9 +4,9 @@ namespace cpservices
     using custom_exception;
     using System.Xml;
     using constants;
-    using CCPComSecure;
+    using secure;
     using System.IO;
-    using communicationcontroller;
+    using CommunicationController;
     using System.Diagnostics ;
     using System.Security.Principal;
     using System.Security.AccessControl;
@@ -53,7 +53,7 @@ namespace cpservices
                                 if (blCheckOnly)
                                 {
                                     custom_exception.CCustomException objException =
-                                        custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
+                                        CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
                                         Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                     throw objException;
                                 }
@@ -74,7 +74,7 @@ namespace cpservices
                             if (fldRangeObj.ValidateCPVersAvail(sFieldID))
                             {
                                 custom_exception.CCustomException objException =
-                                    custom_exception.CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpd",
+                                    CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpd",
                                     Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                 throw objException;
                             }
@@ -86,7 +86,7 @@ namespace cpservices
                     {
                         // Exceptions other than CCustomException are passed to HandleE rather than
                         // rethrown here, so what follows them depends on HandleE.
-                        custom_exception.CCustomExceptionHandler.HandleE(e);
+                        CCustomExceptionHandler.HandleE(e);
                     }//eof try-catch
                 }//eof if
                 else
@@ -117,7 +117,7 @@ namespace cpservices
                                 if (blCheckOnly)
                                 {
                                     custom_exception.CCustomException objException =
-                                        custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
+                                        CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
                                         Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                     throw objException;
                                 }
@@ -150,7 +150,7 @@ namespace cpservices
                                     if (blCheckOnly)
                                     {
                                         custom_exception.CCustomException objException =
-                                            custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
+                                            CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
                                             Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                         throw objException;
                                     }
@@ -172,7 +172,7 @@ namespace cpservices
                                 if (fldRangeObj.ValidateCPVersAvail(sFieldID))
                                 {
                                     custom_exception.CCustomException objException =
-                                        custom_exception.CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpd",
+                                        CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpd",
                                         Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                     throw objException;
                                 }
@@ -182,7 +182,7 @@ namespace cpservices
                         }
                         catch (System.Exception e)
                         {
-                            custom_exception.CCustomExceptionHandler.HandleE(e);
+                            CCustomExceptionHandler.HandleE(e);
                         }//eof inner try-catch
                     }//eof xnNodeUpd null check
                 }//eof else-ChckOnly
@@ -195,7 +195,7 @@ namespace cpservices
             }//eof wrapper try custom exception catch
             catch (System.Exception e)
             {
-                custom_exception.CCustomExceptionHandler.HandleE(e);
+                CCustomExceptionHandler.HandleE(e);
             }//eof wrapper try-catch
         }//eof HndlFldValueDpd method
 
@@ -225,7 +225,7 @@ namespace cpservices
                                 if (blCheckOnly)
                                 {
                                     custom_exception.CCustomException objException =
-                                        custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpdItmFld",
+                                        CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpdItmFld",
                                         Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                     throw objException;
                                 }
@@ -243,7 +243,7 @@ namespace cpservices
                             if (fldRangeObj.ValidateCPVersAvail(sFieldID))
                             {
                                 custom_exception.CCustomException objException =
-                                    custom_exception.CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpdItmFld",
+                                    CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpdItmFld",
                                     Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                 throw objException;
                             }
@@ -253,7 +253,7 @@ namespace cpservices
                     }
                     catch (System.Exception e)
                     {
-                        custom_exception.CCustomExceptionHandler.HandleE(e);
+                        CCustomExceptionHandler.HandleE(e);
                     }//eof try-catch
                 }//eof if
                 else
@@ -272,7 +272,7 @@ namespace cpservices
                                 if (blCheckOnly)
                                 {
                                     custom_exception.CCustomException objException =
-                                        custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpdItmFld",
+                                        CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpdItmFld",
                                         Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                     throw objException;
                                 }
@@ -293,7 +293,7 @@ namespace cpservices
                                 // reports a conflict at once. No value comparison is made, so this
                                 // throws even if the template value already matches sUpdatedValue.
                                 custom_exception.CCustomException objException =
-                                    custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpdItmFld",
+                                    CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpdItmFld",
                                     Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                 throw objException;
                             }
@@ -323,7 +323,7 @@ namespace cpservices
                                     if (fldRangeObj.ValidateCPVersAvail(sFieldID))
                                     {
                                         custom_exception.CCustomException objException =
-                                            custom_exception.CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpdItmFld",
+                                            CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpdItmFld",
                                             Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                         throw objException;
                                     }
@@ -333,7 +333,7 @@ namespace cpservices
                             }
                             catch (System.Exception e)
                             {
-                                custom_exception.CCustomExceptionHandler.HandleE(e);
+                                CCustomExceptionHandler.HandleE(e);
                             }//eof inner-inner try-catch
                         }
                         else
@@ -361,7 +361,7 @@ namespace cpservices
                                         if (blCheckOnly)
                                         {
                                             custom_exception.CCustomException objException =
-                                                custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpdItmFld",
+                                                CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpdItmFld",
                                                 Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                             throw objException;
                                         }
@@ -381,7 +381,7 @@ namespace cpservices
                                     if (fldRangeObj.ValidateCPVersAvail(sFieldID))
                                     {
                                         custom_exception.CCustomException objException =
-                                            custom_exception.CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpdItmFld",
+                                            CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpdItmFld",
                                             Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                         throw objException;
                                     }
@@ -391,7 +391,7 @@ namespace cpservices
                             }
                             catch (System.Exception e)
                             {
-                                custom_exception.CCustomExceptionHandler.HandleE(e);
+                                CCustomExceptionHandler.HandleE(e);
                             }//eof inner inner try-catch
                         }//eof xdChkNodes null check
                     }//eof xnNodeUpd empty check
@@ -403,7 +403,7 @@ namespace cpservices
             }//eof wrapper try-custom exception catch
             catch (System.Exception e)
             {
-                custom_exception.CCustomExceptionHandler.HandleE(e);
+                CCustomExceptionHandler.HandleE(e);
             }//eof wrapper try-catch
         }//eof HndlFldValueDpdItmFld method
 
@@ -439,7 +439,7 @@ namespace cpservices
                                 if (blCheckOnly)
                                 {
                                     custom_exception.CCustomException objException =
-                                        custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
+                                        CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
                                         Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                     throw objException;
                                 }
@@ -457,7 +457,7 @@ namespace cpservices
                             if (fldRangeObj.ValidateCPVersAvail(sFieldID))
                             {
                                 custom_exception.CCustomException objException =
-                                    custom_exception.CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpd",
+                                    CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpd",
                                     Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                 throw objException;
                             }
@@ -467,7 +467,7 @@ namespace cpservices
                     }
                     catch (System.Exception e)
                     {
-                        custom_exception.CCustomExceptionHandler.HandleE(e);
+                        CCustomExceptionHandler.HandleE(e);
                     }//eof try-catch
                 }//eof if
                 else
@@ -496,7 +496,7 @@ namespace cpservices
                                 if (blCheckOnly)
                                 {
                                     custom_exception.CCustomException objException =
-                                        custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
+                                        CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
                                         Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                     throw objException;
                                 }
@@ -529,7 +529,7 @@ namespace cpservices
                                     if (blCheckOnly)
                                     {
                                         custom_exception.CCustomException objException =
-                                            custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
+                                            CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
                                             Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                         throw objException;
                                     }
@@ -551,7 +551,7 @@ namespace cpservices
                                         if (!(xnNodeChk.InnerText.Equals(sUpdatedValue)))
                                         {
                                             custom_exception.CCustomException objException =
-                                                custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
+                                                CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldValueDpd",
                                                 Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                             throw objException;
                                         }
@@ -578,7 +578,7 @@ namespace cpservices
                                 if (fldRangeObj.ValidateCPVersAvail(sFieldID))
                                 {
                                     custom_exception.CCustomException objException =
-                                        custom_exception.CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpd",
+                                        CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldValueDpd",
                                         Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                     throw objException;
                                 }
@@ -588,7 +588,7 @@ namespace cpservices
                         }
                         catch (System.Exception e)
                         {
-                            custom_exception.CCustomExceptionHandler.HandleE(e);
+                            CCustomExceptionHandler.HandleE(e);
                         }//eof inner try-catch
                     }//eof xnNodeUpd null check
                 }//eof else
@@ -599,7 +599,7 @@ namespace cpservices
             }//eof wrapper try-custom exception catch
             catch (System.Exception e)
             {
-                custom_exception.CCustomExceptionHandler.HandleE(e);
+                CCustomExceptionHandler.HandleE(e);
             }//eof wrapper try-catch
         }//eof HndlFldValueDpd method
 
@@ -632,7 +632,7 @@ namespace cpservices
                             else
                             {
                                 custom_exception.CCustomException objException =
-                                    custom_exception.CCustomExceptionHandler.CreateException(1087, this.GetType().ToString(), "HndlFldAttrDpd",
+                                    CCustomExceptionHandler.CreateException(1087, this.GetType().ToString(), "HndlFldAttrDpd",
                                     Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                 // Conflicts on Applicable are reported as 1087 here. The branch
                                 // that adds a new update entry reports 1086 instead.
@@ -649,7 +649,7 @@ namespace cpservices
                         if (fldRangeObj.ValidateCPVersAvail(sFieldID))
                         {
                             custom_exception.CCustomException objException =
-                                custom_exception.CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldAttrDpd",
+                                CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldAttrDpd",
                                 Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                             throw objException;
                         }
@@ -659,7 +659,7 @@ namespace cpservices
                 }
                 catch (System.Exception e)
                 {
-                    custom_exception.CCustomExceptionHandler.HandleE(e);
+                    CCustomExceptionHandler.HandleE(e);
                 }
             }//eof if - xdUpdNodes NULL check
             else
@@ -680,7 +680,7 @@ namespace cpservices
                             if (blCheckOnly)
                             {
                                 custom_exception.CCustomException objException =
-                                    custom_exception.CCustomExceptionHandler.CreateException(1087, this.GetType().ToString(), "HndlFldAttrDpd",
+                                    CCustomExceptionHandler.CreateException(1087, this.GetType().ToString(), "HndlFldAttrDpd",
                                     Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                 throw objException;
                             }
@@ -704,7 +704,7 @@ namespace cpservices
                                     // This conflict uses 1086, unlike the 1087 used when an
                                     // existing Applicable value differs.
                                     custom_exception.CCustomException objException =
-                                        custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldAttrDpd",
+                                        CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldAttrDpd",
                                         Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                     throw objException;
                                 }
@@ -724,7 +724,7 @@ namespace cpservices
                             if (fldRangeObj.ValidateCPVersAvail(sFieldID))
                             {
                                 custom_exception.CCustomException objException =
-                                    custom_exception.CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldAttrDpd",
+                                    CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldAttrDpd",
                                     Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                 throw objException;
                             }
@@ -734,7 +734,7 @@ namespace cpservices
                     }
                     catch (System.Exception e)
                     {
-                        custom_exception.CCustomExceptionHandler.HandleE(e);
+                        CCustomExceptionHandler.HandleE(e);
                     }
                 }
             }            
@@ -767,7 +767,7 @@ namespace cpservices
                             else
                             {
                                 custom_exception.CCustomException objException =
-                                    custom_exception.CCustomExceptionHandler.CreateException(1087, this.GetType().ToString(), "HndlFldAttrDpd",
+                                    CCustomExceptionHandler.CreateException(1087, this.GetType().ToString(), "HndlFldAttrDpd",
                                     Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                 throw objException;
                             }
@@ -782,7 +782,7 @@ namespace cpservices
                         if (fldRangeObj.ValidateCPVersAvail(sFieldID))
                         {
                             custom_exception.CCustomException objException =
-                                custom_exception.CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldAttrDpd",
+                                CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldAttrDpd",
                                 Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                             throw objException;
                         }
@@ -792,7 +792,7 @@ namespace cpservices
                 }
                 catch (System.Exception e)
                 {
-                    custom_exception.CCustomExceptionHandler.HandleE(e);
+                    CCustomExceptionHandler.HandleE(e);
                 }
             }//eof if - xdUpdNodes NULL check
             else
@@ -809,7 +809,7 @@ namespace cpservices
                             if (blCheckOnly)
                             {
                                 custom_exception.CCustomException objException =
-                                    custom_exception.CCustomExceptionHandler.CreateException(1087, this.GetType().ToString(), "HndlFldAttrDpd",
+                                    CCustomExceptionHandler.CreateException(1087, this.GetType().ToString(), "HndlFldAttrDpd",
                                     Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                 throw objException;
                             }
@@ -851,7 +851,7 @@ namespace cpservices
                                 if (blCheckOnly)
                                 {
                                     custom_exception.CCustomException objException =
-                                        custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldAttrDpd",
+                                        CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldAttrDpd",
                                         Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                     throw objException;
                                 }
@@ -907,7 +907,7 @@ namespace cpservices
                             if (fldRangeObj.ValidateCPVersAvail(sFieldID))
                             {
                                 custom_exception.CCustomException objException =
-                                    custom_exception.CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldAttrDpd",
+                                    CCustomExceptionHandler.CreateException(1048, this.GetType().ToString(), "HndlFldAttrDpd",
                                     Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                 throw objException;
                             }
@@ -917,7 +917,7 @@ namespace cpservices
                     }
                     catch (System.Exception e)
                     {
-                        custom_exception.CCustomExceptionHandler.HandleE(e);
+                        CCustomExceptionHandler.HandleE(e);
                     }
                 }
             }//eof else - if
@@ -950,7 +950,7 @@ namespace cpservices
                     else
                     {
                         custom_exception.CCustomException objException =
-                            custom_exception.CCustomExceptionHandler.CreateException(1087, this.GetType().ToString(), "HndlFldAttrDpd_ModNAAttr",
+                            CCustomExceptionHandler.CreateException(1087, this.GetType().ToString(), "HndlFldAttrDpd_ModNAAttr",
                             Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                         throw objException;
                     }
@@ -968,7 +968,7 @@ namespace cpservices
                         if (blCheckOnly)
                         {
                             custom_exception.CCustomException objException =
-                                custom_exception.CCustomExceptionHandler.CreateException(1087, this.GetType().ToString(), "HndlFldAttrDpd_ModNAAttr",
+                                CCustomExceptionHandler.CreateException(1087, this.GetType().ToString(), "HndlFldAttrDpd_ModNAAttr",
                                 Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                             throw objException;
                         }
@@ -990,7 +990,7 @@ namespace cpservices
                             // Reported as 1086 here, while an existing differing entry above
                             // reports 1087.
                             custom_exception.CCustomException objException =
-                                custom_exception.CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldAttrDpd_ModNAAttr",
+                                CCustomExceptionHandler.CreateException(1086, this.GetType().ToString(), "HndlFldAttrDpd_ModNAAttr",
                                 Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                             throw objException;
                         }

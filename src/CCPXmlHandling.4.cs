@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using System.Xml;
 using System.Globalization;
-using com.garvalio.eg.communicationcontroller;
-using com.garvalio.eg.custom_exception;
-using com.garvalio.eg.secure;
+using CommunicationController;
+using custom_exception;
+using secure;
 
 
 namespace cpservices

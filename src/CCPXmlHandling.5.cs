@@ -3,7 +3,7 @@ using System.Collections;
 using System.Xml;
 using System.Reflection;
 using custom_exception;
-using communicationcontroller;
+using CommunicationController;
 using System.Globalization;
 
 namespace cpservices

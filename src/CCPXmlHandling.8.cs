@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Xml;
 
 using custom_exception;
-using communicationcontroller;
+using CommunicationController;
 
 namespace cpservices
 {

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Globalization;
 using custom_exception;
 using secure;
-using communicationcontroller;
+using CommunicationController;
 
 namespace cpservices
 {

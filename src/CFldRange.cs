@@ -5,9 +5,9 @@ using System.Xml;
 using System.IO;
 using System.Text;
 using custom_exception;
-using cpservices.constants;
+using constants;
 using secure;
-using communicationcontroller;
+using CommunicationController;
 using System.Globalization;
 
 namespace cpservices

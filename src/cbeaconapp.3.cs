@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Collections;
 using System.Globalization;
 using System.Xml;
-using communicationcontroller;
+using CommunicationController;
 using custom_exception; 
 using System.Text;
 

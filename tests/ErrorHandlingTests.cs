@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using cpservices;
+using custom_exception;
+using Xunit;
+
+namespace cpservices.Tests
+{
+    public class ErrorHandlingTests
+    {
+        [Fact]
+        public void StartOnEmptyFolderRaisesDatabaseNotFoundThatCheckErrorCodeKnows()
+        {
+            string folder = Directory.CreateTempSubdirectory().FullName;
+            var e = Assert.Throws<CCustomException>(() => new CCPServices(ref folder));
+            Assert.Equal((uint)CCustomException.HRESULT.ERR_RADIODATABASE_NOTFOUND, e.ErrorID);
+            Assert.True(new CErrorHandling().CheckErrorCode(e));
+        }
+
+        [Fact]
+        public void CheckErrorCodeTellsOtherErrors()
+        {
+            var handling = new CErrorHandling();
+            Assert.False(handling.CheckErrorCode(new InvalidOperationException("no tab here")));
+            var e = Assert.Throws<CCustomException>(() => handling.CheckErrorCode(new Exception("abc\tdef")));
+            Assert.Equal((uint)CCustomException.HRESULT.ERR_INVALID_CUSTOMERROR_FORMAT, e.ErrorID);
+        }
+    }
+}
