@@ -169,7 +169,7 @@ namespace cpservices
         private const string SZ_QUERY_RADIO_SOFTWAREVERSION = "QUERYRADIOSOFTWAREVERSION";
 		private const string MODEL_TYPE = "MODEL_TYPE";
         private const string READ_DEVICE = "ReadDevice";
-        private const string LANGUAGEPACK_DIR = "\\languagepacks";
+        private const string LANGUAGEPACK_DIR = "/languagepacks";
         private const string FTN_CHECKCPVERSION = "CheckCPVersion";
         private const string SZ_QUERY_RADIO_PASSWORD	= "QUERYRADIOPASSWORD";
 
@@ -255,7 +255,7 @@ namespace cpservices
 
                 // Each definition file is checked for first so a missing file gives its own error
                 // code and is not reported as a load failure.
-                if (false == System.IO.File.Exists(sInstallPath + @"\packunpack.lmx"))
+                if (false == System.IO.File.Exists(sInstallPath + "/packunpack.lmx"))
                 {
                     throw CCustomExceptionHandler.CreateException(System.Convert.ToUInt32(custom_exception.CCustomException.HRESULT.GI_CPSERVICES_CPST_NOT_FOUNDPACKUNPACKLMX, NumberFormatInfo.InvariantInfo), this.GetType().ToString(), "CBeaconApp", System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
                 }
@@ -264,7 +264,7 @@ namespace cpservices
                     string contents1 = (string)System.String.Empty;
                     // The file is decrypted into a string and parsed from memory, so the plain XML
                     // is never written to disk.
-                    cobj.DecryptFile((string)(sInstallPath + @"\packunpack.lmx"), ref contents1, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
+                    cobj.DecryptFile((string)(sInstallPath + "/packunpack.lmx"), ref contents1, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
                     System.Xml.XmlTextReader tr1 = new System.Xml.XmlTextReader(new System.IO.StringReader(contents1));
                     m_xdUnpackPackDoc.Load(tr1);
                     // The version check runs inside the try, so a version mismatch is also
@@ -277,14 +277,14 @@ namespace cpservices
                     throw bex;
                 }
 
-                if (false == System.IO.File.Exists(sInstallPath + @"\typeid.lmx"))
+                if (false == System.IO.File.Exists(sInstallPath + "/typeid.lmx"))
                 {
                     throw CCustomExceptionHandler.CreateException(System.Convert.ToUInt32(custom_exception.CCustomException.HRESULT.GI_CPSERVICES_CPST_NOT_FOUND_TYPEIDLMX, NumberFormatInfo.InvariantInfo), this.GetType().ToString(), "CBeaconApp", System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
                 }
                 try
                 {
                     string contents2 = (string)System.String.Empty;
-                    cobj.DecryptFile((string)(sInstallPath + @"\typeid.lmx"), ref contents2, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
+                    cobj.DecryptFile((string)(sInstallPath + "/typeid.lmx"), ref contents2, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
                     System.Xml.XmlTextReader tr2 = new System.Xml.XmlTextReader(new System.IO.StringReader(contents2));
                     m_xdTypeIDDoc.Load(tr2);
                     CheckCPVersion(ref m_xdTypeIDDoc);

@@ -78,14 +78,14 @@ namespace cpservices
                 
                 // The model list must exist under the install root; without it the object cannot
                 // validate models, so construction fails with ERR_RADIODATABASE_NOTFOUND.
-                if (File.Exists(sInstallPath + "\\modelinfo.lmx"))
+                if (File.Exists(sInstallPath + "/modelinfo.lmx"))
                 {
                     try
                     {
                         string sEncryptedData = string.Empty;
                         // The file is decrypted into a string with the class's ASCII key and IV
                         // before parsing; the XML is never read from disk directly.
-                        secureObj.DecryptFile(sInstallPath + "\\modelinfo.lmx", ref sEncryptedData, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
+                        secureObj.DecryptFile(sInstallPath + "/modelinfo.lmx", ref sEncryptedData, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
                         XmlTextReader xmlreader = new XmlTextReader(new StringReader(sEncryptedData));
                         m_xdModelInfoXml.Load(xmlreader);
                         // Rejects a model list whose template version is newer than this code

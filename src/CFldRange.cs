@@ -22,19 +22,19 @@ namespace cpservices
 		//	VALIDATEAVALXML
 		//	Description	:	path where the file "validateavail.lmx"exists.
 		//================================================================
-        private const string VALIDATEAVAILXML = "\\validateavail.lmx";
+        private const string VALIDATEAVAILXML = "/validateavail.lmx";
 
 		//================================================================
 		//	RANGEVALIDATIONXML
 		//	Description	:	path where the file "rangevalidation.lmx"exists.
 		//================================================================
-        private const string RANGEVALIDATIONXML = "\\rangevalidation.lmx";
+        private const string RANGEVALIDATIONXML = "/rangevalidation.lmx";
 
 		//================================================================
 		//	TREENODESVALIDATEXML
 		//	Description	:	path where the file "treenodesavail.lmx"exists.
 		//================================================================
-        private const string TREENODESVALIDATEXML = "\\treenodesavail.lmx";
+        private const string TREENODESVALIDATEXML = "/treenodesavail.lmx";
 
         private const string ELEMENT = "element";
         private const uint PWR10 = 10;

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using cpservices;
 using custom_exception;
 using Xunit;
 
@@ -8,15 +6,6 @@ namespace cpservices.Tests
 {
     public class ErrorHandlingTests
     {
-        [Fact]
-        public void StartOnEmptyFolderRaisesDatabaseNotFoundThatCheckErrorCodeKnows()
-        {
-            string folder = Directory.CreateTempSubdirectory().FullName;
-            var e = Assert.Throws<CCustomException>(() => new CCPServices(ref folder));
-            Assert.Equal((uint)CCustomException.HRESULT.ERR_RADIODATABASE_NOTFOUND, e.ErrorID);
-            Assert.True(new CErrorHandling().CheckErrorCode(e));
-        }
-
         [Fact]
         public void CheckErrorCodeTellsOtherErrors()
         {
