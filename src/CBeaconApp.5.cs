@@ -300,6 +300,7 @@ namespace cpservices
             XmlDocument xdUnpack = m_xhCPXmlHandling.guiData;
             xdUnpack.RemoveAll();
             xdUnpack.LoadXml(CPROOTTAG);
+            m_xhCPXmlHandling.NeedFreshCache();
             XmlDeclaration xmldecl;
             xmldecl = xdUnpack.CreateXmlDeclaration("1.0", "utf-8", string.Empty);
             XmlNode root = xdUnpack.DocumentElement;
