@@ -983,6 +983,7 @@ namespace cpservices
         public void RecoverCP(string sCPDoc)
         {
             guiData.LoadXml(sCPDoc);
+            NeedFreshCache();
         }
 
 

@@ -711,6 +711,7 @@ namespace cpservices
         strBuffer = encoder.GetString(readAll);
 
         LoadXmlString(ref m_xhCPXmlHandling.guiData, strBuffer);
+        m_xhCPXmlHandling.NeedFreshCache();
       }
       catch (CCustomException cce)
       {
