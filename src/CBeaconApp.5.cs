@@ -574,7 +574,7 @@ namespace cpservices
                 if (sXmlNode == "CS_AVAIL_MEMORY") //hardcodeplug
                 {
                     XmlNode xn = xmlRetrievedNodes.CreateElement("CS_AVAIL_MEMORY");
-                    xn.InnerText = iAvailMemSize.ToString(NumberFormatInfo.InvariantInfo);
+                    xn.InnerText = m_iAvailMemSize.ToString(NumberFormatInfo.InvariantInfo);
                     xmlRetrievedNodes.DocumentElement.AppendChild(xn);
                 }
                 else

@@ -405,8 +405,9 @@ namespace cpservices
             }
         }
 		/// <summary>
-		/// Merges the first new item from the update document into the CP data, bumps the member
-		/// quantity of the group it joined and records that quantity field in the update document.
+		/// Merges the new items from the update document into the CP data, raises the member
+		/// quantity of the group they joined by their number and records that quantity field in
+		/// the update document.
 		/// </summary>
 		private void HandleAddOperation(XmlDocument xdUpdDoc, XmlDocument xdCPData)
 		{
@@ -415,20 +416,23 @@ namespace cpservices
 			xdTmp.LoadXml(xdUpdDoc.OuterXml);
             XmlElement xeUpdRoot = xdTmp.DocumentElement;
             XmlNode xnTmpRoot = xeUpdRoot.SelectSingleNode("//" + xeUpdRoot.FirstChild.Name);
-            // Only the first item of the group is merged, even when several were built.
-            XmlNode xnPureNode = xnTmpRoot.SelectSingleNode("//" + xnTmpRoot.FirstChild.Name);
-            //Append the new items into the guiData
-            XmlNode xnAddedItem = xdCPData.ImportNode(xnPureNode, true);
-
-            string sFindText = "//" + xeUpdRoot.FirstChild.Name;
-            // A listlet is appended under the group node whose ListID matches its parent; a list
-            // item goes under the first group node of that name.
-            if (xnAddedItem.Attributes[LISTLETID] != null)
+            // Every item of the group is merged.
+            XmlNode xnAddedItem = null;
+            foreach (XmlNode xnPureNode in xnTmpRoot.ChildNodes)
             {
-                sFindText += "[@ListID=\"" + xnAddedItem.Attributes[LISTID].InnerText + "\"]";
+                //Append the new items into the guiData
+                xnAddedItem = xdCPData.ImportNode(xnPureNode, true);
+
+                string sFindText = "//" + xeUpdRoot.FirstChild.Name;
+                // A listlet is appended under the group node whose ListID matches its parent; a
+                // list item goes under the first group node of that name.
+                if (xnAddedItem.Attributes[LISTLETID] != null)
+                {
+                    sFindText += "[@ListID=\"" + xnAddedItem.Attributes[LISTID].InnerText + "\"]";
+                }
+                XmlNode xnTmpPtr=xdCPData.SelectSingleNode(sFindText);
+                xnTmpPtr.AppendChild(xnAddedItem);
             }
-			XmlNode xnTmpPtr=xdCPData.SelectSingleNode(sFindText);
-			xnTmpPtr.AppendChild(xnAddedItem);
 
 			//update the member quantity field of the group the item has been added to
 			int iAddedListID=Convert.ToInt32( xnAddedItem.Attributes[LISTID].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
@@ -438,7 +442,7 @@ namespace cpservices
 			{
 				GetPtrToSpecificNode("RWS_SLSMQTY",iAddedListID,-1,out xnAddedField);
 				iOriValue=Convert.ToInt32(xnAddedField.InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-				iOriValue++;
+				iOriValue += xnTmpRoot.ChildNodes.Count;
 				xnAddedField.InnerText=iOriValue.ToString(System.Globalization.NumberFormatInfo.InvariantInfo);
 			}
             else if (xeUpdRoot.FirstChild.Name == "PHONE_GRP")
@@ -447,14 +451,14 @@ namespace cpservices
 				// counts are kept per parent list.
 				GetPtrToSpecificNode("RWS_PHNLISTMEMQTY",0,-1,out xnAddedField);
 				iOriValue=Convert.ToInt32(xnAddedField.InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-				iOriValue++;
+				iOriValue += xnTmpRoot.ChildNodes.Count;
 				xnAddedField.InnerText=iOriValue.ToString(System.Globalization.NumberFormatInfo.InvariantInfo);
 			}
             else if (xeUpdRoot.FirstChild.Name == "CALL_GRP")
 			{
 				GetPtrToSpecificNode("RWS_CALLLISTMEMQTY",0,-1,out xnAddedField);
 				iOriValue=Convert.ToInt32(xnAddedField.InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-				iOriValue++;
+				iOriValue += xnTmpRoot.ChildNodes.Count;
 				xnAddedField.InnerText=iOriValue.ToString(System.Globalization.NumberFormatInfo.InvariantInfo);
 			}
 			// Only grouped types change a count; for other types nothing extra goes into the
