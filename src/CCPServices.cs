@@ -154,9 +154,9 @@ namespace cpservices
 				}	
 
 
-				// The radio class is looked up with an empty string rather than sModelNum.
-				// sModelNum is used only for the validity check above.
-				m_cdiDeviceInfo.GetRadioClass(string.Empty, out sRadioType);
+				// The radio class is looked up with the model name that modelinfo gives sModelNum.
+				m_cdiDeviceInfo.GetModelFreq(sModelNum, out string sModel, out string sFreqType);
+				m_cdiDeviceInfo.GetRadioClass(sModel, out sRadioType);
 			}
 			catch(CCustomException ce)
 			{

@@ -32,6 +32,7 @@ namespace cpservices
 
         private const string PRODUCT        = "Product";
         private const string FREQTYPE       ="FreqType";
+        private const string MODEL          = "Model";
         public const string KEY = "KEY_PLACEHOLDER_24_CHARS";
         public const string IV = "IV_PLHDR";
         private const string FTN_CHECKCPVERSION = "CheckCPVersion";
@@ -251,7 +252,10 @@ namespace cpservices
         public void SetModel(string sModelNum)
         {
             if (ValidateModel(sModelNum))
-                m_sModelNum = sModelNum;
+            {
+                GetModelFreq(sModelNum, out string sModel, out string sFreqType);
+                SetModelFreq(sModel, sFreqType, sModelNum);
+            }
             else
             {
                 CCustomException eException = CCustomExceptionHandler.CreateException((uint)CCustomException.HRESULT.ERR_INVALID_MODEL, this.GetType().ToString(), "SetModel", System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
@@ -261,6 +265,15 @@ namespace cpservices
         public void SetSWMode(string mode)
         {
             m_sModel = "MODE" + mode;
+        }
+        /// <summary>
+        /// The model name and frequency type that modelinfo gives a valid model number.
+        /// </summary>
+        public void GetModelFreq(string sModelNum, out string sModel, out string sFreqType)
+        {
+            XmlNode xnModel = m_xdModelInfoXml.DocumentElement.SelectSingleNode("//MODEL[text() = \"" + sModelNum + "\"]");
+            sModel = xnModel.Attributes[MODEL].Value;
+            sFreqType = xnModel.Attributes[FREQTYPE].Value;
         }
         public void SetModelFreq(string sModel, string sFreqType, string sModelNum)
         {
