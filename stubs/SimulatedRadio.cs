@@ -5,6 +5,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using CommunicationController;
 
 namespace stubs
@@ -26,7 +27,8 @@ namespace stubs
 		/// </summary>
 		public SimulatedRadio()
 		{
-			string sHex = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "factory.hex"));
+			// Lines that start with # are comments.
+			string sHex = Regex.Replace(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "factory.hex")), "^#.*$", "", RegexOptions.Multiline);
 			string[] asBytes = sHex.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			Image = new byte[asBytes.Length];
 			for (int i = 0; i < asBytes.Length; i++)
