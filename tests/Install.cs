@@ -5,6 +5,11 @@ using System.Text;
 using System.Xml;
 using constants;
 using stubs;
+using Xunit;
+
+// The library keeps static state (CCPTags), as a single caller's library does: the tests run one
+// at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace cpservices.Tests
 {
