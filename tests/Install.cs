@@ -51,20 +51,10 @@ namespace cpservices.Tests
         {
             var radio = new SimulatedRadio();
             string serial = "523TNA0002";
-            int at = IndexOf(radio.Image, Encoding.ASCII.GetBytes(radio.SerialNumber));
+            int at = radio.Image.AsSpan().IndexOf(Encoding.ASCII.GetBytes(radio.SerialNumber));
             Encoding.ASCII.GetBytes(serial).CopyTo(radio.Image, at);
             radio.SerialNumber = serial;
             return radio;
-        }
-
-        static int IndexOf(byte[] image, byte[] part)
-        {
-            for (int i = 0; i + part.Length <= image.Length; i++)
-            {
-                if (image.AsSpan(i, part.Length).SequenceEqual(part))
-                    return i;
-            }
-            throw new InvalidOperationException("not in the image");
         }
 
         public static XmlDocument Retrieve(CCPServices service, string tag, int listId = -1, int listLetId = -1)
