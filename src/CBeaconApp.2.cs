@@ -967,11 +967,10 @@ namespace cpservices
 								cnt = 0;
 							}
 						}
-						// The byte in progress is always appended after the loop. With 10 flags
-						// this gives 2 bytes. With a count that is an exact multiple of 8, such as
-						// 8, it still adds a trailing zero byte, so 2 bytes come out and 2 device
-						// bytes are packed.
-						uiCPValue.Add(_settings);
+						// The byte in progress is appended after the loop only if it holds flags.
+						// With 10 flags this gives 2 bytes; with 8 flags, 1 byte.
+						if (cnt != 0)
+							uiCPValue.Add(_settings);
 
 						// Offset, Mask axtract from UnpackPackDoc
 		
@@ -1338,7 +1337,7 @@ namespace cpservices
 						byte _onOff = 0x00;
 
 						// Same bit layout as the call-strip bitmap: CH_ENABLED flag i goes to bit
-						// i % 8 of byte i / 8, and a final byte is always appended.
+						// i % 8 of byte i / 8, and a final byte is appended only if it holds flags.
 						for(int i = 0; i<__node.Count; i++)
 						{
 							if(__node[i].InnerText == "1")
@@ -1359,7 +1358,8 @@ namespace cpservices
 								_cnt = 0;
 							}
 						}
-						uiCPValue.Add(_onOff);
+						if (_cnt != 0)
+							uiCPValue.Add(_onOff);
 		
 						_Kona_Section = (XmlNode)m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_ONOFF");
 						int _UmeOnOffConversionAddress = Convert.ToInt32(((XmlNode)_Kona_Section["OFFSET"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 using constants;
@@ -94,11 +95,16 @@ namespace cpservices.Tests
             var radio = new SimulatedRadio();
             CCPServices service = Read(radio);
             Modify(service, "RWS_TOT", "120");
+            // Eight calls fill the call-strip flag byte exactly; the byte after it is the first call's alias.
+            ArrayList added = null;
+            service.Add("CALL", new ArrayList { 0, 0, 0, 0, 0, 0 }, ref added);
             var progress = new List<int>();
             service.WriteDevice(radio, progress.Add, false);
 
             Assert.Contains((int)CCPTags.ProgressID.PROGRESSID_WRITESTATICDATA, progress);
-            Assert.Equal("120", Value(Read(radio), "RWS_TOT"));
+            CCPServices again = Read(radio);
+            Assert.Equal("120", Value(again, "RWS_TOT"));
+            Assert.Equal("OFFICE", Value(again, "RWS_CALLALIAS"));
         }
 
         [Theory]
