@@ -766,9 +766,8 @@ namespace cpservices
       bDB = null;
       try
       {
-        // Minimum byte count from log base 256 of the value. At an exact power of 256 this comes
-        // out one short: 256 gives 1, not 2.
-        int iLog = (int)Math.Ceiling(Math.Log(iCPValue,256));
+        // Minimum byte count from log base 256 of the value: 1 gives 1 and 256 gives 2.
+        int iLog = (int)Math.Floor(Math.Log(iCPValue,256)) + 1;
         // -1 means size the array from the value itself; a given length shorter than the value
         // needs raises error 1104.
         if(iLength == -1)
@@ -979,9 +978,9 @@ namespace cpservices
         iCPValue = 0;
         for (int i =alCPValue.Count-1;i>=0;i--)
         {
-          // Cast to int means elements must be boxed ints, not bytes, or the cast fails. Low
-          // element first.
-          iCPValue = iCPValue + (int)Math.Pow(256,i)*(int)alCPValue[i];
+          // Elements may be boxed bytes, as the converters here produce, or ints. Low element
+          // first.
+          iCPValue = iCPValue + (int)Math.Pow(256,i)*Convert.ToInt32(alCPValue[i]);
         }
       }
       catch (CCustomException err)
