@@ -212,10 +212,8 @@ namespace cpservices
                 if (setArchiveVer.Length == VERSIONLENGTH)
                 {
                     updateType= setUpdateType;
-                    // The archive version is checked again by SetCPVer, so a six-character but
-                    // out-of-range version still throws. It is stored as the current version; the
-                    // archiveCPVer field is not changed here.
-                    SetCPVer(setArchiveVer);
+                    // The archive version is kept apart from the current version.
+                    archiveCPVer = setArchiveVer;
                 }
                 else
                 {
