@@ -363,9 +363,8 @@ namespace cpservices
 						}
 						break;
 					case "bit":
-						// Only the lower end is checked; an offset equal to the length still
-						// reaches the indexer.
-						if(iOffset > bCPData.Length)
+						// The byte must lie inside the data, or error 1046 is raised.
+						if(iOffset >= bCPData.Length)
 						{
 							CCustomException e1 = CCustomExceptionHandler.CreateException(1046,
 								this.GetType().ToString(),FTN_UNPK_SNGLE_FIELD,Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));

@@ -47,9 +47,7 @@ namespace cpservices
 		}
 
 		/// <summary>
-		/// Same as HandleE, but a non-custom exception is tagged with the given id. Here a custom
-		/// exception is rethrown with plain throw, which resets its stack trace, unlike the other
-		/// branch.
+		/// Same as HandleE, but a non-custom exception is tagged with the given id.
 		/// </summary>
 		public static void HandleE(System.Exception eException, uint new_ErrorID)
 		{
@@ -64,7 +62,7 @@ namespace cpservices
 			else
 			{
 				//already custom character
-				throw eException;
+				CCustomException.Rethrow(eException);
 			}
 		}
 
