@@ -145,6 +145,11 @@ namespace cpservices
 			}
 			catch( CCustomException e )
 			{
+				// Restore file archive flags if changed
+				if( blWasFileReadOnly )
+				{
+					fiInfo.Attributes = FileAttributes.Hidden;
+				}
 				// Release all resources
 				if ( fsOriginal != null )
 				{
@@ -167,6 +172,10 @@ namespace cpservices
 			}
 			catch( Exception )
 			{
+				if( blWasFileReadOnly )
+				{
+					fiInfo.Attributes = FileAttributes.Hidden;
+				}
 				// Release all resources
 				if ( fsOriginal != null )
 				{
