@@ -342,9 +342,9 @@ namespace cpservices
                         throw e;
                     }
                 }
-				// Templates newer than version 2 are rejected. A missing TEMPLATEVERSION attribute
-				// is rejected the same way.
-				if ( Convert.ToInt32(version) > Convert.ToInt32( "2" ) )
+				// Templates newer than version 2 are rejected. An empty or missing TEMPLATEVERSION
+				// attribute is rejected the same way.
+				if ( version.Length == 0 || Convert.ToInt32(version) > Convert.ToInt32( "2" ) )
 				{
 					CCustomException e = CCustomExceptionHandler.CreateException( (uint)CCustomException.HRESULT.cpem_CCV_TV,
                         this.GetType().ToString(), FTN_CHECKCPVERSION, Environment.StackTrace.ToString(CultureInfo.InvariantCulture));

@@ -93,6 +93,10 @@ namespace cpservices
                         // supports, before any lookup uses it.
                         CheckCPVersion(ref m_xdModelInfoXml);
                     }
+                    catch (CCustomException)
+                    {
+                        throw;
+                    }
                     catch
                     {
                         CCustomException eeeeException;
@@ -505,16 +509,16 @@ namespace cpservices
                 for (int i = 0; i < templateVersion.Length; i++)
                 {
                     // A digit-only check comes first so Convert.ToInt32 cannot throw a format
-                    // error. An empty value passes this loop, and then ToInt32 fails on it.
+                    // error. An empty value passes this loop and is rejected below.
                     if (!Char.IsDigit(templateVersion[i]))
                     {
                         CCustomException eException = CCustomExceptionHandler.CreateException((uint)CCustomException.HRESULT.ERR_UNSUPPORTED_CP_VERSION, this.GetType().ToString(), FTN_CHECKCPVERSION, System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
                         throw eException;
                     }
                 }
-                // Template versions above 2 are unsupported. A digit string too long for Int32
-                // overflows here instead of giving the coded error.
-                if (System.Convert.ToInt32(templateVersion) > System.Convert.ToInt32("2")) 
+                // Template versions above 2 or empty are unsupported. A digit string too long for
+                // Int32 overflows here instead of giving the coded error.
+                if (templateVersion.Length == 0 || System.Convert.ToInt32(templateVersion) > System.Convert.ToInt32("2")) 
                 {
                     CCustomException eException = CCustomExceptionHandler.CreateException((uint)CCustomException.HRESULT.ERR_UNSUPPORTED_CP_VERSION, this.GetType().ToString(), FTN_CHECKCPVERSION, System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
                     throw eException;
