@@ -95,9 +95,9 @@ namespace cpservices.Tests
             var radio = new SimulatedRadio();
             CCPServices service = Read(radio);
             Modify(service, "RWS_TOT", "120");
-            // Eight calls fill the call-strip flag byte exactly; the byte after it is the first call's alias.
+            // Sixteen calls fill the two call-strip flag bytes exactly; the byte after them is the first call's alias.
             ArrayList added = null;
-            service.Add("CALL", new ArrayList { 0, 0, 0, 0, 0, 0 }, ref added);
+            service.Add("CALL", new ArrayList(new int[14]), ref added);
             var progress = new List<int>();
             service.WriteDevice(radio, progress.Add, false);
 
