@@ -49,6 +49,7 @@ namespace cpservices
                     XmlNode xnCallNo = null;
                     GetPtrToSpecificNode(fldName, listId, listLetId, out xnCallNo);
                     xnCurRow.InnerText = xnCallNo.InnerText;
+                    fldValue = xnCurRow.InnerText;
                 }
 
                 // Validation runs before any dependency handling, so the cases below only ever see
@@ -546,9 +547,8 @@ namespace cpservices
                                     XmlNode xnChPtriden = xmlNodeChPttidenGrp.SelectSingleNode("CH_PTTIDEN");
                                     if (((XmlNode)xnChPtriden.Attributes["Applicable"]).Value.Equals("Disabled"))
                                     {
-                                        // The model check uses the listId of the row being
-                                        // processed, not the channel in the loop.
-                                        if (!DisabledByModel("CH_PTTIDEN", listId))
+                                        // The model check is made for the channel in the loop.
+                                        if (!DisabledByModel("CH_PTTIDEN", Convert.ToInt32(xmlNodeChPttidenGrp.Attributes[LISTID].Value, NumberFormatInfo.InvariantInfo)))
                                         {
                                             XmlNode xnChRxOnly = xmlNodeChPttidenGrp.SelectSingleNode("CH_RXONLY");
                                             // Receive-only channels keep PTT ID disabled.
