@@ -1556,7 +1556,7 @@ namespace cpservices
             {
                 //Devices that do not implement the battery type return it empty,
                 //so a value of 0 is used for it.
-                if (sGUIVal == "BATTERY_TYPE")
+                if (sFieldID == "BATTERY_TYPE")
                 {
                     sCPVal = "0";
                 }
