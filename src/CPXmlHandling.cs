@@ -641,7 +641,7 @@ namespace cpservices
             // With base 10 and step 4, the first instance reads from 10 and the second from 14.
             // Each instance is a step-sized slice. Array.Copy throws if the slice runs past the
             // end of the data.
-            iOffset += i * iStep;
+            iOffset = iBaseOffset + i * iStep;
 
             byte[] bInst = new byte[iStep];
             Array.Copy(bCPData, iOffset, bInst, 0, iStep);
