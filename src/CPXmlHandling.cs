@@ -976,14 +976,15 @@ namespace cpservices
                   if (iList.ContainsKey(iListID))
                   {
                      Hashtable srcListLetIDTable = (Hashtable)iList[iListID];
+                     // A second node with the same ListID and ListLetID is left out, so the first
+                     // in document order answers, as the XPath lookup does.
                      if ((XmlNode)xnList[i].Attributes[LISTLETID] != null)
                      {
-                        // A second node with the same ListID and ListLetID makes Hashtable.Add
-                        // throw ArgumentException.
-                        srcListLetIDTable.Add(int.Parse(((XmlNode)xnList[i].Attributes[LISTLETID]).Value, System.Globalization.NumberFormatInfo.InvariantInfo),
-                           xnList[i]);
+                        int iListLetID = int.Parse(((XmlNode)xnList[i].Attributes[LISTLETID]).Value, System.Globalization.NumberFormatInfo.InvariantInfo);
+                        if (!srcListLetIDTable.ContainsKey(iListLetID))
+                           srcListLetIDTable.Add(iListLetID, xnList[i]);
                      }
-                     else
+                     else if (!srcListLetIDTable.ContainsKey(-1))
                         srcListLetIDTable.Add(-1, xnList[i]);
                   }
                   else
