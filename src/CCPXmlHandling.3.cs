@@ -365,8 +365,8 @@ namespace cpservices
 				else
 				{
                     // There is no copy in xdUpdNodes, so the master node decides: on a difference
-                    // it is copied into xdUpdNodes, and on a match it is recorded in or compared
-                    // against xdChkNodes.
+                    // it is copied into xdUpdNodes unless xdChkNodes records it, and on a match it
+                    // is recorded in or compared against xdChkNodes.
                     try
                     {
                         XmlNode xnToUpdNode;
@@ -389,7 +389,13 @@ namespace cpservices
                             if (!xnToUpdNode.InnerText.Equals(sUpdISHID) ||
                                 !((XmlNode)xnToUpdNode.Attributes.GetNamedItem("TypeID")).Value.Equals(sUpdISHType))
                             {
-                                if (blCheckOnly == true)
+                                // A field recorded in xdChkNodes holds the master's value that an
+                                // earlier dependency relied on; changing it is a conflict.
+                                XmlNode xnInChkNodes = null;
+                                if (xdChkNodes != null)
+                                    GetNodeInUpdNodes(sFieldID, iListID, iListLetID, ref xdChkNodes, out xnInChkNodes);
+
+                                if (blCheckOnly == true || xnInChkNodes != null)
                                 {
                                     CCustomException primExc = CCustomExceptionHandler.CreateException(
                                         (uint)Error.HResult.HR_INT_MISMATCH, GetType().ToString(), "HndlComboItemValDpd", 
