@@ -498,8 +498,8 @@ namespace cpservices
 
         /// <summary>
         /// Groups deleted items by type. alDelList holds one SortedList per sTypeID, keyed by the
-        /// list-let index when there is one and by the list index otherwise. Example: ("T", 5, -1)
-        /// is stored under key 5, and ("T", 5, 2) under key 2.
+        /// list index and, when there is one, the list-let index. Example: ("T", 5, -1) is stored
+        /// under key 5, and ("T", 5, 2) under key (5 << 32) + 2.
         /// </summary>
         private void Add2DelArrayList(  ArrayList alDelList, 
                                         string sTypeID, 
@@ -509,14 +509,14 @@ namespace cpservices
             DeleteItemData delItem = new DeleteItemData(sTypeID, iListID, iListLetID);
             bool blTypeFound = false;
 
-            int iIndex;
+            long iIndex;
 
-            // -1 means no list-let index, so the list index is used as the key. Keys from the two
-            // kinds of index share one SortedList and can collide.
+            // -1 means no list-let index, so the list index is used as the key. A list-let item's
+            // key holds its list index too, so items of different lists stay apart.
             if (iListLetID == -1)
                 iIndex = iListID;
             else
-                iIndex = iListLetID;
+                iIndex = ((long)iListID << 32) + iListLetID;
 
             for (int i = 0; i < alDelList.Count; i++)
             {
@@ -573,13 +573,13 @@ namespace cpservices
             DeleteItemDataNewID delItem = new DeleteItemDataNewID(sTypeID, iListID, iListLetID, iNewListID, iNewListLetID);
             bool blTypeFound = false;
 
-            int iIndex;
+            long iIndex;
 
             // The key is still taken from the old indices, not the new ones.
             if (iListLetID == -1)
                 iIndex = iListID;
             else
-                iIndex = iListLetID;
+                iIndex = ((long)iListID << 32) + iListLetID;
 
             for (int i = 0; i < alDelList.Count; i++)
             {
