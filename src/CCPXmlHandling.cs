@@ -545,10 +545,9 @@ namespace cpservices
                 double dbMax = Convert.ToDouble(((XmlNode)xnLessThanRng.DocumentElement).SelectSingleNode("RANGE/Max").InnerText,
                                                                                        NumberFormatInfo.InvariantInfo);
                 // The span must be a whole number of steps. For example, Min 0, Max 10, StepSize
-                // 2.5 gives 4 steps and passes, while StepSize 3 gives 3.33: Convert.ToInt32
-                // rounds that to 3, the ceiling is 4, and the mismatch raises an error. A span of
-                // 3.6 steps, however, rounds to 4, equals the ceiling and is accepted.
-                int iSteps = Convert.ToInt32((dbMax - dbMin) / dbStepSize);
+                // 2.5 gives 4 steps and passes, while StepSize 3 gives 3.33: its floor 3 differs
+                // from its ceiling 4, and the mismatch raises an error, as does a span of 3.6 steps.
+                int iSteps = Convert.ToInt32(Math.Floor((dbMax - dbMin) / dbStepSize));
                 if (iSteps != Convert.ToInt32(Math.Ceiling((dbMax - dbMin) / dbStepSize)))
                 {
                     CCustomException cce = CCustomExceptionHandler.CreateException(CCustomExceptionType.E_INVALID_STEP_SIZE_OF_RANGE,
@@ -664,7 +663,7 @@ namespace cpservices
                                                                                        NumberFormatInfo.InvariantInfo);
                 // The same whole-step check as in GetNextLesserValue applies here to the limiting
                 // field's range.
-                int iSteps = Convert.ToInt32((dbMax - dbMin) / dbStepSize);
+                int iSteps = Convert.ToInt32(Math.Floor((dbMax - dbMin) / dbStepSize));
                 if (iSteps != Convert.ToInt32(Math.Ceiling((dbMax - dbMin) / dbStepSize)))
                 {
                     CCustomException cce = CCustomExceptionHandler.CreateException(CCustomExceptionType.E_INVALID_STEP_SIZE_OF_RANGE,
