@@ -559,10 +559,10 @@ namespace cpservices
 
                 //search for the next possible increment value in range from max value
                 bool blValFnd = false;
-                // The loop runs from the step below Max down to Min, so the first hit is the
-                // largest step value that meets the bound. Max itself is never a candidate. With
-                // Min 0, Step 5, Max 20 and a current value of 20, "less or equal" gives 15.
-                for (int k = iSteps - 1; k >= 0; k--)
+                // The loop runs from Max down to Min, so the first hit is the largest step value
+                // that meets the bound. With Min 0, Step 5, Max 20 and a current value of 20,
+                // "less or equal" gives 20.
+                for (int k = iSteps; k >= 0; k--)
                 {
                     if (blLessOrEqual)
                     {
@@ -674,10 +674,10 @@ namespace cpservices
 
                 //search for the next possible increment value in range from first value onwards
                 bool blValFnd = false;
-                // The loop runs upward from Min and stops below Max, so Max is never returned by
-                // the loop. With Min 0, Step 5, Max 20 and a current value of 17, "greater or
-                // equal" gives 20 only through the equal-to-Max check below; a value of 18 fails.
-                for (int k = 0; k < iSteps; k++)
+                // The loop runs upward from Min to Max, so the first hit is the smallest step value
+                // that meets the bound. With Min 0, Step 5, Max 20 and a current value of 18,
+                // "greater or equal" gives 20.
+                for (int k = 0; k <= iSteps; k++)
                 {
                     if (blGreatOrEqual)
                     {
