@@ -310,9 +310,8 @@ namespace cpservices
 				{
 					bRetVal = false;
 				}
-				// This range test runs even when the format check failed, so a result of false
-				// from that check can still be overwritten with true.
-				if(sDevCPVers.CompareTo(sCPVers.Substring(0, 4)) >= 0 &&
+				// The range test runs only when the format check passed.
+				else if(sDevCPVers.CompareTo(sCPVers.Substring(0, 4)) >= 0 &&
 				sDevCPVers.CompareTo(sCPVers.Substring(5)) <= 0)
 				{
 					bRetVal = true;
