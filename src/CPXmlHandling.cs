@@ -24,8 +24,8 @@ namespace cpservices
          XmlNode xnCall = xmlCallTab.DocumentElement.SelectSingleNode("//DTMFC_SYSTEM");
 
          //Select an enabled sys when paste to another archive, coz selected call will dep on the sys pasted latest
-         XmlNode xnSelectedDTMFSys = this.guiData.DocumentElement.SelectSingleNode("//DTMF_SYS[./DTMF_ALIAS/text()='"
-                + xnCall.InnerText + "']");
+         XmlNode xnSelectedDTMFSys = this.guiData.DocumentElement.SelectSingleNode("//DTMF_SYS[./DTMF_ALIAS/text()="
+                + ToXPathLiteral(xnCall.InnerText) + "]");
 
          // The system with the same alias is reused only if it is enabled.
          if (xnSelectedDTMFSys != null && xnSelectedDTMFSys.SelectSingleNode("DTMF_ENABLE").InnerText == "1")
