@@ -828,7 +828,7 @@ namespace cpservices
 				if(dsDataSet.Tables[sTableName]!=null)
 				{
 					// Found a Table, so updating the element
-					MergeUpdateExistingTable(dsDataSet,ref xnCurrNode,sTableName,blListIDFlag,blListLetIDFlag,iListID,iListLetID,blTagValueFlag,sTagValue);
+					MergeUpdateExistingTable(ref dsDataSet,ref xnCurrNode,sTableName,blListIDFlag,blListLetIDFlag,iListID,iListLetID,blTagValueFlag,sTagValue);
 				}
 				else
 				{
@@ -1098,7 +1098,7 @@ namespace cpservices
 		/// <summary>
 		/// This is the dataset-parameter twin used by undo, redo and baseline folding.
 		/// </summary>
-		private void MergeUpdateExistingTable(System.Data.DataSet dsDataSet,ref XmlNode xnCurrNode,String sTableName,bool blListIDFlag,bool blListLetIDFlag,int iListID,int iListLetID,bool blTagValue,String sTagValue)
+		private void MergeUpdateExistingTable(ref System.Data.DataSet dsDataSet,ref XmlNode xnCurrNode,String sTableName,bool blListIDFlag,bool blListLetIDFlag,int iListID,int iListLetID,bool blTagValue,String sTagValue)
 		{
 			IsDatasetReady();
 			try
@@ -1270,10 +1270,10 @@ namespace cpservices
 								}
 								catch(System.Exception)
 								{
-									if(m_isSynchronized)
+									if(m_isSynchronized && dsDataSet.Equals(m_dsDataSet))
 									{
 										ResetDataset(ref dsDataSet);
-										MergeUpdateExistingTable(dsDataSet,ref xnCurrNode,sTableName,blListIDFlag,blListLetIDFlag,iListID,iListLetID,blTagValue,sTagValue);
+										MergeUpdateExistingTable(ref dsDataSet,ref xnCurrNode,sTableName,blListIDFlag,blListLetIDFlag,iListID,iListLetID,blTagValue,sTagValue);
 										return;
 									}
 								}
@@ -1328,11 +1328,11 @@ namespace cpservices
 				//take an action according to the value of 
 				//Sync variable
 		
-				if(m_isSynchronized)
+				if(m_isSynchronized && dsDataSet.Equals(m_dsDataSet))
 				{
 					ResetDataset(ref dsDataSet);
 					// search on the new dataset
-					MergeUpdateExistingTable(dsDataSet,ref xnCurrNode,sTableName,blListIDFlag,blListLetIDFlag,iListID,iListLetID,blTagValue,sTagValue);
+					MergeUpdateExistingTable(ref dsDataSet,ref xnCurrNode,sTableName,blListIDFlag,blListLetIDFlag,iListID,iListLetID,blTagValue,sTagValue);
 				}
 				else
 				{
@@ -1783,10 +1783,10 @@ namespace cpservices
 				//take an action according to the value of 
 				//Sync variable
 		
-				if(m_isSynchronized)
+				if(m_isSynchronized && dsDataSet.Equals(m_dsDataSet))
 				{
-					// The retry after a reset works on m_dsDataSet, whatever dataset was passed
-					// in.
+					// The retry after a reset works on m_dsDataSet, so it is made only when that
+					// is the dataset passed in.
 					ResetDataset();
 					// search on the new dataset
 					MergeExistingTableNewRow(ref xnCurrNode,sTableName,blListIDFlag,blListLetIDFlag,iListID,iListLetID,blTagValue,sTagValue);
@@ -2294,11 +2294,11 @@ namespace cpservices
 				//take an action according to the value of 
 				//Sync variable
 		
-				if(m_isSynchronized)
+				if(m_isSynchronized && dsDataSet.Equals(m_dsDataSet))
 				{
-					// When dsDataSet is the live dataset this rebinds it to the unbound copy.
-					// Otherwise the caller's dataset is replaced through the ref by a copy, and
-					// the original is disposed.
+					// Only the live dataset is bound to the view, so only it is rebound to an
+					// unbound copy and retried. On any other dataset the error would repeat on
+					// every copy.
 					ResetDataset(ref dsDataSet);
 					// search on the new dataset
 					MergeCreateNewTable(ref dsDataSet,ref xnCurrNode ,sTableName,blListIDFlag,blListLetIDFlag,iListID,iListLetID,blTagValue,sTagValue);
