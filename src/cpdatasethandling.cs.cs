@@ -256,8 +256,6 @@ namespace cpservices
 			newxmlDoc.LoadXml(sCPDoc);
 
 			xdGUIXMLDoc = newxmlDoc;
-			//Create the dataset with the raw xml dataset
-			SetDataset(ref xdGUIXMLDoc);
 			//now modify the change log
 			for(int ii=0;ii<m_currentSteps ; ii++)
 			{
@@ -265,6 +263,8 @@ namespace cpservices
 			}
 			
 			m_currentSteps=0;
+			//Create the dataset with the raw xml dataset
+			SetDataset(ref xdGUIXMLDoc);
 		}
 		/// <summary>
 		/// Adds one change document to the open batch. The batch is closed by EndUpdates.
