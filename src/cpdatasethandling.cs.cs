@@ -412,8 +412,9 @@ namespace cpservices
 				}
 				m_UndoChangeSteps.RemoveAt(0);
 			}
-			// m_colRedo is cleared, but m_RedoChangeSteps is not.
+			// The redo documents and their batch sizes are cleared together.
 			m_colRedo.Clear();
+			m_RedoChangeSteps.Clear();
 			m_currentSteps=0;
 		}
 		
