@@ -90,13 +90,12 @@ namespace cpservices
 		}
 
 		/// <summary>
-		/// The document is passed by ref so that the delegate's EndInvoke signature also takes it
-		/// by ref.
+		/// The document is passed by ref, as aSyncInteranlSetDataset takes it.
 		/// </summary>
 		private delegate void AsyncSetDataset(ref XmlDocument xdGUIXMLDoc);
 
 		/// <summary>
-		/// Runs on a thread-pool thread through BeginInvoke. It rebuilds m_dsDataSet from the XML
+		/// Runs on a thread-pool thread through Task.Run. It rebuilds m_dsDataSet from the XML
 		/// and drops the old one.
 		/// </summary>
 		private void aSyncInteranlSetDataset(ref XmlDocument xdGUIXMLDoc)
@@ -136,10 +135,7 @@ namespace cpservices
 		{
 			if(m_isDatasetReady == false)
 			{
-				XmlDocument abcd = new XmlDocument();
-				// The document passed here is only needed to fill EndInvoke's ref parameter; its
-				// value is ignored.
-				aSyncSetDataset.EndInvoke(ref abcd,m_AsycRet);
+				((System.Threading.Tasks.Task)m_AsycRet).GetAwaiter().GetResult();
 				m_isDatasetReady = true;
 			}
 			return m_isDatasetReady;
@@ -153,7 +149,8 @@ namespace cpservices
 		{
 
 			m_isDatasetReady = false;
-			m_AsycRet = aSyncSetDataset.BeginInvoke(ref xdGUIXMLDoc, null, null);
+			XmlDocument xdLoadDoc = xdGUIXMLDoc;
+			m_AsycRet = System.Threading.Tasks.Task.Run(() => aSyncSetDataset(ref xdLoadDoc));
 			// This is usually false here. The flag becomes true only after IsDatasetReady has
 			// joined the load.
 			m_isDatasetReady = m_AsycRet.IsCompleted;
