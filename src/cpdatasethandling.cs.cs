@@ -149,6 +149,7 @@ namespace cpservices
 		{
 
 			m_isDatasetReady = false;
+			m_isSynchronized= false;
 			XmlDocument xdLoadDoc = xdGUIXMLDoc;
 			m_AsycRet = System.Threading.Tasks.Task.Run(() => aSyncSetDataset(ref xdLoadDoc));
 			// This is usually false here. The flag becomes true only after IsDatasetReady has
