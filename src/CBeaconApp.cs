@@ -261,10 +261,10 @@ namespace cpservices
                 }
                 try
                 {
-                    string contents1 = (string)System.String.Empty;
+                    string contents1 = System.String.Empty;
                     // The file is decrypted into a string and parsed from memory, so the plain XML
                     // is never written to disk.
-                    cobj.DecryptFile((string)(sInstallPath + "/packunpack.lmx"), ref contents1, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
+                    cobj.DecryptFile(sInstallPath + "/packunpack.lmx", ref contents1, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
                     System.Xml.XmlTextReader tr1 = new System.Xml.XmlTextReader(new System.IO.StringReader(contents1));
                     m_xdUnpackPackDoc.Load(tr1);
                     // The version check runs inside the try, so a version mismatch is also
@@ -283,8 +283,8 @@ namespace cpservices
                 }
                 try
                 {
-                    string contents2 = (string)System.String.Empty;
-                    cobj.DecryptFile((string)(sInstallPath + "/typeid.lmx"), ref contents2, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
+                    string contents2 = System.String.Empty;
+                    cobj.DecryptFile(sInstallPath + "/typeid.lmx", ref contents2, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
                     System.Xml.XmlTextReader tr2 = new System.Xml.XmlTextReader(new System.IO.StringReader(contents2));
                     m_xdTypeIDDoc.Load(tr2);
                     CheckCPVersion(ref m_xdTypeIDDoc);
@@ -444,18 +444,18 @@ namespace cpservices
 				// The programming date is written into the GUI data before the copy below is
 				// taken, so every packed section carries the new stamp. If no RWS_PROGDATE node
 				// exists, the result is null and the assignment throws.
-				System.Xml.XmlNode xnProgDate = ((System.Xml.XmlNode)m_xhCPXmlHandling.guiData.DocumentElement).SelectSingleNode("//RWS_PROGDATE");
+				System.Xml.XmlNode xnProgDate = m_xhCPXmlHandling.guiData.DocumentElement.SelectSingleNode("//RWS_PROGDATE");
 				xnProgDate.InnerText = strNewCPDatestamp;
 
 				// The GUI data is serialised and reloaded so the packing below works on its own
 				// copy and not on the document held by m_xhCPXmlHandling.
-				string s = ((System.Xml.XmlNode)m_xhCPXmlHandling.guiData).OuterXml;
+				string s = m_xhCPXmlHandling.guiData.OuterXml;
 
 				System.Xml.XmlDocument tempXmlDoc = new System.Xml.XmlDocument();
 				tempXmlDoc.LoadXml(s);
 				
-				System.Xml.XmlNode xnRootUnpackPack = (System.Xml.XmlNode)m_xdUnpackPackDoc.DocumentElement;
-				System.Xml.XmlNode xnRootGUI = (System.Xml.XmlNode)tempXmlDoc.DocumentElement;
+				System.Xml.XmlNode xnRootUnpackPack = m_xdUnpackPackDoc.DocumentElement;
+				System.Xml.XmlNode xnRootGUI = tempXmlDoc.DocumentElement;
 
 				// Sections are packed and written in the order they appear in the pack/unpack
 				// definition.
@@ -484,7 +484,7 @@ namespace cpservices
 						xdCSXml, ref buffer, ref nLength, 0x0000);
 						
 					// Get the code plug section data
-					System.Xml.XmlNode xnSection = ((System.Xml.XmlNode)m_xdUnpackPackDoc.DocumentElement)[xnChildNode.Name];
+					System.Xml.XmlNode xnSection = m_xdUnpackPackDoc.DocumentElement[xnChildNode.Name];
 					// location nodes are included in the structure node
 					System.Xml.XmlNodeList ndLocList = xnSection.SelectNodes("LOCATION");
 					
@@ -525,7 +525,7 @@ namespace cpservices
 		private string GetCPAccessType(string typeName)
 		{
 			System.Xml.XmlNode xnAccess =
-				((System.Xml.XmlNode)m_xdTypeIDDoc.DocumentElement).SelectSingleNode("//" + typeName + "/" + ACCESS);
+				m_xdTypeIDDoc.DocumentElement.SelectSingleNode("//" + typeName + "/" + ACCESS);
 			if(xnAccess == null)
 			{
                 throw CCustomExceptionHandler.CreateException(System.Convert.ToUInt32(custom_exception.CCustomException.HRESULT.GI_CPSERVICES_CPST_NOT_FOUND_TYPEIDLMX, NumberFormatInfo.InvariantInfo), this.GetType().ToString(), "GetCPStrucType", System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
@@ -556,7 +556,7 @@ namespace cpservices
 			fieldData = null;
 
 			// searching the spec tree to locate the node
-			System.Xml.XmlNode root = (System.Xml.XmlNode)m_xdUnpackPackDoc.DocumentElement;
+			System.Xml.XmlNode root = m_xdUnpackPackDoc.DocumentElement;
 			// The field is found by name anywhere in the pack/unpack tree, so the first node with
 			// this name wins.
 			System.Xml.XmlNode xnField = root.SelectSingleNode("//" + fieldName);
@@ -568,7 +568,7 @@ namespace cpservices
 			// Every field node must carry a type attribute and OFFSET, CONVERSION and MASK
 			// children. Fields that are not "bit" also need LENGTH, otherwise a null reference is
 			// thrown.
-			string sType = ((System.Xml.XmlNode)xnField.Attributes["type"]).InnerText;
+			string sType = xnField.Attributes["type"].InnerText;
 
 			System.Collections.ArrayList fieldList = new System.Collections.ArrayList();
 			fieldList.Clear();
@@ -587,7 +587,7 @@ namespace cpservices
 				nLength = int.Parse(xnField["LENGTH"].InnerText, NumberFormatInfo.InvariantInfo);
 			}
 						
-			m_cdcDataConvert.CvtHexstringToByte(((System.Xml.XmlNode)xnField["MASK"]).InnerText, out mask);
+			m_cdcDataConvert.CvtHexstringToByte(xnField["MASK"].InnerText, out mask);
 
 			// The conversion fills fieldList and may also write directly into sectionData at
 			// baseAddress.
