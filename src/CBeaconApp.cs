@@ -265,8 +265,8 @@ namespace cpservices
                     // The file is decrypted into a string and parsed from memory, so the plain XML
                     // is never written to disk.
                     cobj.DecryptFile(sInstallPath + "/packunpack.lmx", ref contents1, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
-                    System.Xml.XmlTextReader tr1 = new System.Xml.XmlTextReader(new System.IO.StringReader(contents1));
-                    m_xdUnpackPackDoc.Load(tr1);
+                    System.Xml.XmlTextReader xtrUnpackPack = new System.Xml.XmlTextReader(new System.IO.StringReader(contents1));
+                    m_xdUnpackPackDoc.Load(xtrUnpackPack);
                     // The version check runs inside the try, so a version mismatch is also
                     // reported as the generic load error for this file.
                     CheckCPVersion(ref m_xdUnpackPackDoc);
@@ -285,8 +285,8 @@ namespace cpservices
                 {
                     string contents2 = System.String.Empty;
                     cobj.DecryptFile(sInstallPath + "/typeid.lmx", ref contents2, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
-                    System.Xml.XmlTextReader tr2 = new System.Xml.XmlTextReader(new System.IO.StringReader(contents2));
-                    m_xdTypeIDDoc.Load(tr2);
+                    System.Xml.XmlTextReader xtrTypeID = new System.Xml.XmlTextReader(new System.IO.StringReader(contents2));
+                    m_xdTypeIDDoc.Load(xtrTypeID);
                     CheckCPVersion(ref m_xdTypeIDDoc);
                 }
                 catch
