@@ -941,9 +941,9 @@ namespace cpservices
 					case BEACON_CVT2:
 						#region CVT_OTH17
 						// 便宜上Kona無線機用として記載、他のデバイスでも使用する
-						XmlNodeList _node = ((XmlNode)guiCP).SelectNodes("//RWS_CALLSTRIPPL");
-						XmlNode _cpSection = (XmlNode)m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//RWS_CALLSTRIPPLS");
-						string _length1 = ((XmlNode)_cpSection["LENGTH"]).InnerText;
+						XmlNodeList _node = guiCP.SelectNodes("//RWS_CALLSTRIPPL");
+						XmlNode _cpSection = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//RWS_CALLSTRIPPLS");
+						string _length1 = _cpSection["LENGTH"].InnerText;
 						int len_kona = Convert.ToInt32(_length1, System.Globalization.NumberFormatInfo.InvariantInfo);
 						byte cnt = 0;
 						byte _settings = 0x00;
@@ -974,9 +974,9 @@ namespace cpservices
 
 						// Offset, Mask axtract from UnpackPackDoc
 		
-						XmlNode _Kona_Section = (XmlNode)m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//RWS_CALLSTRIPPLS");
-						int _KonaMaskCallstripple_conversionAddress = Convert.ToInt32(((XmlNode)_Kona_Section["OFFSET"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-						m_cdcDataConvert.CvtHexstringToByte(((XmlNode)_Kona_Section["MASK"]).InnerText, out byte _callstrippleMask);
+						XmlNode _Kona_Section = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//RWS_CALLSTRIPPLS");
+						int _KonaMaskCallstripple_conversionAddress = Convert.ToInt32(_Kona_Section["OFFSET"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+						m_cdcDataConvert.CvtHexstringToByte(_Kona_Section["MASK"].InnerText, out byte _callstrippleMask);
 		
 						for(int i = 0; i < uiCPValue.Count; i++)
 						{
@@ -991,9 +991,9 @@ namespace cpservices
 
 						#region UME subtone
 					case BEACON_CVT3:
-						XmlNode _Ume_SubSection = (XmlNode)m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_RXSUBTONE");
-						int _UmeMaskSubtone_conversionAddress = Convert.ToInt32(((XmlNode)_Ume_SubSection["OFFSET"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-						m_cdcDataConvert.CvtHexstringToByte(((XmlNode)_Ume_SubSection["MASK"]).InnerText, out byte _sccMask);
+						XmlNode _Ume_SubSection = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_RXSUBTONE");
+						int _UmeMaskSubtone_conversionAddress = Convert.ToInt32(_Ume_SubSection["OFFSET"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+						m_cdcDataConvert.CvtHexstringToByte(_Ume_SubSection["MASK"].InnerText, out byte _sccMask);
 
 						XmlNode _RxSql;
 						byte subTone=0x00;
@@ -1034,14 +1034,14 @@ namespace cpservices
 							CCustomExceptionHandler.HandleNew(_RxTplComboBoxItemsRangeDoc);
 
 							_RxTplComboBoxItemsRangeDoc.LoadXml(_RxTplComboBoxItemsRange);
-							XmlNode _RxTplComboBoxItemsRangeNode = (XmlNode)_RxTplComboBoxItemsRangeDoc.DocumentElement.SelectSingleNode("//RANGE");
+							XmlNode _RxTplComboBoxItemsRangeNode = _RxTplComboBoxItemsRangeDoc.DocumentElement.SelectSingleNode("//RANGE");
 							for(int i=0; i<_RxTplComboBoxItemsRangeNode.ChildNodes.Count;i++)
 							{
 								if (_RxTpl.InnerText == _RxTplComboBoxItemsRangeNode.ChildNodes[i].Name)
 								{
 									// Convert.ToByte throws for a CP text outside 0 to 255. That
 									// exception is not a CCustomException, so it goes to HandleE.
-									subTone = Convert.ToByte(((XmlNode)_RxTplComboBoxItemsRangeNode.ChildNodes[i].Attributes["CP"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+									subTone = Convert.ToByte(_RxTplComboBoxItemsRangeNode.ChildNodes[i].Attributes["CP"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
 									break;
 								}
 							}
@@ -1070,12 +1070,12 @@ namespace cpservices
 							CCustomExceptionHandler.HandleNew(_RxDplComboBoxItemsRangeDoc);
 
 							_RxDplComboBoxItemsRangeDoc.LoadXml(_RxDplComboBoxItemsRange);
-							XmlNode _RxDplComboBoxItemsRangeNode = (XmlNode)_RxDplComboBoxItemsRangeDoc.DocumentElement.SelectSingleNode("//RANGE");
+							XmlNode _RxDplComboBoxItemsRangeNode = _RxDplComboBoxItemsRangeDoc.DocumentElement.SelectSingleNode("//RANGE");
 							for(int j=0; j<_RxDplComboBoxItemsRangeNode.ChildNodes.Count;j++)
 							{
 								if (_RxDpl.InnerText == _RxDplComboBoxItemsRangeNode.ChildNodes[j].Name)
 								{
-									subTone = Convert.ToByte(((XmlNode)_RxDplComboBoxItemsRangeNode.ChildNodes[j].Attributes["CP"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+									subTone = Convert.ToByte(_RxDplComboBoxItemsRangeNode.ChildNodes[j].Attributes["CP"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
 									break;
 								}
 							}
@@ -1087,9 +1087,9 @@ namespace cpservices
 						break;
 
 					case BEACON_CVT4:
-						_Ume_SubSection = (XmlNode)m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_TXSUBTONE");
-						int _UmeTxMaskSubtone_conversionAddress = Convert.ToInt32(((XmlNode)_Ume_SubSection["OFFSET"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-						m_cdcDataConvert.CvtHexstringToByte(((XmlNode)_Ume_SubSection["MASK"]).InnerText, out byte _sccMaskTx);
+						_Ume_SubSection = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_TXSUBTONE");
+						int _UmeTxMaskSubtone_conversionAddress = Convert.ToInt32(_Ume_SubSection["OFFSET"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+						m_cdcDataConvert.CvtHexstringToByte(_Ume_SubSection["MASK"].InnerText, out byte _sccMaskTx);
 						XmlNode _TxSql;
 						byte subToneTx=0x00;
 						// Same rules as the receive side, read from the TX squelch type and the TX
@@ -1124,12 +1124,12 @@ namespace cpservices
 							CCustomExceptionHandler.HandleNew(_TxTplComboBoxItemsRangeDoc);
 
 							_TxTplComboBoxItemsRangeDoc.LoadXml(_TxTplComboBoxItemsRange);
-							XmlNode _TxTplComboBoxItemsRangeNode = (XmlNode)_TxTplComboBoxItemsRangeDoc.DocumentElement.SelectSingleNode("//RANGE");
+							XmlNode _TxTplComboBoxItemsRangeNode = _TxTplComboBoxItemsRangeDoc.DocumentElement.SelectSingleNode("//RANGE");
 							for(int i=0; i<_TxTplComboBoxItemsRangeNode.ChildNodes.Count;i++)
 							{
 								if (_TxTpl.InnerText == _TxTplComboBoxItemsRangeNode.ChildNodes[i].Name)
 								{
-									subToneTx = Convert.ToByte(((XmlNode)_TxTplComboBoxItemsRangeNode.ChildNodes[i].Attributes["CP"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+									subToneTx = Convert.ToByte(_TxTplComboBoxItemsRangeNode.ChildNodes[i].Attributes["CP"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
 									break;
 								}
 							}
@@ -1158,12 +1158,12 @@ namespace cpservices
 							CCustomExceptionHandler.HandleNew(_TxDplComboBoxItemsRangeDoc);
 
 							_TxDplComboBoxItemsRangeDoc.LoadXml(_TxDplComboBoxItemsRange);
-							XmlNode _TxDplComboBoxItemsRangeNode = (XmlNode)_TxDplComboBoxItemsRangeDoc.DocumentElement.SelectSingleNode("//RANGE");
+							XmlNode _TxDplComboBoxItemsRangeNode = _TxDplComboBoxItemsRangeDoc.DocumentElement.SelectSingleNode("//RANGE");
 							for(int j=0; j<_TxDplComboBoxItemsRangeNode.ChildNodes.Count;j++)
 							{
 								if (_TxDpl.InnerText == _TxDplComboBoxItemsRangeNode.ChildNodes[j].Name)
 								{
-									subToneTx = Convert.ToByte(((XmlNode)_TxDplComboBoxItemsRangeNode.ChildNodes[j].Attributes["CP"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+									subToneTx = Convert.ToByte(_TxDplComboBoxItemsRangeNode.ChildNodes[j].Attributes["CP"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
 									break;
 								}
 							}
@@ -1211,7 +1211,7 @@ namespace cpservices
 						XmlNode _UmeFreqSection;
 
 						XmlNode _UmeSection;
-						_UmeFreqAreaNode = (XmlNode)guiCP.SelectSingleNode("//MD_FREQBAND");
+						_UmeFreqAreaNode = guiCP.SelectSingleNode("//MD_FREQBAND");
 						// Only these three band names count as VHF. Any other MD_FREQBAND value,
 						// including an unknown one, is treated as UHF.
 						if(_UmeFreqAreaNode.InnerText == "STR_136_TO_174" || _UmeFreqAreaNode.InnerText == "STR_216_TO_223" || _UmeFreqAreaNode.InnerText == "STR_245_TO_247" )
@@ -1237,35 +1237,35 @@ namespace cpservices
 								_CurrentFreq10kHz += 45.1;
 							}
 
-							_UmeSection = (XmlNode)m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_RX_PLL_R");
-							_UmeFreqPllSectionTypeAddressR = Convert.ToInt32(((XmlNode)_UmeSection["OFFSET"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-							m_cdcDataConvert.CvtHexstringToByte(((XmlNode)_UmeSection["MASK"]).InnerText, out _UmeFreqPllSectionTypeMaskR);
+							_UmeSection = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_RX_PLL_R");
+							_UmeFreqPllSectionTypeAddressR = Convert.ToInt32(_UmeSection["OFFSET"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+							m_cdcDataConvert.CvtHexstringToByte(_UmeSection["MASK"].InnerText, out _UmeFreqPllSectionTypeMaskR);
 
-							_UmeFreqSection = (XmlNode)m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_RX_PLL_N");
-							_UmeFreqPllSectionTypeAddressN = Convert.ToInt32(((XmlNode)_UmeFreqSection["OFFSET"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-							m_cdcDataConvert.CntHexstringToInt(((XmlNode)_UmeFreqSection["MASK"]).InnerText, out _UmeFreqPllSectionTypeMaskN);
+							_UmeFreqSection = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_RX_PLL_N");
+							_UmeFreqPllSectionTypeAddressN = Convert.ToInt32(_UmeFreqSection["OFFSET"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+							m_cdcDataConvert.CntHexstringToInt(_UmeFreqSection["MASK"].InnerText, out _UmeFreqPllSectionTypeMaskN);
 
 							XmlNode _UmeSection2;
-							_UmeSection2 = (XmlNode)m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_RX_PLL_A");
-							_UmeFreqPllSectionTypeAddressA = Convert.ToInt32(((XmlNode)_UmeSection2["OFFSET"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-							m_cdcDataConvert.CvtHexstringToByte(((XmlNode)_UmeSection2["MASK"]).InnerText, out _UmeFreqPllSectionTypeMaskA);
+							_UmeSection2 = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_RX_PLL_A");
+							_UmeFreqPllSectionTypeAddressA = Convert.ToInt32(_UmeSection2["OFFSET"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+							m_cdcDataConvert.CvtHexstringToByte(_UmeSection2["MASK"].InnerText, out _UmeFreqPllSectionTypeMaskA);
 
 						}
 						else
 						{
-							_UmeSection = (XmlNode)m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_TX_PLL_R");
-							_UmeFreqPllSectionTypeAddressR = Convert.ToInt32(((XmlNode)_UmeSection["OFFSET"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-							m_cdcDataConvert.CvtHexstringToByte(((XmlNode)_UmeSection["MASK"]).InnerText, out _UmeFreqPllSectionTypeMaskR);
+							_UmeSection = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_TX_PLL_R");
+							_UmeFreqPllSectionTypeAddressR = Convert.ToInt32(_UmeSection["OFFSET"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+							m_cdcDataConvert.CvtHexstringToByte(_UmeSection["MASK"].InnerText, out _UmeFreqPllSectionTypeMaskR);
 
 							XmlNode _UmeSection1;
-							_UmeSection1 = (XmlNode)m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_TX_PLL_N");
-							_UmeFreqPllSectionTypeAddressN = Convert.ToInt32(((XmlNode)_UmeSection1["OFFSET"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-							m_cdcDataConvert.CntHexstringToInt(((XmlNode)_UmeSection1["MASK"]).InnerText, out _UmeFreqPllSectionTypeMaskN);
+							_UmeSection1 = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_TX_PLL_N");
+							_UmeFreqPllSectionTypeAddressN = Convert.ToInt32(_UmeSection1["OFFSET"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+							m_cdcDataConvert.CntHexstringToInt(_UmeSection1["MASK"].InnerText, out _UmeFreqPllSectionTypeMaskN);
 
 							XmlNode _UmeSection2;
-							_UmeSection2 = (XmlNode)m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_TX_PLL_A");
-							_UmeFreqPllSectionTypeAddressA = Convert.ToInt32(((XmlNode)_UmeSection2["OFFSET"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-							m_cdcDataConvert.CvtHexstringToByte(((XmlNode)_UmeSection2["MASK"]).InnerText, out _UmeFreqPllSectionTypeMaskA);
+							_UmeSection2 = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_TX_PLL_A");
+							_UmeFreqPllSectionTypeAddressA = Convert.ToInt32(_UmeSection2["OFFSET"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+							m_cdcDataConvert.CvtHexstringToByte(_UmeSection2["MASK"].InnerText, out _UmeFreqPllSectionTypeMaskA);
 						}
 
 						// Scales the frequency by one million and rounds to a whole number with
@@ -1317,21 +1317,21 @@ namespace cpservices
 						else if( sConvType == BEACON_CVT6 || sConvType == BEACON_CVT9 )
 						{
 							// R
-							PackByte(_UmeFreqPllSectionTypeMaskA, (byte)_UmeRpllFreq, ref sectionData[baseAddress + _UmeFreqPllSectionTypeAddressA]);
+							PackByte(_UmeFreqPllSectionTypeMaskA, _UmeRpllFreq, ref sectionData[baseAddress + _UmeFreqPllSectionTypeAddressA]);
 						}
 						else
 						{
 							// 6/4MHz
-							PackByte(_UmeFreqPllSectionTypeMaskR, (byte)_UmeFreqPllAreaValue, ref sectionData[baseAddress + _UmeFreqPllSectionTypeAddressR]);
+							PackByte(_UmeFreqPllSectionTypeMaskR, _UmeFreqPllAreaValue, ref sectionData[baseAddress + _UmeFreqPllSectionTypeAddressR]);
 						}
 						break;
 					#endregion
 
 						#region UME add CVT_OTH26 7bit On/Off
 					case BEACON_CVT12:
-						XmlNodeList __node = ((XmlNode)guiCP).SelectNodes("//CH_ENABLED");
-						_Kona_Section = (XmlNode)m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_ONOFF");
-						string _length2 = ((XmlNode)_Kona_Section["LENGTH"]).InnerText;
+						XmlNodeList __node = guiCP.SelectNodes("//CH_ENABLED");
+						_Kona_Section = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_ONOFF");
+						string _length2 = _Kona_Section["LENGTH"].InnerText;
 						int len_onoff = Convert.ToInt32(_length2, System.Globalization.NumberFormatInfo.InvariantInfo);
 						byte _cnt = 0;
 						byte _onOff = 0x00;
@@ -1361,9 +1361,9 @@ namespace cpservices
 						if (_cnt != 0)
 							uiCPValue.Add(_onOff);
 		
-						_Kona_Section = (XmlNode)m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_ONOFF");
-						int _UmeOnOffConversionAddress = Convert.ToInt32(((XmlNode)_Kona_Section["OFFSET"]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-						m_cdcDataConvert.CvtHexstringToByte(((XmlNode)_Kona_Section["MASK"]).InnerText, out byte _usingChannelMask);
+						_Kona_Section = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_ONOFF");
+						int _UmeOnOffConversionAddress = Convert.ToInt32(_Kona_Section["OFFSET"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+						m_cdcDataConvert.CvtHexstringToByte(_Kona_Section["MASK"].InnerText, out byte _usingChannelMask);
 
 		
 						for(int i = 0; i < uiCPValue.Count; i++)
