@@ -1181,22 +1181,22 @@ namespace cpservices
 					case BEACON_CVT9:
 					case BEACON_CVT10:
 
-						string _ProcessingCHnum = string.Empty;
+						string _ProcessingFreqField = string.Empty;
 						// BEACON_CVT5 to BEACON_CVT7 work on the receive frequency, and
 						// BEACON_CVT8 to BEACON_CVT10 on the transmit frequency. The value in
 						// sGUIValue is not used here. The frequency is read from the channel's own
 						// node.
 						if(sConvType == BEACON_CVT5 || sConvType == BEACON_CVT6 || sConvType == BEACON_CVT7)
 						{
-							_ProcessingCHnum = "CH_RXFREQ";
+							_ProcessingFreqField = "CH_RXFREQ";
 						}
 						else
 						{
-							_ProcessingCHnum = "CH_TXFREQ";
+							_ProcessingFreqField = "CH_TXFREQ";
 						}
-						XmlNode _UmeNode60;
-						m_xhCPXmlHandling.GetPtrToSpecificNode(_ProcessingCHnum, listID, -1, out _UmeNode60);
-						double _CurrentFreq10kHz = Convert.ToDouble(_UmeNode60.InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+						XmlNode _UmeFreqNode;
+						m_xhCPXmlHandling.GetPtrToSpecificNode(_ProcessingFreqField, listID, -1, out _UmeFreqNode);
+						double _CurrentFreqMHz = Convert.ToDouble(_UmeFreqNode.InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
 
 						//4MHz/6MHzの値取得
 						int _UmeFreqPllSectionTypeAddressR = 0;
@@ -1223,18 +1223,18 @@ namespace cpservices
 							_UmeFreqArea = "UHF";
 						}
 
-						if(_ProcessingCHnum == "CH_RXFREQ")
+						if(_ProcessingFreqField == "CH_RXFREQ")
 						{
 							// Receive frequencies are shifted by 45.1 before the divider is
 							// computed: down on UHF, up on VHF. Transmit frequencies are used as
 							// entered.
 							if(_UmeFreqArea == "UHF")
 							{
-								_CurrentFreq10kHz -= 45.1;
+								_CurrentFreqMHz -= 45.1;
 							}
 							else
 							{
-								_CurrentFreq10kHz += 45.1;
+								_CurrentFreqMHz += 45.1;
 							}
 
 							_UmeSection = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_RX_PLL_R");
@@ -1272,11 +1272,11 @@ namespace cpservices
 						// Convert.ToInt64. Example: 150.025 becomes 150025000. The rounding
 						// absorbs the small double error left by the ±45.1 shift, so the step
 						// tests below see an exact integer.
-						long _UmeCurrentFreq = Convert.ToInt64(_CurrentFreq10kHz*1000000, System.Globalization.NumberFormatInfo.InvariantInfo);
+						long _UmeCurrentFreq = Convert.ToInt64(_CurrentFreqMHz*1000000, System.Globalization.NumberFormatInfo.InvariantInfo);
 
 						byte _UmeFreqPllAreaValue = 0x00;
-						uint _UmeApllFreq = 0;
-						byte _UmeRpllFreq = 0x00;
+						uint _UmePllNValue = 0;
+						byte _UmePllAValue = 0x00;
 						int _UmeInputFreqFunctionValue = 0;
 
 						// The 6.25 step is tested before the 5.0 step, so a value that fits both
@@ -1300,24 +1300,24 @@ namespace cpservices
 
 						// Example: 150025000 / 6250 = 24004 steps. The quotient by 128 is 187 and
 						// the remainder is 68 (187 × 128 = 23936, and 24004 − 23936 = 68).
-						long _UmeCurrentFreq_257 = (_UmeCurrentFreq / _UmeInputFreqFunctionValue);
+						long _UmeFreqSteps = (_UmeCurrentFreq / _UmeInputFreqFunctionValue);
 
-						_UmeApllFreq = (uint)(_UmeCurrentFreq_257 / 128);
-						_UmeRpllFreq = (byte)(_UmeCurrentFreq_257 % 128);
+						_UmePllNValue = (uint)(_UmeFreqSteps / 128);
+						_UmePllAValue = (byte)(_UmeFreqSteps % 128);
 
 						// RX or TX
 						if( sConvType == BEACON_CVT5 || sConvType == BEACON_CVT8 )
 						{
 							// NまたはA
-							PackByte((byte)(_UmeFreqPllSectionTypeMaskN%256), (byte)(_UmeApllFreq%256), ref sectionData[baseAddress + _UmeFreqPllSectionTypeAddressN]);
+							PackByte((byte)(_UmeFreqPllSectionTypeMaskN%256), (byte)(_UmePllNValue%256), ref sectionData[baseAddress + _UmeFreqPllSectionTypeAddressN]);
 							// The high byte of the 16-bit N mask goes with the high byte of the
 							// quotient, at the next address.
-							PackByte((byte)(_UmeFreqPllSectionTypeMaskN/256), (byte)(_UmeApllFreq/256), ref sectionData[baseAddress + _UmeFreqPllSectionTypeAddressN+1]);
+							PackByte((byte)(_UmeFreqPllSectionTypeMaskN/256), (byte)(_UmePllNValue/256), ref sectionData[baseAddress + _UmeFreqPllSectionTypeAddressN+1]);
 						}
 						else if( sConvType == BEACON_CVT6 || sConvType == BEACON_CVT9 )
 						{
 							// R
-							PackByte(_UmeFreqPllSectionTypeMaskA, _UmeRpllFreq, ref sectionData[baseAddress + _UmeFreqPllSectionTypeAddressA]);
+							PackByte(_UmeFreqPllSectionTypeMaskA, _UmePllAValue, ref sectionData[baseAddress + _UmeFreqPllSectionTypeAddressA]);
 						}
 						else
 						{
@@ -1397,8 +1397,8 @@ namespace cpservices
 						m_xhCPXmlHandling.GetPtrToSpecificNode("RWS_TOT", listID, -1, out _UmeNode);
 						// A zero RWS_TOT value is stored as 0, and any non-zero value as 1. The
 						// text must parse as an integer.
-						int _UmeObjectNode = Convert.ToInt32(_UmeNode.InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-						if (_UmeObjectNode == 0)
+						int _UmeTotValue = Convert.ToInt32(_UmeNode.InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+						if (_UmeTotValue == 0)
 						{
 							iValue = 0;
 						}
