@@ -111,38 +111,38 @@ namespace cpservices
 						// The fill byte depends on the field. The three alias fields are trimmed
 						// and padded with spaces, RWS_PWD is padded with 0xFF, and everything else
 						// is padded with 0x00.
-						byte bFillter = 0;
+						byte bFiller = 0;
 						// 各種エイリアス
 						// 注意:内部で半角トリムを行います。
 						if(sFieldID == "CH_ALIAS" || sFieldID == "RWS_CALLALIAS" || sFieldID == "RWS_PHNALIAS")
 						{
-							bFillter = 0x20; // ASCIIコードの半角スペース
+							bFiller = 0x20; // ASCIIコードの半角スペース
 							// 半角トリムする
 							sGUIValue = sGUIValue.Trim();
 						}
 						else if(sFieldID == "RWS_PWD")
 						{
 							// 遠隔無線通話認証の暗証番号
-							bFillter = 0xFF;
+							bFiller = 0xFF;
 						}
 						else
 						{
-							bFillter = 0x00;
+							bFiller = 0x00;
 						}
 
 						for(int i = 0; i < sGUIValue.Length; i++)
 						{
-							char szGUIValue = sGUIValue[i];
+							char cGUIValue = sGUIValue[i];
 							// The cast keeps only the low 8 bits of each character, so characters
 							// above 0xFF lose their high byte.
-							uiCPValue.Add((byte)szGUIValue);
+							uiCPValue.Add((byte)cGUIValue);
 						}
 
 						// Pads up to iLength. Text longer than iLength gets no padding, and all of
 						// its bytes are still returned.
 						for (int i = 0; i < (iLength - sGUIValue.Length); i++)
 						{
-							uiCPValue.Add(bFillter);
+							uiCPValue.Add(bFiller);
 						}
 						break;
 						#endregion
