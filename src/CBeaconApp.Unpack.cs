@@ -115,8 +115,8 @@ namespace cpservices
 								}
 								// Hz divided by 1,000,000 and printed with six decimals gives MHz
 								// down to the hertz, with a dot as separator in any culture.
-								double msFinalValue = (double)finalValue / 1000000;
-								sGUIValue = msFinalValue.ToString("F6", NumberFormatInfo.InvariantInfo);
+								double dFinalValueMHz = (double)finalValue / 1000000;
+								sGUIValue = dFinalValueMHz.ToString("F6", NumberFormatInfo.InvariantInfo);
 								break;
 							case "CH_TXFREQ":
 								temp = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_TX_PLL_N");
@@ -244,8 +244,8 @@ namespace cpservices
 								iOffset = Int32.Parse(temp["OFFSET"].InnerText, NumberFormatInfo.InvariantInfo) + iParentOffset;
 								// Two bytes, low byte first, in tenths; e.g. 0x0A,0x04 give 1034,
 								// shown as "103.4".
-								double iFinalValue_QChanII = (bCPData[iOffset] + (bCPData[iOffset + 1] << 8)) * 0.1;
-								string sQChanIIValue = iFinalValue_QChanII.ToString("F1", NumberFormatInfo.InvariantInfo);
+								double dFinalValue_QChanII = (bCPData[iOffset] + (bCPData[iOffset + 1] << 8)) * 0.1;
+								string sQChanIIValue = dFinalValue_QChanII.ToString("F1", NumberFormatInfo.InvariantInfo);
 
 								bool bPass_QChanII = false;
 								try
