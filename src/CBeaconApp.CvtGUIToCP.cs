@@ -941,15 +941,15 @@ namespace cpservices
 					case BEACON_CVT2:
 						#region CVT_OTH17
 						// 便宜上Kona無線機用として記載、他のデバイスでも使用する
-						XmlNodeList _node = guiCP.SelectNodes("//RWS_CALLSTRIPPL");
+						XmlNodeList xnlCallStripPL = guiCP.SelectNodes("//RWS_CALLSTRIPPL");
 						XmlNode _cpSection = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//RWS_CALLSTRIPPLS");
 						string _length1 = _cpSection["LENGTH"].InnerText;
 						int len_kona = Convert.ToInt32(_length1, System.Globalization.NumberFormatInfo.InvariantInfo);
 						byte cnt = 0;
 						byte _settings = 0x00;
-						for(int i = 0; i<_node.Count; i++)
+						for(int i = 0; i<xnlCallStripPL.Count; i++)
 						{
-							if(_node[i].InnerText == "1")
+							if(xnlCallStripPL[i].InnerText == "1")
 							{
 								_settings |= (byte)( 1 << cnt );
 							}
@@ -1329,7 +1329,7 @@ namespace cpservices
 
 						#region UME add CVT_OTH26 7bit On/Off
 					case BEACON_CVT12:
-						XmlNodeList __node = guiCP.SelectNodes("//CH_ENABLED");
+						XmlNodeList xnlChEnabled = guiCP.SelectNodes("//CH_ENABLED");
 						_Kona_Section = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_ONOFF");
 						string _length2 = _Kona_Section["LENGTH"].InnerText;
 						int len_onoff = Convert.ToInt32(_length2, System.Globalization.NumberFormatInfo.InvariantInfo);
@@ -1338,9 +1338,9 @@ namespace cpservices
 
 						// Same bit layout as the call-strip bitmap: CH_ENABLED flag i goes to bit
 						// i % 8 of byte i / 8, and a final byte is appended only if it holds flags.
-						for(int i = 0; i<__node.Count; i++)
+						for(int i = 0; i<xnlChEnabled.Count; i++)
 						{
-							if(__node[i].InnerText == "1")
+							if(xnlChEnabled[i].InnerText == "1")
 							{
 								_onOff |= (byte)( 1 << _cnt );
 							}
