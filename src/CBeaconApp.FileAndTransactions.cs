@@ -330,7 +330,7 @@ namespace cpservices
 		{
 			if ( xdDoc.DocumentElement.Attributes["TEMPLATEVERSION"] != null )
 			{		
-                string version = ((XmlAttribute)xdDoc.DocumentElement.Attributes["TEMPLATEVERSION"]).Value;
+                string version = xdDoc.DocumentElement.Attributes["TEMPLATEVERSION"].Value;
                 // Allowing digits only means a sign, spaces or a decimal point are rejected with
                 // cpem_CCV_TV rather than with a conversion error.
                 for (int i = 0; i < version.Length; i++ )

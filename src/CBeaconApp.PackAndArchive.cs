@@ -30,13 +30,13 @@ namespace cpservices
         {
           if (node.NodeType == XmlNodeType.Element)
           {
-            string applicableList = ((XmlNode)node.Attributes[BEACON_CVT16]).Value;
-            string applicableEEPROM = node.Attributes["EEPROM"] == null ? null : ((XmlNode)node.Attributes["EEPROM"]).Value;
+            string applicableList = node.Attributes[BEACON_CVT16].Value;
+            string applicableEEPROM = node.Attributes["EEPROM"] == null ? null : node.Attributes["EEPROM"].Value;
             if (ApplicableCheck(applicableList, applicableEEPROM))
             {
               if (node.Name == "LOCATION")
               {
-                baseAddressPerAPG = Convert.ToInt32(((XmlNode)node["OFFSET"]).InnerText, NumberFormatInfo.InvariantInfo);
+                baseAddressPerAPG = Convert.ToInt32(node["OFFSET"].InnerText, NumberFormatInfo.InvariantInfo);
                 if (xnSection.Name.EndsWith("_SECTION"))
                 {
                   bSectionTag = true;
@@ -52,7 +52,7 @@ namespace cpservices
                   }
                   else
                   {
-                    cpLength = Convert.ToInt32(((XmlNode)node["LENGTH"]).InnerText, NumberFormatInfo.InvariantInfo);
+                    cpLength = Convert.ToInt32(node["LENGTH"].InnerText, NumberFormatInfo.InvariantInfo);
                   }
                   sectionData = new byte[cpLength];
                   CCustomExceptionHandler.HandleNew(sectionData);
@@ -119,7 +119,7 @@ namespace cpservices
               string locationName = string.Empty;
               if (node.Attributes["visible"] != null)
               {
-                locationName = ((XmlNode)node.Attributes["visible"]).InnerText;
+                locationName = node.Attributes["visible"].InnerText;
                 // GUIOnly fields have no place in the binary image, so they are skipped.
                 if (locationName == "GUIOnly")
                 {
@@ -138,7 +138,7 @@ namespace cpservices
                 if (guiNode != null)
                 {
                   XmlNode delNode = xdDelDoc.ImportNode(guiNode, true);
-                  ((XmlNode)xdDelDoc.DocumentElement).AppendChild(delNode);
+                  xdDelDoc.DocumentElement.AppendChild(delNode);
                 }
                 continue;
               }
@@ -148,7 +148,7 @@ namespace cpservices
               {
                 guiNode = xdAddedDoc.CreateElement(node.Name);
                 XmlAttribute attr = xdAddedDoc.CreateAttribute(LISTID);
-                attr.Value = ((XmlNode)guiSection.FirstChild.Attributes[LISTID]).Value;
+                attr.Value = guiSection.FirstChild.Attributes[LISTID].Value;
                 guiNode.Attributes.Append(attr);
                 XmlNode defaultNodeTmp = xdAddedDoc.CreateNode(XmlNodeType.Element, node.Name, "");
                 m_xhCPXmlHandling.GetDefault(ref defaultNodeTmp);
@@ -168,13 +168,13 @@ namespace cpservices
                 }
                 else
                 {
-                  listIndex = Convert.ToInt32(((XmlNode)guiSection.FirstChild.Attributes[LISTID]).InnerText, NumberFormatInfo.InvariantInfo);
+                  listIndex = Convert.ToInt32(guiSection.FirstChild.Attributes[LISTID].InnerText, NumberFormatInfo.InvariantInfo);
                 }
                 sConvertValue = string.Empty;
               }
               else
               {
-                listIndex = Convert.ToInt32(((XmlNode)guiNode.Attributes[LISTID]).InnerText, NumberFormatInfo.InvariantInfo);
+                listIndex = Convert.ToInt32(guiNode.Attributes[LISTID].InnerText, NumberFormatInfo.InvariantInfo);
                 sConvertValue = guiNode.InnerText;
               }
 
@@ -194,7 +194,7 @@ namespace cpservices
                       m_xhCPXmlHandling.GetMatchingNodes("CHANNEL", -1, -1, out rawChannelInfoDoc);
                       XmlNode rootNode = m_xdUnpackPackDoc.DocumentElement;
                       XmlNode selectNode = rootNode.SelectSingleNode("//" + node.Name);
-                      string sConv = ((XmlNode)selectNode["CONVERSION"]).InnerText;
+                      string sConv = selectNode["CONVERSION"].InnerText;
                       // The conversion must be STR_CVT24, which adds 1 on pack and subtracts 1 on
                       // unpack. Any other conversion would misread the position written here.
                       if (sConv != STR_CVT24)
@@ -205,7 +205,7 @@ namespace cpservices
                       int count = 0;
                       foreach (XmlNode childNode in rawChannelInfoDoc.DocumentElement.ChildNodes)
                       {
-                        if (sConvertValue.Equals(((XmlNode)childNode.Attributes[LISTID]).InnerText))
+                        if (sConvertValue.Equals(childNode.Attributes[LISTID].InnerText))
                         {
                           break;
                         }
@@ -325,7 +325,7 @@ namespace cpservices
             CCustomException cce = CCustomExceptionHandler.CreateException((uint)CCustomException.HRESULT.HRF_CPDATA_BAD_XML_FORMAT, GetType().ToString(), "GetUnpackStep", System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
             throw cce;
           }
-          applicableAttribute = ((XmlNode)unpackStepNode.Attributes["APPLICABLE_LIST"]).InnerText;
+          applicableAttribute = unpackStepNode.Attributes["APPLICABLE_LIST"].InnerText;
 
           int appSignOne = applicableAttribute.IndexOf("+");
           int appSignTwo = applicableAttribute.IndexOf("-");
@@ -352,7 +352,7 @@ namespace cpservices
 
             if (applicableList >= applicable)
             {	
-              string strStep = ((XmlNode)unpackStepNode["STEP"]).InnerText;
+              string strStep = unpackStepNode["STEP"].InnerText;
               sStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
               if (sStep > 0)
               {
@@ -384,7 +384,7 @@ namespace cpservices
 
             if (applicableList <= applicable)
             {
-              string strStep = ((XmlNode)unpackStepNode["STEP"]).InnerText;
+              string strStep = unpackStepNode["STEP"].InnerText;
               sStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
               if (sStep > 0)
               {
@@ -419,7 +419,7 @@ namespace cpservices
 
             if ((applicableList >= intApplicableBeg) && (applicableList <= intApplicableEnd))
             {
-              string strStep = ((XmlNode)unpackStepNode["STEP"]).InnerText;
+              string strStep = unpackStepNode["STEP"].InnerText;
               sStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
               if (sStep > 0)
               {
@@ -436,7 +436,7 @@ namespace cpservices
           {
             if (applicableAttribute == ALL)
             {
-              string strStep = ((XmlNode)unpackStepNode["STEP"]).InnerText;
+              string strStep = unpackStepNode["STEP"].InnerText;
               sStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
               if (sStep > 0)
               {
@@ -453,7 +453,7 @@ namespace cpservices
               applicable = Convert.ToInt32(applicableAttribute, NumberFormatInfo.InvariantInfo);
               if (applicableList == applicable)
               {
-                string strStep = ((XmlNode)unpackStepNode["STEP"]).InnerText;
+                string strStep = unpackStepNode["STEP"].InnerText;
                 sStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
                 if (sStep > 0)
                 {
@@ -555,7 +555,7 @@ namespace cpservices
  
         string sData = string.Empty;
 
-        XmlNode xmlCodeplugSize = ((XmlNode)m_xhCPXmlHandling.guiData.DocumentElement).SelectSingleNode("//MD_CODEPLUGSIZE");
+        XmlNode xmlCodeplugSize = m_xhCPXmlHandling.guiData.DocumentElement.SelectSingleNode("//MD_CODEPLUGSIZE");
         // The 16K size is set only when the flag is "1". Otherwise the size already held in the
         // device info is kept.
         if(xmlCodeplugSize != null && 
@@ -623,12 +623,12 @@ namespace cpservices
       try
       {
         XmlDocument doc = new XmlDocument();
-        LoadXmlString(ref doc, ((XmlNode)m_xhCPXmlHandling.guiData).OuterXml);
+        LoadXmlString(ref doc, m_xhCPXmlHandling.guiData.OuterXml);
 
         byte[] bRAWData;
 
         //MUST BE UTF-8
-        string strTemp = ((XmlNode)doc).OuterXml;
+        string strTemp = doc.OuterXml;
         // The file bytes are the UTF-8 encoding of the XML text.
         bRAWData = System.Text.Encoding.UTF8.GetBytes(strTemp);
 

@@ -91,9 +91,9 @@ namespace cpservices
                     // dont process the locations
                     continue;
                 // Get tag type
-                string sType = ((XmlAttribute)xn.Attributes[BEACON_CVT16]).Value;
+                string sType = xn.Attributes[BEACON_CVT16].Value;
                 // Get eeprom type
-                string sEEPROM = xn.Attributes["EEPROM"] == null ? null : ((XmlAttribute)xn.Attributes["EEPROM"]).Value;
+                string sEEPROM = xn.Attributes["EEPROM"] == null ? null : xn.Attributes["EEPROM"].Value;
                 // Get variant for validity of the field
                 // IBeacon removal condition check.
                 if (ApplicableCheck(sType, sEEPROM)) // 16K and 8K EEPROM types
