@@ -48,7 +48,7 @@ namespace cpservices
                     // The channel section is sized from the live channel count: 32 bytes per
                     // channel plus 32 more. For example, 10 channels give 10 * 32 + 32 = 352
                     // bytes.
-                    cpLength = GetGroupItemNum("CHANNEL_GRP", 0) * 32 + 32;
+                    cpLength = GetGroupItemNum("CHANNEL_GRP", 0) * EACH_CHANNEL_LEN + CHANNEL_INFO_LEN;
                   }
                   else
                   {
@@ -696,7 +696,7 @@ namespace cpservices
         // A leading FF FE marks UTF-16 little-endian text. The two marker bytes are dropped before
         // decoding. Anything else is read as UTF-8. The decrypted buffer must have at least 2
         // bytes.
-        if (cpBuffer[0] == 255 && cpBuffer[1] == 254)
+        if (cpBuffer[0] == BOM1 && cpBuffer[1] == BOM2)
         {
             int len = cpBuffer.Length - 2;
             readAll = new byte[len];
