@@ -816,7 +816,7 @@ namespace cpservices
           case STR_CVT55:
             iValue = 0;
             m_cdcDataConvert.CvtByteArrayToInteger(alCPValue, out iValue);
-            iValue *= CH_RESERVE1_LEN;
+            iValue *= 10;
             sGUIValue = iValue.ToString(NumberFormatInfo.InvariantInfo);
             break;
           case STR_CVT17:  //GUI = CP * 250
