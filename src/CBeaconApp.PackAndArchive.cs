@@ -776,7 +776,7 @@ namespace cpservices
       {
         int iValue = 0;
         long lValue = 0;
-        double sValue = 0.0;
+        double dValue = 0.0;
 
         switch (sConvType)
         {
@@ -810,8 +810,8 @@ namespace cpservices
             m_cdcDataConvert.CvtByteArrayToInteger(alCPValue, out iValue);
 
             // A stored 123 becomes "12.3".
-            sValue = (double)iValue / 10;
-            sGUIValue = sValue.ToString(STR_F1, NumberFormatInfo.InvariantInfo);
+            dValue = (double)iValue / 10;
+            sGUIValue = dValue.ToString(STR_F1, NumberFormatInfo.InvariantInfo);
             break;
           case STR_CVT55:
             iValue = 0;
@@ -839,8 +839,8 @@ namespace cpservices
             alCPValue2Byte.Add(alCPValue[0]);
             alCPValue2Byte.Add(alCPValue[1]);
             m_cdcDataConvert.CvtByteArrayToInteger(alCPValue2Byte, out iValue);
-            sValue = (double)iValue / 10;
-            sGUIValue = sValue.ToString("F1", NumberFormatInfo.InvariantInfo);
+            dValue = (double)iValue / 10;
+            sGUIValue = dValue.ToString("F1", NumberFormatInfo.InvariantInfo);
             break;
           case STR_CVT14:  //GUI = CP * 100
             iValue = 0;
@@ -894,9 +894,9 @@ namespace cpservices
             sGUIValue = iValue.ToString(NumberFormatInfo.InvariantInfo);
             break;
           case STR_CVT45:
-            byte[] cvt45 = new byte[alCPValue.Count];
-            alCPValue.CopyTo(cvt45, 0);
-            sGUIValue = m_cdcDataConvert.BCHToTxt(cvt45);
+            byte[] bCPValue = new byte[alCPValue.Count];
+            alCPValue.CopyTo(bCPValue, 0);
+            sGUIValue = m_cdcDataConvert.BCHToTxt(bCPValue);
             break;
         }//End switch
       }
