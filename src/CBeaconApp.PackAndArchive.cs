@@ -297,14 +297,14 @@ namespace cpservices
     }
 
     /// <summary>
-    /// Returns the entry size for entry number applicableList of a group. APPLICABLE_LIST takes one
+    /// Returns the entry size for entry number entryIndex of a group. APPLICABLE_LIST takes one
     /// of these forms: "N+" (index &gt;= N), "N-" (index &lt;= N), "A~B" (inclusive range), ALL, or
     /// an exact number. The first UNPACK_STEP that matches wins. Its STEP must be positive, and if
     /// none matches the method throws.
     /// </summary>
-    private int GetUnpackStep(string groupName, int applicableList)
+    private int GetUnpackStep(string groupName, int entryIndex)
     {
-      int sStep = -1, applicable = -1;
+      int iStep = -1, applicable = -1;
       try
       {
         XmlNode xnGroup = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//" + groupName);
@@ -350,11 +350,11 @@ namespace cpservices
             applicableAttribute = applicableAttribute.Substring(0, applicableAttribute.Length - 1);
             applicable = Convert.ToInt32(applicableAttribute, NumberFormatInfo.InvariantInfo);
 
-            if (applicableList >= applicable)
+            if (entryIndex >= applicable)
             {	
               string strStep = unpackStepNode["STEP"].InnerText;
-              sStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
-              if (sStep > 0)
+              iStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
+              if (iStep > 0)
               {
                 break;
               }
@@ -382,11 +382,11 @@ namespace cpservices
             applicableAttribute = applicableAttribute.Substring(0, applicableAttribute.Length - 1);
             applicable = Convert.ToInt32(applicableAttribute, NumberFormatInfo.InvariantInfo);
 
-            if (applicableList <= applicable)
+            if (entryIndex <= applicable)
             {
               string strStep = unpackStepNode["STEP"].InnerText;
-              sStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
-              if (sStep > 0)
+              iStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
+              if (iStep > 0)
               {
                 break;
               }
@@ -417,11 +417,11 @@ namespace cpservices
             int intApplicableBeg = Convert.ToInt32(applicableBeg, NumberFormatInfo.InvariantInfo);
             int intApplicableEnd = Convert.ToInt32(applicableEnd, NumberFormatInfo.InvariantInfo);
 
-            if ((applicableList >= intApplicableBeg) && (applicableList <= intApplicableEnd))
+            if ((entryIndex >= intApplicableBeg) && (entryIndex <= intApplicableEnd))
             {
               string strStep = unpackStepNode["STEP"].InnerText;
-              sStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
-              if (sStep > 0)
+              iStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
+              if (iStep > 0)
               {
                 break;
               }
@@ -437,8 +437,8 @@ namespace cpservices
             if (applicableAttribute == ALL)
             {
               string strStep = unpackStepNode["STEP"].InnerText;
-              sStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
-              if (sStep > 0)
+              iStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
+              if (iStep > 0)
               {
                 break;
               }
@@ -451,11 +451,11 @@ namespace cpservices
             else
             {
               applicable = Convert.ToInt32(applicableAttribute, NumberFormatInfo.InvariantInfo);
-              if (applicableList == applicable)
+              if (entryIndex == applicable)
               {
                 string strStep = unpackStepNode["STEP"].InnerText;
-                sStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
-                if (sStep > 0)
+                iStep = Convert.ToInt32(strStep, NumberFormatInfo.InvariantInfo);
+                if (iStep > 0)
                 {
                   break;
                 }
@@ -480,12 +480,12 @@ namespace cpservices
       {
         throw;
       }
-      if (sStep == -1)
+      if (iStep == -1)
       {
         CCustomException cce = CCustomExceptionHandler.CreateException((uint)CCustomException.HRESULT.HRF_CPDATA_BAD_XML_FORMAT, GetType().ToString(), "GetUnpackStep", System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
         throw cce;
       }
-      return sStep;
+      return iStep;
     }
 
     /// <summary>
