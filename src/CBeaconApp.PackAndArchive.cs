@@ -30,9 +30,9 @@ namespace cpservices
         {
           if (node.NodeType == XmlNodeType.Element)
           {
-            string applicableList = node.Attributes[BEACON_CVT16].Value;
+            string cpVerRange = node.Attributes[BEACON_CVT16].Value;
             string applicableEEPROM = node.Attributes["EEPROM"] == null ? null : node.Attributes["EEPROM"].Value;
-            if (ApplicableCheck(applicableList, applicableEEPROM))
+            if (ApplicableCheck(cpVerRange, applicableEEPROM))
             {
               if (node.Name == "LOCATION")
               {
