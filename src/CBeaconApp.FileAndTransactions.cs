@@ -42,7 +42,7 @@ namespace cpservices
 		{
 			bool blFileExistsOrigin = false;
 			bool blFileExistsRestore = false;
-			bool blWasFileReadOnly = false;
+			bool blWasFileHidden = false;
 			bool blFileCreated = false;
 
             FileStream fsOriginal = null;
@@ -86,7 +86,7 @@ namespace cpservices
 					if( fiInfo.Exists && ((fiInfo.Attributes & FileAttributes.Hidden) == FileAttributes.Hidden) )
 					{
 						fiInfo.Attributes = FileAttributes.Archive;
-						blWasFileReadOnly = true;
+						blWasFileHidden = true;
 					}
 					// Check whether the file is exist first =end=
 
@@ -126,10 +126,10 @@ namespace cpservices
 					}
 
 					// Restore file archive flags if changed
-					if( blWasFileReadOnly )
+					if( blWasFileHidden )
 					{
 						fiInfo.Attributes = FileAttributes.Hidden;
-						blWasFileReadOnly = false;
+						blWasFileHidden = false;
 					}
 				}
 				catch ( UnauthorizedAccessException )
@@ -146,7 +146,7 @@ namespace cpservices
 			catch( CCustomException e )
 			{
 				// Restore file archive flags if changed
-				if( blWasFileReadOnly )
+				if( blWasFileHidden )
 				{
 					fiInfo.Attributes = FileAttributes.Hidden;
 				}
@@ -172,7 +172,7 @@ namespace cpservices
 			}
 			catch( Exception )
 			{
-				if( blWasFileReadOnly )
+				if( blWasFileHidden )
 				{
 					fiInfo.Attributes = FileAttributes.Hidden;
 				}
