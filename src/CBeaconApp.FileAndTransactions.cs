@@ -244,8 +244,8 @@ namespace cpservices
 			{
 				// Create XmlDocument
 				XmlDocument xdTemp = new XmlDocument();
-				XmlDocument xdNoli = new XmlDocument();
-				LoadXmlString( ref xdNoli,"<UPDATES></UPDATES>" );
+				XmlDocument xdUpdates = new XmlDocument();
+				LoadXmlString( ref xdUpdates,"<UPDATES></UPDATES>" );
 				// Tag name
 				for( int ii = 0; ii < alTagName.Count; ii++ )
 				{
@@ -254,11 +254,11 @@ namespace cpservices
 					m_xhCPXmlHandling.RetrieveComboxDisplayItem( (String)alTagName[ii], Convert.ToInt32(alListID[ii], NumberFormatInfo.InvariantInfo), Convert.ToInt32(alListLetID[ii], NumberFormatInfo.InvariantInfo), ref xdTemp );
 					// Each result comes from a separate document and has to be imported before it
 					// can be appended under UPDATES.
-					XmlNode xnode = xdNoli.ImportNode( xdTemp.DocumentElement, true );
-					xdNoli.DocumentElement.AppendChild( xnode );
+					XmlNode xnode = xdUpdates.ImportNode( xdTemp.DocumentElement, true );
+					xdUpdates.DocumentElement.AppendChild( xnode );
 				}
 				// An empty alTagName returns just the empty UPDATES element.
-				sFieldRanges = xdNoli.OuterXml;
+				sFieldRanges = xdUpdates.OuterXml;
 			}
 			catch( CCustomException e )
 			{
