@@ -46,13 +46,13 @@ namespace cpservices
             }
             catch (System.Exception exGeneric)
             {
-                CCustomException custome =
+                CCustomException cce =
                     CCustomExceptionHandler.CreateException(
                         Convert.ToUInt32(CCustomException.HRESULT.CP_E_OPERATION_FAILED, NumberFormatInfo.InvariantInfo),
                         GetType().ToString(),
                         "ReadCodeplug",
                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw custome;
+                throw cce;
             }
 
             // The pack/unpack description document must contain an element named exactly as the
@@ -950,13 +950,13 @@ namespace cpservices
                 XmlNode xTypeIDNode = xPtrNode.SelectSingleNode(typeID);
                 if (xTypeIDNode == null)
                 {
-                    CCustomException custome =
+                    CCustomException cce =
                         CCustomExceptionHandler.CreateException(
                             Convert.ToUInt32(CCustomException.HRESULT.CP_E_ERR_TYPE_NOT_FOUND_IN_TAGID, NumberFormatInfo.InvariantInfo),
                             GetType().ToString(),
                             "GetStructureInfoByTypeIDString",
                             Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw custome;
+                    throw cce;
                 }
                 tsStructure.sTypeID = xTypeIDNode.Name;
                 // CPVAL must be a number from 0 to 65535, or UInt16.Parse throws.
@@ -999,13 +999,13 @@ namespace cpservices
                     }
                     else
                     {
-                        CCustomException custome =
+                        CCustomException cce =
                             CCustomExceptionHandler.CreateException(
                                 Convert.ToUInt32(CCustomException.HRESULT.CP_E_ERR_TYPE_NOT_FOUND_IN_TAGID, NumberFormatInfo.InvariantInfo),
                                 GetType().ToString(),
                                 "GetStructureInfoByTypeIDString",
                                 Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                        throw custome;
+                        throw cce;
                     }
                 }
             }
