@@ -826,7 +826,7 @@ namespace cpservices
           iDEC = iDEC/8;
           // Each octal digit is placed as a decimal digit, e.g. 1033 becomes 2011. Zero and
           // negative input return 0.
-          retValue = retValue + (int)Math.Pow(10,(int)i-1)*k;
+          retValue = retValue + (int)Math.Pow(10,i-1)*k;
           i++;
         }
       }
