@@ -571,19 +571,19 @@ namespace cpservices
       {
         for (int i = 0; i < bBCD.Length; i++)
         {
-          int iDegit10 = bBCD[i] / 16;
-          char chDigit10 = this.IntToHexChar(iDegit10);
-          int iDigit1 = bBCD[i] - iDegit10 * 16;
+          int iDigit10 = bBCD[i] / 16;
+          char chDigit10 = this.IntToHexChar(iDigit10);
+          int iDigit1 = bBCD[i] - iDigit10 * 16;
           char chDigit1 = this.IntToHexChar(iDigit1);
           // Nibbles A-E are rejected with error 1073; F is allowed as the terminator.
-          if ((iDegit10 > 9 && iDegit10 < 15) || (iDigit1 > 9 && iDigit1 < 15))
+          if ((iDigit10 > 9 && iDigit10 < 15) || (iDigit1 > 9 && iDigit1 < 15))
           {
             CCustomException ex = CCustomExceptionHandler.CreateException(1073, this.GetType().ToString(), "BCDToTxt", Environment.StackTrace.ToString());
             throw ex;
           }
           // An F high nibble ends the number before this byte; an F low nibble keeps the high
           // digit only, so 12 3F reads as "123".
-          if (iDegit10 == 15)
+          if (iDigit10 == 15)
             break;
           if (iDigit1 == 15)
           {
@@ -638,15 +638,15 @@ namespace cpservices
       {
         for(int i=0; i<bBCD.Length ;i++)
         {
-          int iDegit10 = bBCD[i]/16;
-          char chDigit10 = IntToHexChar(iDegit10);
+          int iDigit10 = bBCD[i]/16;
+          char chDigit10 = IntToHexChar(iDigit10);
 
-          int iDigit1 = bBCD[i] - iDegit10 * 16;
+          int iDigit1 = bBCD[i] - iDigit10 * 16;
           char chDigit1 = IntToHexChar(iDigit1);
 
           // Unlike BCDToTxt, any nibble above 9 ends the text and no error is raised, and leading
           // zeros are kept. An empty string is returned for empty input.
-          if(iDegit10 > 9)   //10模式的第一位
+          if(iDigit10 > 9)   //10模式的第一位
             break;
 
           if(iDigit1 > 9)   //10模式的第二位
@@ -678,9 +678,9 @@ namespace cpservices
         // Bytes are read last to first, mirroring CvtBCH2ByteArrayList: bytes 34 12 give "1234".
         for (int i = bBCD.Length - 1; i >= 0; i--)
         {
-          int iDegit10 = bBCD[i] / 16;
-          char chDigit10 = IntToHexChar(iDegit10);
-          int iDigit1 = bBCD[i] - iDegit10 * 16;
+          int iDigit10 = bBCD[i] / 16;
+          char chDigit10 = IntToHexChar(iDigit10);
+          int iDigit1 = bBCD[i] - iDigit10 * 16;
           char chDigit1 = IntToHexChar(iDigit1);
           sTemp += chDigit10.ToString() + chDigit1.ToString();
         }
