@@ -404,18 +404,18 @@ namespace cpservices
         // two digits.
         for (int j = iLength - 1; j >= 0; j--)
         {
-          // bLow is the left digit of each pair and becomes the high nibble; bHigh becomes the low
+          // bHigh is the left digit of each pair and becomes the high nibble; bLow becomes the low
           // nibble.
-          CvtHexstringToByte(sBCDString.Substring(i - j * 2 - 2, 1), out bLow);
-          CvtHexstringToByte(sBCDString.Substring(i - j * 2 - 1, 1), out bHigh);
+          CvtHexstringToByte(sBCDString.Substring(i - j * 2 - 2, 1), out bHigh);
+          CvtHexstringToByte(sBCDString.Substring(i - j * 2 - 1, 1), out bLow);
           // Hex digits A-F are rejected with error 1073 so only decimal digits reach the packed
           // byte.
-          if ((bLow > 9 && bLow <= 15) || (bHigh > 9 && bHigh <= 15))
+          if ((bHigh > 9 && bHigh <= 15) || (bLow > 9 && bLow <= 15))
           {
             CCustomException ex = CCustomExceptionHandler.CreateException(1073,this.GetType().ToString(), "CvtBCD2ByteArrayList", Environment.StackTrace.ToString());
             throw ex;
           }
-          int Temp = bLow*16 + bHigh;
+          int Temp = bHigh*16 + bLow;
           currResult.Add((byte)Temp);
         }
       }
@@ -457,9 +457,9 @@ namespace cpservices
         // Hex digits A-F are accepted.
         for (int j = 0; j <= iLength - 1; j++)
         {
-          CvtHexstringToByte(sBCDString.Substring(i - j * 2 - 2, 1), out bLow);
-          CvtHexstringToByte(sBCDString.Substring(i - j * 2 - 1, 1), out bHigh);
-          int Temp = bLow * 16 + bHigh;
+          CvtHexstringToByte(sBCDString.Substring(i - j * 2 - 2, 1), out bHigh);
+          CvtHexstringToByte(sBCDString.Substring(i - j * 2 - 1, 1), out bLow);
+          int Temp = bHigh * 16 + bLow;
           currResult.Add((byte)Temp);
         }
       }
@@ -500,9 +500,9 @@ namespace cpservices
 
         for (int j = iLength - 1; j >= 0; j--)
         {
-          CvtHexstringToByte(sBCDString.Substring(i - j*2 - 2, 1), out bLow);
-          CvtHexstringToByte(sBCDString.Substring(i - j*2 - 1, 1), out bHigh);
-          int Temp = bLow*16 + bHigh;
+          CvtHexstringToByte(sBCDString.Substring(i - j*2 - 2, 1), out bHigh);
+          CvtHexstringToByte(sBCDString.Substring(i - j*2 - 1, 1), out bLow);
+          int Temp = bHigh*16 + bLow;
           currResult.Add((byte) Temp);
         }
       }
@@ -543,9 +543,9 @@ namespace cpservices
         // Same layout as CvtBCD2ByteArrayList, but hex digits A-F pass through without a check.
         for (int j = iLength - 1; j >= 0; j--)
         {
-          CvtHexstringToByte(sBCDString.Substring(i - j * 2 - 2, 1), out bLow);
-          CvtHexstringToByte(sBCDString.Substring(i - j * 2 - 1, 1), out bHigh);
-          int Temp = bLow * 16 + bHigh;
+          CvtHexstringToByte(sBCDString.Substring(i - j * 2 - 2, 1), out bHigh);
+          CvtHexstringToByte(sBCDString.Substring(i - j * 2 - 1, 1), out bLow);
+          int Temp = bHigh * 16 + bLow;
           currResult.Add((byte)Temp);
         }
       }
