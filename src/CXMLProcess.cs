@@ -346,7 +346,7 @@ namespace cpservices
 			foreach (string sValue in sValueArr)
 			{
 				// Get instance of tiled for "~"
-				int sIndeOfTild = sValue.IndexOf('~');
+				int iOpIndex = sValue.IndexOf('~');
     
 				// default value set for comparing
 				int iDevValue = 0; 				
@@ -357,14 +357,14 @@ namespace cpservices
     
 				// if ~ value found in the string 
 				// Compare with between comparer value
-				if (-1 != sIndeOfTild)
+				if (-1 != iOpIndex)
 				{
 					// Get device value
 					iDevValue = System.Int32.Parse(sDevFdValue);
 					// Get low value
-					iCompareLowValue = System.Int32.Parse(sValue.Substring(0, sIndeOfTild));
+					iCompareLowValue = System.Int32.Parse(sValue.Substring(0, iOpIndex));
 					// Get high value
-					iCompareHighValue = System.Int32.Parse(sValue.Substring((sIndeOfTild + 1)));
+					iCompareHighValue = System.Int32.Parse(sValue.Substring((iOpIndex + 1)));
 
 					// match found in between comapre values of lowand high
 					if ((iDevValue >= iCompareLowValue) && (iDevValue <= iCompareHighValue))
@@ -376,16 +376,16 @@ namespace cpservices
 				}
 
 				// Get instance of tiled for "+"
-				sIndeOfTild = sValue.IndexOf("+");       
+				iOpIndex = sValue.IndexOf("+");       
         
 				// if "+" value found in the string
 				// compare the value greater than comparerholder value
-				if(-1 != sIndeOfTild)
+				if(-1 != iOpIndex)
 				{
 					// Get device value
 					iDevValue = System.Int32.Parse(sDevFdValue);
 					// Get low value
-					iCompareLowValue = System.Int32.Parse(sValue.Substring(0, sIndeOfTild));
+					iCompareLowValue = System.Int32.Parse(sValue.Substring(0, iOpIndex));
 
 					// if device value greater comparer value then match found 
 					if(iDevValue >= iCompareLowValue)
@@ -397,16 +397,16 @@ namespace cpservices
 				}
       
 				// Get instance of tiled for "-"
-				sIndeOfTild = sValue.IndexOf("-");
+				iOpIndex = sValue.IndexOf("-");
         
 				// if "-" value found in the string
 				// compare the value less than comparerholder value
-				if(-1 != sIndeOfTild)
+				if(-1 != iOpIndex)
 				{
 					// Get device value
 					iDevValue = System.Int32.Parse(sDevFdValue);
 					// Get high value
-					iCompareHighValue = System.Int32.Parse(sValue.Substring(0, sIndeOfTild));
+					iCompareHighValue = System.Int32.Parse(sValue.Substring(0, iOpIndex));
 					// An item such as "4-" matches any device value of 4 or less.
 					if (iDevValue <= iCompareHighValue)
 					{
