@@ -721,24 +721,24 @@ namespace cpservices
 					throw cce1;
 				}
 
-				int		iNumBytesISHTypeID = 2;
+				int		iNumBytesISHType = 2;
 				int		iNumBytesISHID = 2;
 				int		iCurrentPos = 0;
 				int		iDummy = 0;
-				Byte[]  abtNumBytesISHTypeID = new Byte[iNumBytesISHTypeID];
+				Byte[]  abtNumBytesISHType = new Byte[iNumBytesISHType];
 				Byte[]  abtNumBytesISHID = new Byte[iNumBytesISHID]; 
 
 				if (alDataList == null) 
 					alDataList = new ArrayList();
 
-				for (int i = 0, N = bBuf.Length / (iNumBytesISHTypeID + iNumBytesISHID); i < N; i++)
+				for (int i = 0, N = bBuf.Length / (iNumBytesISHType + iNumBytesISHID); i < N; i++)
 				{
 					CDataTypeID cdt;
 
-					Array.Copy(bBuf, iCurrentPos, abtNumBytesISHTypeID, 0, abtNumBytesISHTypeID.Length);
-					m_cdcDataConvert.LCvtByteArrayToInt(ref abtNumBytesISHTypeID, out iDummy);
+					Array.Copy(bBuf, iCurrentPos, abtNumBytesISHType, 0, abtNumBytesISHType.Length);
+					m_cdcDataConvert.LCvtByteArrayToInt(ref abtNumBytesISHType, out iDummy);
 					cdt.usISHType = (UInt16)iDummy;
-					iCurrentPos = iCurrentPos + iNumBytesISHTypeID;
+					iCurrentPos = iCurrentPos + iNumBytesISHType;
 
 					Array.Copy(bBuf, iCurrentPos, abtNumBytesISHID, 0, abtNumBytesISHID.Length);
 					m_cdcDataConvert.LCvtByteArrayToInt(ref abtNumBytesISHID, out iDummy);
