@@ -454,8 +454,7 @@ namespace cpservices
 			int		iLength = sTypeID.Length;
 			// This assumes sTypeID is at least as long as DLT_TYPE, and replaces that many
 			// trailing characters with it; a shorter ID throws.
-			String	sListParent = sTypeID.Substring(0, iLength - DLT_TYPE.Length) + DLT_TYPE;
-			return	sListParent;
+			return sTypeID.Substring(0, iLength - DLT_TYPE.Length) + DLT_TYPE;
 		}
 
 		/// <summary>
