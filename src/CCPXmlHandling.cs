@@ -174,7 +174,7 @@ namespace cpservices
                     this.GetType().ToString(),										
                     "CCPXmlHandling",											
                     System.Environment.StackTrace);
-                throw (CCustomException) cce;
+                throw cce;
              }
 
             schemaObj = new XmlDocument();
@@ -185,7 +185,7 @@ namespace cpservices
                     this.GetType().ToString(),
                     "CCPXmlHandling",
                                 System.Environment.StackTrace);
-                throw (CCustomException)cce;
+                throw cce;
             };
 
             deviceInfoObj = deviceInfo;
@@ -196,7 +196,7 @@ namespace cpservices
                     this.GetType().ToString(),										
                     "CCPXmlHandling",											
                     System.Environment.StackTrace);
-                throw (CCustomException) cce;
+                throw cce;
             };
 
             guiData = new XmlDocument();
@@ -207,7 +207,7 @@ namespace cpservices
                     this.GetType().ToString(),
                     "CCPXmlHandling",
                                 System.Environment.StackTrace);
-                throw (CCustomException)cce;
+                throw cce;
             };
 
             fldRangeObj = new CFldRange(ref deviceInfoObj, ref installPath);
@@ -218,7 +218,7 @@ namespace cpservices
                     this.GetType().ToString(),
                     "CCPXmlHandling",
                                 System.Environment.StackTrace);
-                throw (CCustomException)cce;
+                throw cce;
             };
 
             xmlProcessObj = new CXMLProcess();
@@ -229,7 +229,7 @@ namespace cpservices
                     this.GetType().ToString(),
                     "CCPXmlHandling",
                                 System.Environment.StackTrace);
-                throw (CCustomException)cce;
+                throw cce;
             };
 
             // The tag table is static and shared, so it is loaded only when still empty; a second
@@ -255,7 +255,7 @@ namespace cpservices
                     this.GetType().ToString(),
                     "CCPXmlHandling",
                                 System.Environment.StackTrace);
-                throw (CCustomException)cce;
+                throw cce;
             };
 
             m_redoBuffer = new ArrayList();
@@ -266,7 +266,7 @@ namespace cpservices
                     this.GetType().ToString(),
                     "CCPXmlHandling",
                                 System.Environment.StackTrace);
-                throw (CCustomException)cce;
+                throw cce;
             };
 
             // No codeplug data is loaded yet, so callers must not read field values until this
@@ -403,7 +403,7 @@ namespace cpservices
                 sChType = xnTypeNode.InnerText;
                 sApplicable = xnTypeNode.Attributes["Applicable"].Value;
 
-                XmlNode xnFldRangeListNode = ((XmlNode)xnFieldRange.DocumentElement).SelectSingleNode("RANGE");
+                XmlNode xnFldRangeListNode = xnFieldRange.DocumentElement.SelectSingleNode("RANGE");
 
                 // The RANGE node of the result is marked as a choice list, whatever type the range
                 // file gave it.
@@ -420,7 +420,7 @@ namespace cpservices
                 fldRangeObj.GetFixedRange(sTagIDName, out sFldAppAtrr, out xdFldRange);
 
                 //adds the cp type node found(A/B/C/D/BUSY) to the XML
-                XmlNode xnListNode = ((XmlNode)xdFldRange.DocumentElement).SelectSingleNode("RANGE");
+                XmlNode xnListNode = xdFldRange.DocumentElement.SelectSingleNode("RANGE");
 
                 for (int j = 0; j < xnListNode.ChildNodes.Count; j++)
                 {
@@ -439,7 +439,7 @@ namespace cpservices
                             XmlNode newNode = xnFieldRange.CreateNode(XmlNodeType.Element, sCurrName, string.Empty);
 
                             ((XmlElement)newNode).SetAttribute("TypeID", sCurrName);
-                            ((XmlElement)newNode).SetAttribute("CP", ((XmlNode)xnListItem.Attributes["CP"]).Value);
+                            ((XmlElement)newNode).SetAttribute("CP", xnListItem.Attributes["CP"].Value);
 
                             xnFldRangeListNode.AppendChild(newNode);
                         }
@@ -475,9 +475,9 @@ namespace cpservices
                             // The CP attribute of the new ALIAS node carries the ListLetID or the
                             // ListID of the alias node, matching how the index was read above.
                             if (blLtlEgnd)
-                                sListID = ((XmlNode)xnAliasNode.Attributes[LISTLETID]).Value;
+                                sListID = xnAliasNode.Attributes[LISTLETID].Value;
                             else
-                                sListID = ((XmlNode)xnAliasNode.Attributes[LISTID]).Value;
+                                sListID = xnAliasNode.Attributes[LISTID].Value;
 
 
                             // An alias with an empty display value adds no entry, so the choice
@@ -538,11 +538,11 @@ namespace cpservices
 
                 // Min, StepSize and Max must all be present under RANGE of the limiting field; a
                 // missing node gives null, and the resulting exception goes to HandleE.
-                double dbMin = Convert.ToDouble(((XmlNode)xnLessThanRng.DocumentElement).SelectSingleNode("RANGE/Min").InnerText,
+                double dbMin = Convert.ToDouble(xnLessThanRng.DocumentElement.SelectSingleNode("RANGE/Min").InnerText,
                                                                                            NumberFormatInfo.InvariantInfo);
-                double dbStepSize = Convert.ToDouble(((XmlNode)xnLessThanRng.DocumentElement).SelectSingleNode("RANGE/StepSize").InnerText,
+                double dbStepSize = Convert.ToDouble(xnLessThanRng.DocumentElement.SelectSingleNode("RANGE/StepSize").InnerText,
                                                                                                         NumberFormatInfo.InvariantInfo);
-                double dbMax = Convert.ToDouble(((XmlNode)xnLessThanRng.DocumentElement).SelectSingleNode("RANGE/Max").InnerText,
+                double dbMax = Convert.ToDouble(xnLessThanRng.DocumentElement.SelectSingleNode("RANGE/Max").InnerText,
                                                                                        NumberFormatInfo.InvariantInfo);
                 // The span must be a whole number of steps. For example, Min 0, Max 10, StepSize
                 // 2.5 gives 4 steps and passes, while StepSize 3 gives 3.33: its floor 3 differs
@@ -553,7 +553,7 @@ namespace cpservices
                     CCustomException cce = CCustomExceptionHandler.CreateException(CCustomExceptionType.E_INVALID_STEP_SIZE_OF_RANGE,
                                                                       this.GetType().ToString(), "GetNextLesserValue",
                                                                       System.Environment.StackTrace);
-                    throw (CCustomException)cce;
+                    throw cce;
 
                 }
 
@@ -599,7 +599,7 @@ namespace cpservices
                         CCustomException cce = CCustomExceptionHandler.CreateException(CCustomExceptionType.E_LESSERVAL_NOT_FOUND,
                                                                          this.GetType().ToString(), "GetNextLesserValue",
                                                                          System.Environment.StackTrace);
-                        throw (CCustomException)cce;
+                        throw cce;
                     }
                 }
 
@@ -655,11 +655,11 @@ namespace cpservices
                 XmlDocument xnLessThanRng;
                 fldRangeObj.GetFixedRange(sGreaterThanFld, out sLessThanFldApp, out xnLessThanRng);
 
-                double dbMin = Convert.ToDouble(((XmlNode)xnLessThanRng.DocumentElement).SelectSingleNode("RANGE/Min").InnerText,
+                double dbMin = Convert.ToDouble(xnLessThanRng.DocumentElement.SelectSingleNode("RANGE/Min").InnerText,
                                                                                            NumberFormatInfo.InvariantInfo);
-                double dbStepSize = Convert.ToDouble(((XmlNode)xnLessThanRng.DocumentElement).SelectSingleNode("RANGE/StepSize").InnerText,
+                double dbStepSize = Convert.ToDouble(xnLessThanRng.DocumentElement.SelectSingleNode("RANGE/StepSize").InnerText,
                                                                                                         NumberFormatInfo.InvariantInfo);
-                double dbMax = Convert.ToDouble(((XmlNode)xnLessThanRng.DocumentElement).SelectSingleNode("RANGE/Max").InnerText,
+                double dbMax = Convert.ToDouble(xnLessThanRng.DocumentElement.SelectSingleNode("RANGE/Max").InnerText,
                                                                                        NumberFormatInfo.InvariantInfo);
                 // The same whole-step check as in GetNextLesserValue applies here to the limiting
                 // field's range.
@@ -669,7 +669,7 @@ namespace cpservices
                     CCustomException cce = CCustomExceptionHandler.CreateException(CCustomExceptionType.E_INVALID_STEP_SIZE_OF_RANGE,
                                                                       this.GetType().ToString(), "GetNextGreaterValue",
                                                                       System.Environment.StackTrace);
-                    throw (CCustomException)cce;
+                    throw cce;
                 }
 
                 //search for the next possible increment value in range from first value onwards
@@ -713,7 +713,7 @@ namespace cpservices
                         CCustomException cce = CCustomExceptionHandler.CreateException(CCustomExceptionType.E_LESSERVAL_NOT_FOUND,
                                                                          this.GetType().ToString(), "GetNextGreaterValue",
                                                                          System.Environment.StackTrace);
-                        throw (CCustomException)cce;
+                        throw cce;
                     }
                 }
 
@@ -817,7 +817,7 @@ namespace cpservices
                 // is used only when no edit matches.
                 GetUpdNodeValue(sFieldID, iListID, iListLetID, ref xdUpdNodes, out xnSrcNode);
 
-                sFieldValue = ((XmlNode)xnSrcNode).InnerText;
+                sFieldValue = xnSrcNode.InnerText;
             }
             catch (CCustomException cce)
             {
@@ -855,7 +855,7 @@ namespace cpservices
 
             // The node found must have an Applicable attribute; this method has no catch, so any
             // failure reaches the caller directly.
-            sFldAppAttr = ((XmlNode)xnSrcNode.Attributes["Applicable"]).Value;
+            sFldAppAttr = xnSrcNode.Attributes["Applicable"].Value;
         }
 
 
@@ -925,7 +925,7 @@ namespace cpservices
                     CCustomException cce = CCustomExceptionHandler.CreateException(CCustomExceptionType.E_GETNODEINUPDNODES_FAILURE,
                                                             this.GetType().ToString(), "GetNodeInUpdNodes",
                                                             System.Environment.StackTrace);
-                    throw (CCustomException)cce;
+                    throw cce;
                 }
 
 
