@@ -648,18 +648,18 @@ namespace cpservices
             try
             {
                 sSetGreaterThanVal = string.Empty;
-                double dbLesserVal = 0;
+                double dbGreaterVal = 0;
                 double dbCurrVal = Convert.ToDouble(sCurrValue, NumberFormatInfo.InvariantInfo);
 
-                string sLessThanFldApp;
-                XmlDocument xnLessThanRng;
-                fldRangeObj.GetFixedRange(sGreaterThanFld, out sLessThanFldApp, out xnLessThanRng);
+                string sGreaterThanFldApp;
+                XmlDocument xnGreaterThanRng;
+                fldRangeObj.GetFixedRange(sGreaterThanFld, out sGreaterThanFldApp, out xnGreaterThanRng);
 
-                double dbMin = Convert.ToDouble(xnLessThanRng.DocumentElement.SelectSingleNode("RANGE/Min").InnerText,
+                double dbMin = Convert.ToDouble(xnGreaterThanRng.DocumentElement.SelectSingleNode("RANGE/Min").InnerText,
                                                                                            NumberFormatInfo.InvariantInfo);
-                double dbStepSize = Convert.ToDouble(xnLessThanRng.DocumentElement.SelectSingleNode("RANGE/StepSize").InnerText,
+                double dbStepSize = Convert.ToDouble(xnGreaterThanRng.DocumentElement.SelectSingleNode("RANGE/StepSize").InnerText,
                                                                                                         NumberFormatInfo.InvariantInfo);
-                double dbMax = Convert.ToDouble(xnLessThanRng.DocumentElement.SelectSingleNode("RANGE/Max").InnerText,
+                double dbMax = Convert.ToDouble(xnGreaterThanRng.DocumentElement.SelectSingleNode("RANGE/Max").InnerText,
                                                                                        NumberFormatInfo.InvariantInfo);
                 // The same whole-step check as in GetNextLesserValue applies here to the limiting
                 // field's range.
@@ -683,7 +683,7 @@ namespace cpservices
                     {
                         if (dbMin + (k * dbStepSize) >= dbCurrVal) //val found in range
                         {
-                            dbLesserVal = dbMin + (k * dbStepSize);
+                            dbGreaterVal = dbMin + (k * dbStepSize);
                             blValFnd = true;
                             break;
                         }
@@ -692,7 +692,7 @@ namespace cpservices
                     {
                         if (dbMin + (k * dbStepSize) > dbCurrVal)  //val found in range
                         {
-                            dbLesserVal = dbMin + (k * dbStepSize);
+                            dbGreaterVal = dbMin + (k * dbStepSize);
                             blValFnd = true;
                             break;
                         }
@@ -705,7 +705,7 @@ namespace cpservices
                 {
                     if (dbMax == dbCurrVal)
                     {
-                        dbLesserVal = dbCurrVal;
+                        dbGreaterVal = dbCurrVal;
                         blValFnd = true;
                     }
                     else
@@ -721,11 +721,11 @@ namespace cpservices
                 // which leaves other types empty.
                 if (tNumType == typeof(int))
                 {
-                    sSetGreaterThanVal = Convert.ToInt32(dbLesserVal).ToString(NumberFormatInfo.InvariantInfo);
+                    sSetGreaterThanVal = Convert.ToInt32(dbGreaterVal).ToString(NumberFormatInfo.InvariantInfo);
                 }
                 else
                 {
-                    sSetGreaterThanVal = dbLesserVal.ToString(NumberFormatInfo.InvariantInfo);
+                    sSetGreaterThanVal = dbGreaterVal.ToString(NumberFormatInfo.InvariantInfo);
                 }
 
             }
