@@ -446,14 +446,14 @@ namespace cpservices
                         else
                         {
                             string sAliasField;
-                            bool blLtlEgnd;
+                            bool blListLetID;
 
-                            GetAliasField(sCurrName, out sAliasField, out blLtlEgnd);
+                            GetAliasField(sCurrName, out sAliasField, out blListLetID);
 
                             // When the alias field belongs to a listlet, the stored index is a
                             // listlet ID under list 0; otherwise it is a list ID with no listlet
                             // (-1).
-                            if (blLtlEgnd)
+                            if (blListLetID)
                             {
                                 iListID = 0;
                                 // int.Parse throws on empty or non-numeric text, and that
@@ -474,7 +474,7 @@ namespace cpservices
 
                             // The CP attribute of the new ALIAS node carries the ListLetID or the
                             // ListID of the alias node, matching how the index was read above.
-                            if (blLtlEgnd)
+                            if (blListLetID)
                                 sListID = xnAliasNode.Attributes[LISTLETID].Value;
                             else
                                 sListID = xnAliasNode.Attributes[LISTID].Value;
