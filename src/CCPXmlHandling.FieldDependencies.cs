@@ -42,7 +42,7 @@ namespace cpservices
                         //will be shown/hidden based on value of SystemType field
                         //Internal and ExternalAntenna Gain fields will have a value for every system type except Inductive Loops.
                         //Hence for such fields if the value of Applicability is 'NA' we dont need to de-serialize the values
-                        if (!((((XmlAttribute)xnNode.Attributes["Applicable"]).Value.Equals("NA")) && 
+                        if (!((xnNode.Attributes["Applicable"].Value.Equals("NA")) && 
                             !(sFieldID.Equals("CP_RXSIGSYSITID")) && !(sFieldID.Equals("CP_RXSIGSYSITTYPE")) &&
                             !(sFieldID.Equals("CP_TXSIGSYSITID")) && !(sFieldID.Equals("CP_TXSIGSYSITTYPE")) &&
                             !(sFieldID.Equals("RC_INTANLGFX")) && !(sFieldID.Equals("RC_EXTANLGFX"))))
@@ -102,7 +102,7 @@ namespace cpservices
                         bool blValidateAvai = false;
                         //Internal and ExternalAntenna Gain fields will have a value for every system type except Inductive Loops.
                         //Hence for such fields if the value of Applicability is 'NA' we dont need to de-serialize the values
-                        if ((!((XmlAttribute)xnNodeUpd.Attributes["Applicable"]).Value.Equals("NA"))
+                        if ((!xnNodeUpd.Attributes["Applicable"].Value.Equals("NA"))
                             || (sFieldID.Equals("CP_RXSIGSYSITID")) || (sFieldID.Equals("CP_RXSIGSYSITTYPE"))
                             || (sFieldID.Equals("CP_TXSIGSYSITID")) || (sFieldID.Equals("CP_TXSIGSYSITTYPE")) ||
                             ((sFieldID.Equals("RC_INTANLGFX") || (sFieldID.Equals("RC_EXTANLGFX")))))
@@ -135,7 +135,7 @@ namespace cpservices
                             //Internal and ExternalAntenna Gain fields will have a value for every system type except Inductive Loops.
                             //Hence for such fields if the value of Applicability is 'NA' we dont need to de-serialize the values
                             bool blApplAvail = false;
-                            if ((!((XmlAttribute)xnNode.Attributes["Applicable"]).Value.Equals("NA"))
+                            if ((!xnNode.Attributes["Applicable"].Value.Equals("NA"))
                                 || (sFieldID.Equals("CP_RXSIGSYSITID")) || (sFieldID.Equals("CP_RXSIGSYSITTYPE"))
                                 || (sFieldID.Equals("CP_TXSIGSYSITID")) || (sFieldID.Equals("CP_TXSIGSYSITTYPE"))
                                 || (sFieldID.Equals("RC_INTANLGFX")) || (sFieldID.Equals("RC_EXTANLGFX")))
@@ -158,7 +158,7 @@ namespace cpservices
                                     // Changing its InnerText leaves the template node unchanged.
                                     XmlNode xnNodeToBeAdded = xdUpdNodes.ImportNode(xnNode, true);
                                     xnNodeToBeAdded.InnerText = sUpdatedValue;
-                                    ((XmlNode)xdUpdNodes.DocumentElement).AppendChild(xnNodeToBeAdded);
+                                    xdUpdNodes.DocumentElement.AppendChild(xnNodeToBeAdded);
                                 }
                             }
                         }
@@ -217,7 +217,7 @@ namespace cpservices
                         GetPtrToSpecificNode(sFieldID, iListID, iListLetID,  out xnNode);
                         //The "CP_RXSIGSYSITID" field will be shown/hidden 
                         //based on value of SystemType field
-                        if (!(((XmlAttribute)xnNode.Attributes["Applicable"]).Value.Equals("NA")))
+                        if (!(xnNode.Attributes["Applicable"].Value.Equals("NA")))
                         {
                             sFieldValue = xnNode.InnerText;
                             if (!(sFieldValue.Equals(sUpdatedValue)))
@@ -264,7 +264,7 @@ namespace cpservices
                     {
                         //The "CP_RXSIGSYSITID" field will be shown/hidden 
                         //based on value of SystemType field
-                        if (!(((XmlAttribute)xnNodeUpd.Attributes["Applicable"]).Value.Equals("NA")))
+                        if (!(xnNodeUpd.Attributes["Applicable"].Value.Equals("NA")))
                         {
                             string sFieldValue = xnNodeUpd.InnerText;
                             if (!(sFieldValue.Equals(sUpdatedValue)))
@@ -303,7 +303,7 @@ namespace cpservices
                                 GetPtrToSpecificNode(sFieldID, iListID, iListLetID,  out xnNode);
                                 //Internal and ExternalAntenna Gain fields will have a value for every system type except Inductive Loops.
                                 //Hence for such fields if the value of Applicability is 'NA' we dont need to de-serialize the values
-                                if (!(((XmlAttribute)xnNode.Attributes["Applicable"]).Value.Equals("NA")))
+                                if (!(xnNode.Attributes["Applicable"].Value.Equals("NA")))
                                 {
                                     // Not check-only: the template node is copied into the update
                                     // set with the new value without comparing it to the template
@@ -311,7 +311,7 @@ namespace cpservices
                                     // added.
                                     XmlNode xnNodeToBeAdded = xdUpdNodes.ImportNode(xnNode, true);
                                     xnNodeToBeAdded.InnerText = sUpdatedValue;
-                                    ((XmlNode)xdUpdNodes.DocumentElement).AppendChild(xnNodeToBeAdded);
+                                    xdUpdNodes.DocumentElement.AppendChild(xnNodeToBeAdded);
                                 }
                             }
                             catch (custom_exception.CCustomException cce)
@@ -353,7 +353,7 @@ namespace cpservices
                                 GetPtrToSpecificNode(sFieldID, iListID, iListLetID,  out xnNode);
                                 //Internal and ExternalAntenna Gain fields will have a value for every system type except Inductive Loops.
                                 //Hence for such fields if the value of Applicability is 'NA' we dont need to de-serialize the values
-                                if (!(((XmlAttribute)xnNode.Attributes["Applicable"]).Value.Equals("NA")))
+                                if (!(xnNode.Attributes["Applicable"].Value.Equals("NA")))
                                 {
                                     sFieldValue = xnNode.InnerText;
                                     if (!(sFieldValue.Equals(sUpdatedValue)))
@@ -368,7 +368,7 @@ namespace cpservices
                                         XmlNode xnNodeToBeAdded = 
                                             xdUpdNodes.ImportNode(xnNode, true);
                                         xnNodeToBeAdded.InnerText = sUpdatedValue;
-                                        ((XmlNode)xdUpdNodes.DocumentElement).AppendChild(xnNodeToBeAdded);
+                                        xdUpdNodes.DocumentElement.AppendChild(xnNodeToBeAdded);
                                     }
                                 }//eof if - NA attr check for template.xml field value
                             }
@@ -428,7 +428,7 @@ namespace cpservices
                         //based on value of SystemType field
                         //Internal and ExternalAntenna Gain fields will have a value for every system type except Inductive Loops.
                         //Hence for such fields if the value of Applicability is 'NA' we dont need to de-serialize the values
-                        if ((!((XmlAttribute)xnNode.Attributes["Applicable"]).Value.Equals("NA")) || 
+                        if ((!xnNode.Attributes["Applicable"].Value.Equals("NA")) || 
                             (sFieldID.Equals("CP_RXSIGSYSITID")) || (sFieldID.Equals("CP_RXSIGSYSITTYPE")) ||
                             (sFieldID.Equals("CP_TXSIGSYSITID")) || (sFieldID.Equals("CP_TXSIGSYSITTYPE")) ||
                             ((sFieldID.Equals("RC_INTANLGFX")) || (sFieldID.Equals("RC_EXTANLGFX"))))
@@ -481,7 +481,7 @@ namespace cpservices
                         bool blValidateAvai = false;
                         //Internal and ExternalAntenna Gain fields will have a value for every system type except Inductive Loops.
                         //Hence for such fields if the value of Applicability is 'NA' we dont need to de-serialize the values
-                        if ((!((XmlAttribute)xnNodeUpd.Attributes["Applicable"]).Value.Equals("NA"))
+                        if ((!xnNodeUpd.Attributes["Applicable"].Value.Equals("NA"))
                             || (sFieldID.Equals("CP_RXSIGSYSITID")) || (sFieldID.Equals("CP_RXSIGSYSITTYPE"))
                             || (sFieldID.Equals("CP_TXSIGSYSITID")) || (sFieldID.Equals("CP_TXSIGSYSITTYPE"))
                             || ((sFieldID.Equals("RC_INTANLGFX") || (sFieldID.Equals("RC_EXTANLGFX")))))
@@ -514,7 +514,7 @@ namespace cpservices
                             bool blApplAvail = false;                            
                             //Internal and ExternalAntenna Gain fields will have a value for every system type except Inductive Loops.
                             //Hence for such fields if the value of Applicability is 'NA' we dont need to de-serialize the values                                                        
-                            if ((!((XmlAttribute)xnNode.Attributes["Applicable"]).Value.Equals("NA"))
+                            if ((!xnNode.Attributes["Applicable"].Value.Equals("NA"))
                                 || (sFieldID.Equals("CP_RXSIGSYSITID")) || (sFieldID.Equals("CP_RXSIGSYSITTYPE"))
                                 || (sFieldID.Equals("CP_TXSIGSYSITID")) || (sFieldID.Equals("CP_TXSIGSYSITTYPE"))
                                 || (sFieldID.Equals("RC_INTANLGFX")) || (sFieldID.Equals("RC_EXTANLGFX")))
@@ -535,7 +535,7 @@ namespace cpservices
                                     }
                                     XmlNode xnNodeToBeAdded = xdUpdNodes.ImportNode(xnNode, true);
                                     xnNodeToBeAdded.InnerText = sUpdatedValue;
-                                    ((XmlNode)xdUpdNodes.DocumentElement).AppendChild(xnNodeToBeAdded);
+                                    xdUpdNodes.DocumentElement.AppendChild(xnNodeToBeAdded);
                                 }
                                 else if (xdChkNodes != null)
                                 {
@@ -563,7 +563,7 @@ namespace cpservices
                                         // against it. Its value equals sUpdatedValue here, because
                                         // the branch above already ruled out a mismatch.
                                         XmlNode xnNodeToBeAdded = xdChkNodes.ImportNode(xnNode, true);
-                                        ((XmlNode)xdChkNodes.DocumentElement).AppendChild(xnNodeToBeAdded);
+                                        xdChkNodes.DocumentElement.AppendChild(xnNodeToBeAdded);
                                     }
                                 }//eof Handling Not Available in ChkNodes
 
@@ -620,14 +620,14 @@ namespace cpservices
                     GetPtrToSpecificNode(sFieldID, iListID, iListLetID,  out xnNode);
                     // A field whose current Applicable is "NA" is never changed or reported,
                     // whatever sUpdatedApplValue is.
-                    sFieldApplVal = ((XmlAttribute)xnNode.Attributes["Applicable"]).InnerText;
+                    sFieldApplVal = xnNode.Attributes["Applicable"].InnerText;
                     if (!(sFieldApplVal.Equals("NA")))
                     {
                         if (!(sFieldApplVal.Equals(sUpdatedApplValue)))
                         {
                             if (!blCheckOnly)
                             {
-                                ((XmlAttribute)xnNode.Attributes["Applicable"]).Value = sUpdatedApplValue;
+                                xnNode.Attributes["Applicable"].Value = sUpdatedApplValue;
                             }
                             else
                             {
@@ -672,7 +672,7 @@ namespace cpservices
                 {
                     // The update entry's own Applicable attribute decides the comparison, not the
                     // template's.
-                    string sFieldApplVal = ((XmlAttribute)xnNodeUpd.Attributes["Applicable"]).InnerText;
+                    string sFieldApplVal = xnNodeUpd.Attributes["Applicable"].InnerText;
                     if (!(sFieldApplVal.Equals("NA")))
                     {
                         if (!(sFieldApplVal.Equals(sUpdatedApplValue)))
@@ -684,7 +684,7 @@ namespace cpservices
                                     Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                                 throw objException;
                             }
-                            ((XmlAttribute)xnNodeUpd.Attributes["Applicable"]).Value = sUpdatedApplValue;
+                            xnNodeUpd.Attributes["Applicable"].Value = sUpdatedApplValue;
                         }
                     }//eof if - NA attr check
                 }
@@ -694,7 +694,7 @@ namespace cpservices
                     {
                         XmlNode xnNode; 
                         GetPtrToSpecificNode(sFieldID, iListID, iListLetID,  out xnNode);                        
-                        string sFieldApplVal = ((XmlAttribute)xnNode.Attributes["Applicable"]).InnerText;
+                        string sFieldApplVal = xnNode.Attributes["Applicable"].InnerText;
                         if (!(sFieldApplVal.Equals("NA")))
                         {
                             if (!(sFieldApplVal.Equals(sUpdatedApplValue)))
@@ -711,8 +711,8 @@ namespace cpservices
                                 // Only the Applicable attribute of the copied node is changed; its
                                 // value stays the template value.
                                 XmlNode xnNodeToBeAdded = xdUpdNodes.ImportNode(xnNode, true);
-                                ((XmlAttribute)xnNodeToBeAdded.Attributes["Applicable"]).Value = sUpdatedApplValue;                                
-                                ((XmlNode)xdUpdNodes.DocumentElement).AppendChild(xnNodeToBeAdded);
+                                xnNodeToBeAdded.Attributes["Applicable"].Value = sUpdatedApplValue;                                
+                                xdUpdNodes.DocumentElement.AppendChild(xnNodeToBeAdded);
                             }
                         }
                     }
@@ -755,14 +755,14 @@ namespace cpservices
                 {
                     XmlNode xnNode; 
                     GetPtrToSpecificNode(sFieldID, iListID, iListLetID,  out xnNode);
-                    sFieldApplVal = ((XmlAttribute)xnNode.Attributes["Applicable"]).InnerText;
+                    sFieldApplVal = xnNode.Attributes["Applicable"].InnerText;
                     if (!(sFieldApplVal.Equals("NA")))
                     {
                         if (!(sFieldApplVal.Equals(sUpdatedApplValue)))
                         {
                             if (!blCheckOnly)
                             {
-                                ((XmlAttribute)xnNode.Attributes["Applicable"]).Value = sUpdatedApplValue;
+                                xnNode.Attributes["Applicable"].Value = sUpdatedApplValue;
                             }
                             else
                             {
@@ -801,7 +801,7 @@ namespace cpservices
                 GetNodeInUpdNodes(sFieldID, iListID, iListLetID, ref xdUpdNodes, out xnNodeUpd);
                 if (xnNodeUpd != null)
                 {
-                    string sFieldApplVal = ((XmlAttribute)xnNodeUpd.Attributes["Applicable"]).InnerText;
+                    string sFieldApplVal = xnNodeUpd.Attributes["Applicable"].InnerText;
                     if (!(sFieldApplVal.Equals("NA")))
                     {
                         if (!(sFieldApplVal.Equals(sUpdatedApplValue)))
@@ -830,10 +830,10 @@ namespace cpservices
                                 if(xnNodeChk != null)
                                 {
                                     xnNodeUpd.InnerText = xnNodeChk.InnerText;
-                                    ((XmlNode)xdChkNodes.DocumentElement).RemoveChild(xnNodeChk);
+                                    xdChkNodes.DocumentElement.RemoveChild(xnNodeChk);
                                 }
                             }
-                            ((XmlAttribute)xnNodeUpd.Attributes["Applicable"]).Value = sUpdatedApplValue;                               
+                            xnNodeUpd.Attributes["Applicable"].Value = sUpdatedApplValue;                               
                         }
                     }//eof if - NA attr check
                 }
@@ -843,7 +843,7 @@ namespace cpservices
                     {
                         XmlNode xnNode; 
                         GetPtrToSpecificNode(sFieldID, iListID, iListLetID,  out xnNode);                        
-                        string sFieldApplVal = ((XmlAttribute)xnNode.Attributes["Applicable"]).InnerText;
+                        string sFieldApplVal = xnNode.Attributes["Applicable"].InnerText;
                         if (!(sFieldApplVal.Equals("NA")))
                         {
                             if (!(sFieldApplVal.Equals(sUpdatedApplValue)))
@@ -856,7 +856,7 @@ namespace cpservices
                                     throw objException;
                                 }
                                 XmlNode xnNodeToBeAdded = xdUpdNodes.ImportNode(xnNode, true);
-                                ((XmlAttribute)xnNodeToBeAdded.Attributes["Applicable"]).Value = sUpdatedApplValue;                                
+                                xnNodeToBeAdded.Attributes["Applicable"].Value = sUpdatedApplValue;                                
                                 if (xdChkNodes != null)
                                 {
                                     //When going from Supported to Not Supported we need to remove NA attr fields 
@@ -870,10 +870,10 @@ namespace cpservices
                                     if (xnNodeChk != null)
                                     {
                                         xnNodeToBeAdded.InnerText = xnNodeChk.InnerText;
-                                        ((XmlNode)xdChkNodes.DocumentElement).RemoveChild(xnNodeChk);
+                                        xdChkNodes.DocumentElement.RemoveChild(xnNodeChk);
                                     }
                                 }
-                                ((XmlNode)xdUpdNodes.DocumentElement).AppendChild(xnNodeToBeAdded);
+                                xdUpdNodes.DocumentElement.AppendChild(xnNodeToBeAdded);
                             }
                             else if (xdChkNodes != null)
                             {
@@ -888,13 +888,13 @@ namespace cpservices
                                 GetNodeInUpdNodes(sFieldID, iListID, iListLetID, ref xdChkNodes, out xnNodeChk);
                                 if (xnNodeChk != null)
                                 {
-                                    ((XmlAttribute)xnNodeChk.Attributes["Applicable"]).Value = sUpdatedApplValue;
+                                    xnNodeChk.Attributes["Applicable"].Value = sUpdatedApplValue;
                                 }
                                 else
                                 {
                                     XmlNode xnNodeToBeAdded = 
                                         xdChkNodes.ImportNode(xnNode, true);
-                                    ((XmlNode)xdChkNodes.DocumentElement).AppendChild(xnNodeToBeAdded);
+                                    xdChkNodes.DocumentElement.AppendChild(xnNodeToBeAdded);
                                 }
                             }
                         }
@@ -939,13 +939,13 @@ namespace cpservices
                 string sFieldApplVal = string.Empty;
                 XmlNode xnNode; 
                 GetPtrToSpecificNode(sFieldID, iListID, iListLetID,  out xnNode);
-                sFieldApplVal = ((XmlAttribute)xnNode.Attributes["Applicable"]).InnerText;
+                sFieldApplVal = xnNode.Attributes["Applicable"].InnerText;
                 // Any difference is applied or reported, including changes to or from "NA".
                 if (!(sFieldApplVal.Equals(sUpdatedApplValue)))
                 {
                     if (!blCheckOnly)
                     {
-                        ((XmlAttribute)xnNode.Attributes["Applicable"]).Value = sUpdatedApplValue;
+                        xnNode.Attributes["Applicable"].Value = sUpdatedApplValue;
                     }
                     else
                     {
@@ -962,7 +962,7 @@ namespace cpservices
                 GetNodeInUpdNodes(sFieldID, iListID, iListLetID, ref xdUpdNodes, out xnNodeUpd);
                 if (xnNodeUpd != null)
                 {
-                    string sFieldApplVal = ((XmlAttribute)xnNodeUpd.Attributes["Applicable"]).InnerText;
+                    string sFieldApplVal = xnNodeUpd.Attributes["Applicable"].InnerText;
                     if (!(sFieldApplVal.Equals(sUpdatedApplValue)))
                     {
                         if (blCheckOnly)
@@ -972,7 +972,7 @@ namespace cpservices
                                 Environment.StackTrace.ToString(System.Globalization.NumberFormatInfo.InvariantInfo));
                             throw objException;
                         }
-                        ((XmlAttribute)xnNodeUpd.Attributes["Applicable"]).Value = sUpdatedApplValue;
+                        xnNodeUpd.Attributes["Applicable"].Value = sUpdatedApplValue;
                     }//eof if - NA attr check
                 }
                 else
@@ -982,7 +982,7 @@ namespace cpservices
                     GetPtrToSpecificNode(sFieldID, iListID, iListLetID,  out xnNode);                            
                     // No update entry exists: the template node is copied with the new Applicable
                     // value only if it differs, and the template itself stays unchanged.
-                    sFieldApplVal = ((XmlAttribute)xnNode.Attributes["Applicable"]).InnerText;
+                    sFieldApplVal = xnNode.Attributes["Applicable"].InnerText;
                     if (!(sFieldApplVal.Equals(sUpdatedApplValue)))
                     {
                         if (blCheckOnly)
@@ -995,8 +995,8 @@ namespace cpservices
                             throw objException;
                         }
                         XmlNode xnNodeToBeAdded = xdUpdNodes.ImportNode(xnNode, true);
-                        ((XmlAttribute)xnNodeToBeAdded.Attributes["Applicable"]).Value = sUpdatedApplValue;                                
-                        ((XmlNode)xdUpdNodes.DocumentElement).AppendChild(xnNodeToBeAdded);
+                        xnNodeToBeAdded.Attributes["Applicable"].Value = sUpdatedApplValue;                                
+                        xdUpdNodes.DocumentElement.AppendChild(xnNodeToBeAdded);
                     }
                 }
             }
