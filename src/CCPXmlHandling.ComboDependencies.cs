@@ -44,7 +44,7 @@ namespace cpservices
                         // Fields marked "NA" are skipped, except the two signalling-system fields,
                         // which are always compared whatever their Applicable value. The
                         // Applicable attribute must exist or the cast dereference fails.
-                        if (!((XmlNode)xnToUpdNode.Attributes.GetNamedItem("Applicable")).Value.Equals("NA") ||
+                        if (!xnToUpdNode.Attributes.GetNamedItem("Applicable").Value.Equals("NA") ||
                             sFieldID.Equals("CP_RXSIGSYSIT") ||
                             sFieldID.Equals("CP_TXSIGSYSIT"))
                         {
@@ -69,7 +69,7 @@ namespace cpservices
                                 SetFieldValue(sFieldID, iListID, iListLetID, sUpdISHID);
                             }
 
-                            if (!((XmlNode)xnToUpdNode.Attributes.GetNamedItem("TypeID")).Value.Equals(sUpdISHType))
+                            if (!xnToUpdNode.Attributes.GetNamedItem("TypeID").Value.Equals(sUpdISHType))
                             {
                                 if (blCheckOnly == true)
                                 {
@@ -81,7 +81,7 @@ namespace cpservices
 
                                 CCPTags.AutoCorrect = true;
 
-                                ((XmlNode)xnToUpdNode.Attributes.GetNamedItem("TypeID")).Value = sUpdISHType;
+                                xnToUpdNode.Attributes.GetNamedItem("TypeID").Value = sUpdISHType;
                             }
                         }
                     }
@@ -128,7 +128,7 @@ namespace cpservices
                     bool blPerformComp = false;
                     // The Applicable flag is read from the collected copy, not from the master, so
                     // an earlier change to the copy is respected.
-                    if (!((XmlNode)xnUpdNode.Attributes.GetNamedItem("Applicable")).Value.Equals("NA") ||
+                    if (!xnUpdNode.Attributes.GetNamedItem("Applicable").Value.Equals("NA") ||
                         sFieldID.Equals("CP_RXSIGSYSIT") ||
                         sFieldID.Equals("CP_TXSIGSYSIT"))
                     {
@@ -137,7 +137,7 @@ namespace cpservices
 
                     if (blPerformComp == true &&
                         (!xnUpdNode.InnerText.Equals(sUpdISHID) ||
-                        !((XmlNode)xnUpdNode.Attributes.GetNamedItem("TypeID")).Value.Equals(sUpdISHType)))
+                        !xnUpdNode.Attributes.GetNamedItem("TypeID").Value.Equals(sUpdISHType)))
                     {
                         if (blCheckOnly == true)
                         {
@@ -150,7 +150,7 @@ namespace cpservices
                         // The collected copy is overwritten directly; CCPTags.AutoCorrect is not
                         // set on this path.
                         xnUpdNode.InnerText = sUpdISHID;
-                        ((XmlNode)xnUpdNode.Attributes.GetNamedItem("TypeID")).Value = sUpdISHType;
+                        xnUpdNode.Attributes.GetNamedItem("TypeID").Value = sUpdISHType;
                     }
                 }
                 else
@@ -167,7 +167,7 @@ namespace cpservices
                                              out xnToUpdNode);
 
                         bool blPerformComp = false;
-                        if (!((XmlNode)xnToUpdNode.Attributes.GetNamedItem("Applicable")).Value.Equals("NA") ||
+                        if (!xnToUpdNode.Attributes.GetNamedItem("Applicable").Value.Equals("NA") ||
                             sFieldID.Equals("CP_RXSIGSYSIT") ||
                             sFieldID.Equals("CP_TXSIGSYSIT"))
                         {
@@ -177,7 +177,7 @@ namespace cpservices
                         if (blPerformComp == true)
                         {
                             if (!xnToUpdNode.InnerText.Equals(sUpdISHID) ||
-                                !((XmlNode)xnToUpdNode.Attributes.GetNamedItem("TypeID")).Value.Equals(sUpdISHType))
+                                !xnToUpdNode.Attributes.GetNamedItem("TypeID").Value.Equals(sUpdISHType))
                             {
                                 if (blCheckOnly == true)
                                 {
@@ -192,7 +192,7 @@ namespace cpservices
                                 // keeps all attributes, including the list indices, so later
                                 // lookups in xdUpdNodes can find it.
                                 XmlNode xnNewInpNode = xdUpdNodes.ImportNode(xnToUpdNode, true);
-                                ((XmlNode)xnNewInpNode.Attributes.GetNamedItem("TypeID")).Value = sUpdISHType;
+                                xnNewInpNode.Attributes.GetNamedItem("TypeID").Value = sUpdISHType;
                                 xnNewInpNode.InnerText = sUpdISHID;
                                 // The copy is appended at the root of xdUpdNodes, flat, whatever
                                 // its depth in the master document.
@@ -267,7 +267,7 @@ namespace cpservices
                                              iListLetID, 
                                              out xnToUpdNode);
 
-                        if (!((XmlNode)xnToUpdNode.Attributes.GetNamedItem("Applicable")).Value.Equals("NA") ||
+                        if (!xnToUpdNode.Attributes.GetNamedItem("Applicable").Value.Equals("NA") ||
                             sFieldID.Equals("CP_RXSIGSYSIT") ||
                             sFieldID.Equals("CP_TXSIGSYSIT"))
                         {
@@ -286,7 +286,7 @@ namespace cpservices
                                 SetFieldValue(sFieldID, iListID, iListLetID, sUpdISHID);
                             }
 
-                            if (!((XmlNode)xnToUpdNode.Attributes.GetNamedItem("TypeID")).Value.Equals(sUpdISHType))
+                            if (!xnToUpdNode.Attributes.GetNamedItem("TypeID").Value.Equals(sUpdISHType))
                             {
                                 if (blCheckOnly == true)
                                 {
@@ -298,7 +298,7 @@ namespace cpservices
 
                                 CCPTags.AutoCorrect = true;
 
-                                ((XmlNode)xnToUpdNode.Attributes.GetNamedItem("TypeID")).Value = sUpdISHType;
+                                xnToUpdNode.Attributes.GetNamedItem("TypeID").Value = sUpdISHType;
                             }
                         }
                     }
@@ -337,7 +337,7 @@ namespace cpservices
 				if (xnUpdNode != null)
 				{
                     bool blPerformComp = false;
-                    if (!((XmlNode)xnUpdNode.Attributes.GetNamedItem("Applicable")).Value.Equals("NA") ||
+                    if (!xnUpdNode.Attributes.GetNamedItem("Applicable").Value.Equals("NA") ||
                         sFieldID.Equals("CP_RXSIGSYSIT") ||
                         sFieldID.Equals("CP_TXSIGSYSIT"))
                     {
@@ -346,7 +346,7 @@ namespace cpservices
 
                     if (blPerformComp == true && 
                         (!xnUpdNode.InnerText.Equals(sUpdISHID) || 
-						 !((XmlNode)xnUpdNode.Attributes.GetNamedItem("TypeID")).Value.Equals(sUpdISHType)))
+						 !xnUpdNode.Attributes.GetNamedItem("TypeID").Value.Equals(sUpdISHType)))
 					{
 						if (blCheckOnly == true)
 						{
@@ -359,7 +359,7 @@ namespace cpservices
 						// Any earlier dependency that set this copy is overridden here without a
 						// conflict check.
 						xnUpdNode.InnerText = sUpdISHID;
-						((XmlNode)xnUpdNode.Attributes.GetNamedItem("TypeID")).Value = sUpdISHType;
+						xnUpdNode.Attributes.GetNamedItem("TypeID").Value = sUpdISHType;
 					}
 				}
 				else
@@ -377,7 +377,7 @@ namespace cpservices
                                                 out xnToUpdNode);
 
                         bool blPerformComp = false;
-                        if (!((XmlNode)xnToUpdNode.Attributes.GetNamedItem("Applicable")).Value.Equals("NA") ||
+                        if (!xnToUpdNode.Attributes.GetNamedItem("Applicable").Value.Equals("NA") ||
                             sFieldID.Equals("CP_RXSIGSYSIT") ||
                             sFieldID.Equals("CP_TXSIGSYSIT"))
                         {
@@ -387,7 +387,7 @@ namespace cpservices
                         if (blPerformComp == true)
                         {
                             if (!xnToUpdNode.InnerText.Equals(sUpdISHID) ||
-                                !((XmlNode)xnToUpdNode.Attributes.GetNamedItem("TypeID")).Value.Equals(sUpdISHType))
+                                !xnToUpdNode.Attributes.GetNamedItem("TypeID").Value.Equals(sUpdISHType))
                             {
                                 // A field recorded in xdChkNodes holds the master's value that an
                                 // earlier dependency relied on; changing it is a conflict.
@@ -406,7 +406,7 @@ namespace cpservices
                                 // The deep copy carries the master's attributes, so it can be
                                 // found later by field and list indices.
                                 XmlNode xnNewInpNode = xdUpdNodes.ImportNode(xnToUpdNode, true);
-                                ((XmlNode)xnNewInpNode.Attributes.GetNamedItem("TypeID")).Value = sUpdISHType;
+                                xnNewInpNode.Attributes.GetNamedItem("TypeID").Value = sUpdISHType;
                                 xnNewInpNode.InnerText = sUpdISHID;
                                 xdUpdNodes.DocumentElement.AppendChild(xnNewInpNode);
                             }
@@ -428,7 +428,7 @@ namespace cpservices
                                     // required means two dependencies want different values for
                                     // one field. This is thrown as a mismatch even when
                                     // blCheckOnly is false.
-                                    if (!((XmlNode)xnInChkNodes.Attributes.GetNamedItem("TypeID")).Value.Equals(sUpdISHType) ||
+                                    if (!xnInChkNodes.Attributes.GetNamedItem("TypeID").Value.Equals(sUpdISHType) ||
                                         !xnInChkNodes.InnerText.Equals(sUpdISHID))
                                     {
                                         CCustomException primExc = CCustomExceptionHandler.CreateException(
@@ -690,14 +690,14 @@ namespace cpservices
 
                         // LISTID must be present and be an invariant-culture integer on every data
                         // node; otherwise Convert throws and the whole pass ends in HandleE.
-                        iListID = Convert.ToInt32(((XmlNode)xnLevel1NodeToCheck.Attributes.GetNamedItem(LISTID)).Value,
+                        iListID = Convert.ToInt32(xnLevel1NodeToCheck.Attributes.GetNamedItem(LISTID).Value,
                                                   NumberFormatInfo.InvariantInfo);
                         // A missing LISTLETID gives -1, matching the "no list-let" convention used
                         // in the lookups.
                         iListLetID = -1;
                         if (xnLevel1NodeToCheck.Attributes.GetNamedItem(LISTLETID) != null)
                         {
-                            iListLetID = Convert.ToInt32(((XmlNode)xnLevel1NodeToCheck.Attributes.GetNamedItem(LISTLETID)).Value,
+                            iListLetID = Convert.ToInt32(xnLevel1NodeToCheck.Attributes.GetNamedItem(LISTLETID).Value,
                                                          NumberFormatInfo.InvariantInfo);
                         }
 
@@ -708,7 +708,7 @@ namespace cpservices
                         if(xnLevel1NodeToCheck.Attributes.GetNamedItem("Applicable") != null)
                         {
                             blAppl = true;
-                            sApplVal = ((XmlNode)xnLevel1NodeToCheck.Attributes.GetNamedItem("Applicable")).Value;
+                            sApplVal = xnLevel1NodeToCheck.Attributes.GetNamedItem("Applicable").Value;
                         }
 
                         XmlNode xnLevel1NodeToUpd;
@@ -729,7 +729,7 @@ namespace cpservices
 
                         // The master node must carry Applicable; if it does not, the dereference
                         // throws outside the inner try and stops the whole pass.
-                        string sApplValNew = ((XmlNode)xnLevel1NodeToUpd.Attributes.GetNamedItem("Applicable")).Value;
+                        string sApplValNew = xnLevel1NodeToUpd.Attributes.GetNamedItem("Applicable").Value;
 
                         if (blAppl == true)
                         {
@@ -737,7 +737,7 @@ namespace cpservices
                             // not modified.
                             if (!sApplVal.Equals(sApplValNew))
                             {
-                                ((XmlNode)xnLevel1NodeToCheck.Attributes.GetNamedItem("Applicable")).Value = sApplValNew;
+                                xnLevel1NodeToCheck.Attributes.GetNamedItem("Applicable").Value = sApplValNew;
                             }
                         }
                         else
@@ -767,12 +767,12 @@ namespace cpservices
                                 int iListID;
                                 int iListLetID;
 
-                                iListID = Convert.ToInt32(((XmlNode)xnLevel2NodeToUpd.Attributes.GetNamedItem(LISTID)).Value,
+                                iListID = Convert.ToInt32(xnLevel2NodeToUpd.Attributes.GetNamedItem(LISTID).Value,
                                                           NumberFormatInfo.InvariantInfo);
                                 iListLetID = -1;
                                 if (xnLevel2NodeToUpd.Attributes.GetNamedItem(LISTLETID) != null)
                                 {
-                                    iListLetID = Convert.ToInt32(((XmlNode)xnLevel2NodeToUpd.Attributes.GetNamedItem(LISTLETID)).Value,
+                                    iListLetID = Convert.ToInt32(xnLevel2NodeToUpd.Attributes.GetNamedItem(LISTLETID).Value,
                                                                  NumberFormatInfo.InvariantInfo);
                                 }
 
@@ -781,7 +781,7 @@ namespace cpservices
                                 if(xnLevel2NodeToUpd.Attributes.GetNamedItem("Applicable") != null)
                                 {
                                     blAppl = true;
-                                    sApplVal = ((XmlNode)xnLevel2NodeToUpd.Attributes.GetNamedItem("Applicable")).Value;
+                                    sApplVal = xnLevel2NodeToUpd.Attributes.GetNamedItem("Applicable").Value;
                                 }
 
                                 XmlNode xnLevel2NodeToCheck;
@@ -799,13 +799,13 @@ namespace cpservices
                                     continue;
                                 }
 
-                                string sApplValNew = ((XmlNode)xnLevel2NodeToCheck.Attributes.GetNamedItem("Applicable")).Value;
+                                string sApplValNew = xnLevel2NodeToCheck.Attributes.GetNamedItem("Applicable").Value;
 
                                 if (blAppl == true)
                                 {
                                     if (!sApplVal.Equals(sApplValNew))
                                     {
-                                        ((XmlNode)xnLevel2NodeToUpd.Attributes.GetNamedItem("Applicable")).Value = sApplValNew;
+                                        xnLevel2NodeToUpd.Attributes.GetNamedItem("Applicable").Value = sApplValNew;
                                     }
                                 }
                                 else
@@ -835,12 +835,12 @@ namespace cpservices
                                         int iListID;
                                         int iListLetID;
 
-                                        iListID = Convert.ToInt32(((XmlNode)xnLevel3NodeToUpd.Attributes.GetNamedItem(LISTID)).Value,
+                                        iListID = Convert.ToInt32(xnLevel3NodeToUpd.Attributes.GetNamedItem(LISTID).Value,
                                                                   NumberFormatInfo.InvariantInfo);
                                         iListLetID = -1;
                                         if (xnLevel3NodeToUpd.Attributes.GetNamedItem(LISTLETID) != null)
                                         {
-                                            iListLetID = Convert.ToInt32(((XmlNode)xnLevel3NodeToUpd.Attributes.GetNamedItem(LISTLETID)).Value,
+                                            iListLetID = Convert.ToInt32(xnLevel3NodeToUpd.Attributes.GetNamedItem(LISTLETID).Value,
                                                                          NumberFormatInfo.InvariantInfo);
                                         }
 
@@ -849,7 +849,7 @@ namespace cpservices
                                         if(xnLevel3NodeToUpd.Attributes.GetNamedItem("Applicable") != null)
                                         {
                                             blAppl = true;
-                                            sApplVal = ((XmlNode)xnLevel3NodeToUpd.Attributes.GetNamedItem("Applicable")).Value;
+                                            sApplVal = xnLevel3NodeToUpd.Attributes.GetNamedItem("Applicable").Value;
                                         }
 
                                         XmlNode xnLevel3NodeToCheck;
@@ -866,13 +866,13 @@ namespace cpservices
                                             continue;
                                         }
                                         
-                                        string sApplValNew = ((XmlNode)xnLevel3NodeToCheck.Attributes.GetNamedItem("Applicable")).Value;
+                                        string sApplValNew = xnLevel3NodeToCheck.Attributes.GetNamedItem("Applicable").Value;
 
                                         if (blAppl == true)
                                         {
                                             if (!sApplVal.Equals(sApplValNew))
                                             {
-                                                ((XmlNode)xnLevel3NodeToUpd.Attributes.GetNamedItem("Applicable")).Value = sApplValNew;
+                                                xnLevel3NodeToUpd.Attributes.GetNamedItem("Applicable").Value = sApplValNew;
                                             }
                                         }
                                         else
@@ -903,12 +903,12 @@ namespace cpservices
                                                 int iListID;
                                                 int iListLetID;
 
-                                                iListID = Convert.ToInt32(((XmlNode)xnLevel4NodeToUpd.Attributes.GetNamedItem(LISTID)).Value,
+                                                iListID = Convert.ToInt32(xnLevel4NodeToUpd.Attributes.GetNamedItem(LISTID).Value,
                                                                           NumberFormatInfo.InvariantInfo);
                                                 iListLetID = -1;
                                                 if (xnLevel4NodeToUpd.Attributes.GetNamedItem(LISTLETID) != null)
                                                 {
-                                                    iListLetID = Convert.ToInt32(((XmlNode)xnLevel4NodeToUpd.Attributes.GetNamedItem(LISTLETID)).Value,
+                                                    iListLetID = Convert.ToInt32(xnLevel4NodeToUpd.Attributes.GetNamedItem(LISTLETID).Value,
                                                                                  NumberFormatInfo.InvariantInfo);
                                                 }
 
@@ -917,7 +917,7 @@ namespace cpservices
                                                 if(xnLevel4NodeToUpd.Attributes.GetNamedItem("Applicable") != null)
                                                 {
                                                     blAppl = true;
-                                                    sApplVal = ((XmlNode)xnLevel4NodeToUpd.Attributes.GetNamedItem("Applicable")).Value;
+                                                    sApplVal = xnLevel4NodeToUpd.Attributes.GetNamedItem("Applicable").Value;
                                                 }
 
                                                 XmlNode xnLevel4NodeToCheck;
@@ -934,13 +934,13 @@ namespace cpservices
                                                     continue;
                                                 }
                                         
-                                                string sApplValNew = ((XmlNode)xnLevel4NodeToCheck.Attributes.GetNamedItem("Applicable")).Value;
+                                                string sApplValNew = xnLevel4NodeToCheck.Attributes.GetNamedItem("Applicable").Value;
 
                                                 if (blAppl == true)
                                                 {
                                                     if (!sApplVal.Equals(sApplValNew))
                                                     {
-                                                        ((XmlNode)xnLevel4NodeToUpd.Attributes.GetNamedItem("Applicable")).Value = sApplValNew;
+                                                        xnLevel4NodeToUpd.Attributes.GetNamedItem("Applicable").Value = sApplValNew;
                                                     }
                                                 }
                                                 else
