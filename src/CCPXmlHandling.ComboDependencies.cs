@@ -655,7 +655,7 @@ namespace cpservices
             try
             {
                 XmlNode xnNode;
-                XmlNode xnLevel1NodeToCheck;
+                XmlNode xnLevel1NodeToUpd;
                 XmlNode xnLevel2NodeToUpd;
                 XmlNode xnLevel3NodeToUpd;
                 XmlNode xnLevel4NodeToUpd;
@@ -669,17 +669,17 @@ namespace cpservices
 
                 for (int idx = 0; idx < xnNode.ChildNodes.Count; idx++)
                 {
-                    xnLevel1NodeToCheck = xnNode.ChildNodes[idx];
+                    xnLevel1NodeToUpd = xnNode.ChildNodes[idx];
                     bool blDataNode = false;
                     // A data node is an element with no children or one whose first child is text.
                     // Any other node is treated as a group and its children are walked.
-                    if (xnLevel1NodeToCheck.ChildNodes.Count == 0 &&
-                        xnLevel1NodeToCheck.NodeType == XmlNodeType.Element)
+                    if (xnLevel1NodeToUpd.ChildNodes.Count == 0 &&
+                        xnLevel1NodeToUpd.NodeType == XmlNodeType.Element)
                     {
                         blDataNode = true;
                     }
-                    else if (xnLevel1NodeToCheck.ChildNodes.Count > 0 &&
-                             xnLevel1NodeToCheck.ChildNodes[0].NodeType.Equals(XmlNodeType.Text))
+                    else if (xnLevel1NodeToUpd.ChildNodes.Count > 0 &&
+                             xnLevel1NodeToUpd.ChildNodes[0].NodeType.Equals(XmlNodeType.Text))
                     {
                         blDataNode = true;
                     }
@@ -690,14 +690,14 @@ namespace cpservices
 
                         // LISTID must be present and be an invariant-culture integer on every data
                         // node; otherwise Convert throws and the whole pass ends in HandleE.
-                        iListID = Convert.ToInt32(xnLevel1NodeToCheck.Attributes.GetNamedItem(LISTID).Value,
+                        iListID = Convert.ToInt32(xnLevel1NodeToUpd.Attributes.GetNamedItem(LISTID).Value,
                                                   NumberFormatInfo.InvariantInfo);
                         // A missing LISTLETID gives -1, matching the "no list-let" convention used
                         // in the lookups.
                         iListLetID = -1;
-                        if (xnLevel1NodeToCheck.Attributes.GetNamedItem(LISTLETID) != null)
+                        if (xnLevel1NodeToUpd.Attributes.GetNamedItem(LISTLETID) != null)
                         {
-                            iListLetID = Convert.ToInt32(xnLevel1NodeToCheck.Attributes.GetNamedItem(LISTLETID).Value,
+                            iListLetID = Convert.ToInt32(xnLevel1NodeToUpd.Attributes.GetNamedItem(LISTLETID).Value,
                                                          NumberFormatInfo.InvariantInfo);
                         }
 
@@ -705,22 +705,22 @@ namespace cpservices
                         string sApplVal = string.Empty;
                         // An absent attribute is added below rather than compared, so every
                         // resolvable data node ends with an Applicable value.
-                        if(xnLevel1NodeToCheck.Attributes.GetNamedItem("Applicable") != null)
+                        if(xnLevel1NodeToUpd.Attributes.GetNamedItem("Applicable") != null)
                         {
                             blAppl = true;
-                            sApplVal = xnLevel1NodeToCheck.Attributes.GetNamedItem("Applicable").Value;
+                            sApplVal = xnLevel1NodeToUpd.Attributes.GetNamedItem("Applicable").Value;
                         }
 
-                        XmlNode xnLevel1NodeToUpd;
+                        XmlNode xnLevel1NodeToCheck;
                             
                         try
                         {
                             // Nodes that cannot be located in the master document are skipped
                             // without change, since any lookup exception causes a continue.
-                            GetPtrToSpecificNode(xnLevel1NodeToCheck.Name,
+                            GetPtrToSpecificNode(xnLevel1NodeToUpd.Name,
                                                  iListID,
                                                  iListLetID,
-                                                 out xnLevel1NodeToUpd);
+                                                 out xnLevel1NodeToCheck);
                         }
                         catch (Exception)
                         {
@@ -729,7 +729,7 @@ namespace cpservices
 
                         // The master node must carry Applicable; if it does not, the dereference
                         // throws outside the inner try and stops the whole pass.
-                        string sApplValNew = xnLevel1NodeToUpd.Attributes.GetNamedItem("Applicable").Value;
+                        string sApplValNew = xnLevel1NodeToCheck.Attributes.GetNamedItem("Applicable").Value;
 
                         if (blAppl == true)
                         {
@@ -737,20 +737,20 @@ namespace cpservices
                             // not modified.
                             if (!sApplVal.Equals(sApplValNew))
                             {
-                                xnLevel1NodeToCheck.Attributes.GetNamedItem("Applicable").Value = sApplValNew;
+                                xnLevel1NodeToUpd.Attributes.GetNamedItem("Applicable").Value = sApplValNew;
                             }
                         }
                         else
                         {
-                            ((XmlElement)xnLevel1NodeToCheck).SetAttribute("Applicable", sApplValNew);
+                            ((XmlElement)xnLevel1NodeToUpd).SetAttribute("Applicable", sApplValNew);
                         }
                     }
                     else
                     {
                         // Second level: the same rule is applied to the children of a group node.
-                        for (int idx2 = 0; idx2 < xnLevel1NodeToCheck.ChildNodes.Count; idx2++)
+                        for (int idx2 = 0; idx2 < xnLevel1NodeToUpd.ChildNodes.Count; idx2++)
                         {
-                            xnLevel2NodeToUpd = xnLevel1NodeToCheck.ChildNodes[idx2];
+                            xnLevel2NodeToUpd = xnLevel1NodeToUpd.ChildNodes[idx2];
                             bool blDataNode2 = false;
                             if (xnLevel2NodeToUpd.ChildNodes.Count == 0 &&
                                 xnLevel2NodeToUpd.NodeType == XmlNodeType.Element)
