@@ -969,9 +969,9 @@ namespace cpservices
             {
                 throw custExp;
             }
-            catch (Exception gneExp)
+            catch (Exception generalExp)
             {
-                CCustomExceptionHandler.HandleE(gneExp);
+                CCustomExceptionHandler.HandleE(generalExp);
             }
         }
 
