@@ -73,7 +73,7 @@ namespace cpservices
 
             string xpath = "//" + typeName + "_GRP";
             XmlNode XmlUpdElementGroups = xdCPData.DocumentElement.SelectSingleNode(xpath);
-            XmlNode importedSrc, importedDest;
+            XmlNode importedSrc;
             // Inserting before the destination when moving up, and after it when moving down, puts
             // the moved entry exactly at the destination's old position. With ListIDs in order
             // 1,2,3,4, moving 4 onto 2 gives 1,4,2,3, and moving 1 onto 3 gives 2,3,1,4.
@@ -88,9 +88,9 @@ namespace cpservices
             else
             {
 
-                importedDest = xdCPData.ImportNode(srcNode, true);
+                importedSrc = xdCPData.ImportNode(srcNode, true);
                 XmlUpdElementGroups.RemoveChild(srcNode);
-                XmlUpdElementGroups.InsertAfter(importedDest, destNode);
+                XmlUpdElementGroups.InsertAfter(importedSrc, destNode);
             }
             
             // The list is queried again after the reinsert so that the recorded order reflects the
