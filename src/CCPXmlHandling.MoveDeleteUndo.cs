@@ -280,15 +280,15 @@ namespace cpservices
         {
             UInt32 uiRetVal = 0;
             ArrayList alOct = new ArrayList();
-            for (UInt32 i = uiOctal; i != 0; i = i / 10)
+            for (UInt32 i = uiOctal; i != 0; i = i / DECIMAL)
             {
                 // The digits are collected least significant first, so the next loop walks them in
                 // reverse to rebuild from the most significant digit.
-                alOct.Add(i % 10);
+                alOct.Add(i % DECIMAL);
             }
             for(int i = alOct.Count - 1; i >= 0; i--)
             {
-                uiRetVal = uiRetVal * 8 + Convert.ToUInt32(alOct[i]);
+                uiRetVal = uiRetVal * OCTAL + Convert.ToUInt32(alOct[i]);
             }
             return uiRetVal;
         }
