@@ -364,10 +364,10 @@ namespace cpservices
                 }
 
             }
-            catch( CCustomException wpExcpt )
+            catch( CCustomException ce )
             {
                 // Custom exceptions are passed on unchanged so their codes reach the caller.
-                throw wpExcpt;
+                throw ce;
             }
             catch( NullReferenceException )
             {
@@ -376,12 +376,12 @@ namespace cpservices
                 CCustomException iExp = CCustomExceptionHandler.CreateException(1042, this.GetType().ToString(), "GetNodeUsingID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
                 throw iExp; 
             }
-            catch( Exception iExcption )
+            catch( Exception e )
             {
                 // Any other exception goes to HandleE with the out document set to null. If
                 // HandleE returns, the caller gets null.
                 xnXMLNode=null;
-                CCustomExceptionHandler.HandleE(iExcption);
+                CCustomExceptionHandler.HandleE(e);
             }
         }//fn GetNodeUsingID
 
@@ -469,19 +469,19 @@ namespace cpservices
                 }
 
             }
-            catch( CCustomException wpExcpt )
+            catch( CCustomException ce )
             {
-                throw wpExcpt;
+                throw ce;
             }
             catch( NullReferenceException )
             {
                 CCustomException iExp = CCustomExceptionHandler.CreateException( 1042, this.GetType().ToString(), "GetMatchingNodes", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
                 throw iExp; 
             }
-            catch( Exception iExcption )
+            catch( Exception e )
             {
                 xnXMLNode=null;
-                CCustomExceptionHandler.HandleE(iExcption);
+                CCustomExceptionHandler.HandleE(e);
             }
         }//fn GetMatchingNodes
 
@@ -524,14 +524,14 @@ namespace cpservices
                 }
                 
             }
-            catch( CCustomException wpExcpt )
+            catch( CCustomException ce )
             {
-                throw wpExcpt;
+                throw ce;
             }
-            catch( Exception iExcption )
+            catch( Exception e )
             {
                 xnXMLNode=null;
-                CCustomExceptionHandler.HandleE(iExcption);
+                CCustomExceptionHandler.HandleE(e);
             }
 
             return ;
@@ -586,14 +586,14 @@ namespace cpservices
                 }
 
             }
-            catch( CCustomException wpExcpt )
+            catch( CCustomException ce )
             {
-                throw wpExcpt;
+                throw ce;
             }
-            catch( Exception iExcption )
+            catch( Exception e )
             {
                 xnXMLNode=null;
-                CCustomExceptionHandler.HandleE(iExcption);
+                CCustomExceptionHandler.HandleE(e);
             }
 
             return ;
@@ -681,15 +681,15 @@ namespace cpservices
                 // InnerText joins the text of all descendants, not only the node's own text.
                 sFieldValue = pXMLDataNode.InnerText;
             }
-            catch (CCustomException wpExcpt)
+            catch (CCustomException ce)
             {
-                throw wpExcpt;
+                throw ce;
             }
-            catch(Exception iExcption)
+            catch(Exception e)
             {
                 // For errors other than custom exceptions, sFieldValue stays empty if HandleE
                 // returns.
-                CCustomExceptionHandler.HandleE(iExcption);
+                CCustomExceptionHandler.HandleE(e);
             }
 
             return ;
@@ -757,14 +757,14 @@ namespace cpservices
                 // lookups do.
                 return result;
             }
-            catch( CCustomException wpExcpt )
+            catch( CCustomException ce )
             {
-                throw wpExcpt;
+                throw ce;
             }
-            catch( Exception iExcption )
+            catch( Exception e )
             {
                 xnXMLNode=null;
-                CCustomExceptionHandler.HandleE(iExcption);
+                CCustomExceptionHandler.HandleE(e);
                 return false;
             }
         }//fn GetPtrtoXmlNodeRetFound
@@ -826,14 +826,14 @@ namespace cpservices
                     throw iExp;
                 }
             }
-            catch( CCustomException wpExcpt )
+            catch( CCustomException ce )
             {
-                throw wpExcpt;
+                throw ce;
             }
-            catch( Exception iExcption )
+            catch( Exception e )
             {
                 xnXMLNode=null;
-                CCustomExceptionHandler.HandleE(iExcption);
+                CCustomExceptionHandler.HandleE(e);
             }
 
             return ;
