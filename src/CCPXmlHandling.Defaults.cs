@@ -46,26 +46,26 @@ namespace cpservices
 						}
 						else
 						{
-							bool	b1Letter;
+							bool	blListLetID;
 							string	strXMLTag;
-							GetAliasField(sTypeID, out strXMLTag, out b1Letter);
+							GetAliasField(sTypeID, out strXMLTag, out blListLetID);
 							XmlNodeArrayList	xnFldList = nodeCache.GetNodeList(strXMLTag);
 							for (int j = 0; j < xnFldList.Count; j++)
 							{
 								XmlNode	xnChild1 = xnFldList[j];
-								string	strType = xnChild1.InnerText;
+								string	strAlias = xnChild1.InnerText;
 								string	sListID;
                                 // Letter-based lists take their CP from the list-letter attribute
                                 // instead of the list id.
-                                if (b1Letter)  sListID = xnChild1.Attributes[LISTLETID].Value;
+                                if (blListLetID)  sListID = xnChild1.Attributes[LISTLETID].Value;
 								else sListID = xnChild1.Attributes[LISTID].Value;
 								// Empty alias names are left out of the choice list.
-								if (!strType.Equals(string.Empty))
+								if (!strAlias.Equals(string.Empty))
 								{
 									XmlNode xnFldNode = xdItemRange.CreateNode(XmlNodeType.Element, "ALIAS", string.Empty);
 									((XmlElement)xnFldNode).SetAttribute("TypeID",sTypeID);
                                     ((XmlElement)xnFldNode).SetAttribute("CP", sListID);
-									xnFldNode.InnerText = strType;
+									xnFldNode.InnerText = strAlias;
 									xnRange.AppendChild(xnFldNode);
 								}
 							}
