@@ -160,7 +160,7 @@ namespace cpservices
 			GetMatchingNodes(sSubPre, -1, -1, out xdCall);
 			XmlNodeList xwtNodeList = xdCall.DocumentElement.ChildNodes;
 			int iMinAliasIndex = 1;
-			int sLen = sPrefix.Length;
+			int iPrefixLen = sPrefix.Length;
 			int iIndex;
 			bool bRescan = true;
 			
@@ -174,7 +174,7 @@ namespace cpservices
 					// somewhere else is never counted.
 					if (sTmp.IndexOf(sPrefix) == 0)
 					{
-						string sNum = sTmp.Substring(sLen,sTmp.Length -sLen );
+						string sNum = sTmp.Substring(iPrefixLen,sTmp.Length -iPrefixLen );
 						// Aliases that start with the prefix but have a non-numeric tail, such as
 						// CALLX, are skipped rather than failing the search.
 						try
