@@ -217,9 +217,9 @@ internal partial class CCPXmlHandling
      XmlNode xnTmpFldNode;
      GetPtrToSpecificNode(sFieldName, int.Parse(sListID), -1, out xnTmpFldNode);
      xnTempNode.InnerText = xnTmpFldNode.InnerText;
-     XmlAttribute xATTrbApplicable = xdChildDependencies.CreateAttribute("Applicable");
-     xATTrbApplicable.Value = "Enabled";
-     xnTempNode.Attributes.Append(xATTrbApplicable);
+     XmlAttribute xAttrbApplicable = xdChildDependencies.CreateAttribute("Applicable");
+     xAttrbApplicable.Value = "Enabled";
+     xnTempNode.Attributes.Append(xAttrbApplicable);
      XmlAttribute xAttrbListID = xdChildDependencies.CreateAttribute(LISTID);
      xAttrbListID.Value = sListID;
      xnTempNode.Attributes.Append(xAttrbListID);
