@@ -330,35 +330,35 @@ namespace cpservices
                 else
                 {
                     XmlNodeList xmlTypeNodes = guiDataCacheRootNode.SelectNodes("//"+sTagName);
-                    bool P1 = false, P2 = false;
+                    bool blListIDMatch = false, blListLetIDMatch = false;
 
                     for(int nCnt=0; nCnt < xmlTypeNodes.Count; nCnt++)
                     {
-                        P1 = false; P2 = false;
+                        blListIDMatch = false; blListLetIDMatch = false;
                         // Ids are compared as invariant decimal strings, so an attribute value
                         // such as "05" does not match 5.
                         if( xmlTypeNodes[nCnt].Attributes[LISTID]!=null 
                             && xmlTypeNodes[nCnt].Attributes[LISTID].Value.Equals(iListID.ToString(NumberFormatInfo.InvariantInfo)) )
                         {
-                            P1 = true;
+                            blListIDMatch = true;
                             // A listlet id of -1 matches every node of the list, whether or not it
                             // has a LISTLETID.
                             if( iListLetID != -1 )
                             {
                                 if( xmlTypeNodes[nCnt].Attributes[LISTLETID] != null
                                     && xmlTypeNodes[nCnt].Attributes[LISTLETID].Value.Equals(iListLetID.ToString(NumberFormatInfo.InvariantInfo)) )
-                                    P2 = true;
+                                    blListLetIDMatch = true;
                                 else
-                                    P2 = false;
+                                    blListLetIDMatch = false;
                             }
                             else
-                                P2 = true;
+                                blListLetIDMatch = true;
                         }
-                        if( P1 & P2 )
+                        if( blListIDMatch & blListLetIDMatch )
                         {
                             XmlNode xmlNodeN = xnXMLNode.ImportNode(xmlTypeNodes[nCnt],true);
                             xnXMLNode.DocumentElement.AppendChild( xmlNodeN );
-                            P1 = false; P2 = false;
+                            blListIDMatch = false; blListLetIDMatch = false;
                         }
                     }
                 }
@@ -435,33 +435,33 @@ namespace cpservices
                 else
                 {
                     XmlNodeList xmlTypeNodes = guiDataCacheRootNode.SelectNodes("//"+sTagName);
-                    bool P1=false, P2 = false;
+                    bool blListIDMatch=false, blListLetIDMatch = false;
 
                     for(int nCnt=0; nCnt < xmlTypeNodes.Count; nCnt++)
                     {
-                        P1 = false; P2 = false;
+                        blListIDMatch = false; blListLetIDMatch = false;
                         // The matching rules are the same as in GetNodeUsingID: same list, and the
                         // same listlet unless it is -1.
                         if( xmlTypeNodes[nCnt].Attributes[LISTID] != null 
                             && xmlTypeNodes[nCnt].Attributes[LISTID].Value.Equals(iListID.ToString(NumberFormatInfo.InvariantInfo)) )
                         {
-                            P1 = true;
+                            blListIDMatch = true;
                             if( iListLetID != -1 )
                             {
                                 if( xmlTypeNodes[nCnt].Attributes[LISTLETID] != null
                                     && xmlTypeNodes[nCnt].Attributes[LISTLETID].Value.Equals(iListLetID.ToString(NumberFormatInfo.InvariantInfo)) )
-                                    P2 = true;
+                                    blListLetIDMatch = true;
                                 else
-                                    P2 = false;
+                                    blListLetIDMatch = false;
                             }
                             else
-                                P2 = true;
+                                blListLetIDMatch = true;
                         }
-                        if( P1 & P2 )
+                        if( blListIDMatch & blListLetIDMatch )
                         {
                             XmlNode xmlNodeN = xnXMLNode.ImportNode(xmlTypeNodes[nCnt],true);
                             xnXMLNode.DocumentElement.AppendChild( xmlNodeN );
-                            P1 = false; P2 = false;
+                            blListIDMatch = false; blListLetIDMatch = false;
                         }
                     }
 
