@@ -72,7 +72,7 @@ namespace cpservices
             }
 
             string xpath = "//" + typeName + "_GRP";
-            XmlNode XmlUpdElementGroups = xdCPData.DocumentElement.SelectSingleNode(xpath);
+            XmlNode xnGrpName = xdCPData.DocumentElement.SelectSingleNode(xpath);
             XmlNode importedSrc;
             // Inserting before the destination when moving up, and after it when moving down, puts
             // the moved entry exactly at the destination's old position. With ListIDs in order
@@ -82,15 +82,15 @@ namespace cpservices
                 // The deep copy is taken before RemoveChild because the source node is detached
                 // from the group next.
                 importedSrc = xdCPData.ImportNode(srcNode, true);
-                XmlUpdElementGroups.RemoveChild(srcNode);
-                XmlUpdElementGroups.InsertBefore(importedSrc, destNode);
+                xnGrpName.RemoveChild(srcNode);
+                xnGrpName.InsertBefore(importedSrc, destNode);
             }
             else
             {
 
                 importedSrc = xdCPData.ImportNode(srcNode, true);
-                XmlUpdElementGroups.RemoveChild(srcNode);
-                XmlUpdElementGroups.InsertAfter(importedSrc, destNode);
+                xnGrpName.RemoveChild(srcNode);
+                xnGrpName.InsertAfter(importedSrc, destNode);
             }
             
             // The list is queried again after the reinsert so that the recorded order reflects the
