@@ -133,9 +133,9 @@ namespace cpservices
                         if (fldValue.Equals("0"))
                         {
                             // Disable towt
-                            if (((XmlNode)xnDependent.Attributes["Applicable"]).Value.Equals("Enabled"))
+                            if (xnDependent.Attributes["Applicable"].Value.Equals("Enabled"))
                             {
-                                ((XmlNode)xnDependent.Attributes["Applicable"]).Value = "Disabled";
+                                xnDependent.Attributes["Applicable"].Value = "Disabled";
                                 XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnDependent, true);
                                 xdUpdatedNodes.DocumentElement.AppendChild(xmlImported);
                             }
@@ -143,12 +143,12 @@ namespace cpservices
                         else
                         {
                             // Enable towt
-                            if (((XmlNode)xnDependent.Attributes["Applicable"]).Value.Equals("Disabled"))
+                            if (xnDependent.Attributes["Applicable"].Value.Equals("Disabled"))
                             {
                                 // The node is appended even when the model keeps it disabled, so
                                 // the caller still receives its current state.
                                 if (!DisabledByModel("RWS_TOWT", 0))
-                                    ((XmlNode)xnDependent.Attributes["Applicable"]).Value = "Enabled";
+                                    xnDependent.Attributes["Applicable"].Value = "Enabled";
                                 XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnDependent, true);
                                 xdUpdatedNodes.DocumentElement.AppendChild(xmlImported);
                             }
@@ -171,16 +171,16 @@ namespace cpservices
                             // a fixed hang time does not apply.
                             if (fldValue.Equals("SELECTED"))
                             {
-                                ((XmlNode)xnZonePrimeTime.Attributes["Applicable"]).Value = "Disabled";
+                                xnZonePrimeTime.Attributes["Applicable"].Value = "Disabled";
                                 XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnZonePrimeTime, true);
                                 xdUpdatedNodes.DocumentElement.AppendChild(xmlImported);
                             }
                             else
                             {
-                                if (((XmlNode)xnZonePrimeTime.Attributes["Applicable"]).Value.Equals("Disabled"))
+                                if (xnZonePrimeTime.Attributes["Applicable"].Value.Equals("Disabled"))
                                 {
                                     if (!DisabledByModel("RWS_PRICHHANGTIME", 0))
-                                        ((XmlNode)xnZonePrimeTime.Attributes["Applicable"]).Value = "Enabled";
+                                        xnZonePrimeTime.Attributes["Applicable"].Value = "Enabled";
                                     XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnZonePrimeTime, true);
                                     xdUpdatedNodes.DocumentElement.AppendChild(xmlImported);
                                 }
@@ -190,7 +190,7 @@ namespace cpservices
                                 int iChNo = int.Parse(fldValue, NumberFormatInfo.InvariantInfo);
                                 XmlNode xnPrimeChEnable = null;
                                 GetPtrToSpecificNode("CH_ENABLED", iChNo, -1, out xnPrimeChEnable);
-                                ((XmlNode)xnPrimeChEnable.Attributes["Applicable"]).Value = "Disabled";
+                                xnPrimeChEnable.Attributes["Applicable"].Value = "Disabled";
                                 XmlNode xmlImported1 = xdUpdatedNodes.ImportNode(xnPrimeChEnable, true);
                                 xdUpdatedNodes.DocumentElement.AppendChild(xmlImported1);
                             }
@@ -207,7 +207,7 @@ namespace cpservices
                                 int iChNo = int.Parse(xnPrimeCh.InnerText, NumberFormatInfo.InvariantInfo);
                                 GetPtrToSpecificNode("CH_ENABLED", iChNo, -1, out xnPrimeCh);
                                 if (!DisabledByModel("CH_ENABLED", iChNo))
-                                    ((XmlNode)xnPrimeCh.Attributes["Applicable"]).Value = "Enabled";
+                                    xnPrimeCh.Attributes["Applicable"].Value = "Enabled";
                                 XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnPrimeCh, true);
                                 xdUpdatedNodes.DocumentElement.AppendChild(xmlImported);
                             }
@@ -268,24 +268,24 @@ namespace cpservices
                             // talkaround plus its flag are cleared to "0".
                             if (fldValue.Equals("1"))
                             {
-                                ((XmlNode)xnTxFreq.Attributes["Applicable"]).Value = "Disabled";
-                                ((XmlNode)xnTxPwr.Attributes["Applicable"]).Value = "Disabled";
-                                ((XmlNode)xnBcLo.Attributes["Applicable"]).Value = "Disabled";
-                                ((XmlNode)xnVoxen.Attributes["Applicable"]).Value = "Disabled";
-                                ((XmlNode)xnTa.Attributes["Applicable"]).Value = "Disabled";
+                                xnTxFreq.Attributes["Applicable"].Value = "Disabled";
+                                xnTxPwr.Attributes["Applicable"].Value = "Disabled";
+                                xnBcLo.Attributes["Applicable"].Value = "Disabled";
+                                xnVoxen.Attributes["Applicable"].Value = "Disabled";
+                                xnTa.Attributes["Applicable"].Value = "Disabled";
                                 xnTa.InnerText = "0";
-                                ((XmlNode)xnPttId.Attributes["Applicable"]).Value = "Disabled";
-                                ((XmlNode)xnTxIdsq.Attributes["Applicable"]).Value = "Disabled";
-                                ((XmlNode)xnTxDpl.Attributes["Applicable"]).Value = "Disabled";
-                                ((XmlNode)xnTxDplpol.Attributes["Applicable"]).Value = "Disabled";
-                                ((XmlNode)xnTxTplFreq.Attributes["Applicable"]).Value = "Disabled";
-                                ((XmlNode)xnTxTplCol.Attributes["Applicable"]).Value = "Disabled";
-                                ((XmlNode)xnTurnOff.Attributes["Applicable"]).Value = "Disabled";
-                                ((XmlNode)xnTplBurst.Attributes["Applicable"]).Value = "Disabled";
+                                xnPttId.Attributes["Applicable"].Value = "Disabled";
+                                xnTxIdsq.Attributes["Applicable"].Value = "Disabled";
+                                xnTxDpl.Attributes["Applicable"].Value = "Disabled";
+                                xnTxDplpol.Attributes["Applicable"].Value = "Disabled";
+                                xnTxTplFreq.Attributes["Applicable"].Value = "Disabled";
+                                xnTxTplCol.Attributes["Applicable"].Value = "Disabled";
+                                xnTurnOff.Attributes["Applicable"].Value = "Disabled";
+                                xnTplBurst.Attributes["Applicable"].Value = "Disabled";
                                 xnTaEn.InnerText = "0";
                                 if (deviceInfoObj.CodeplugIs16K())
                                 {
-                                    ((XmlNode)xnSigSys.Attributes["Applicable"]).Value = "Disabled";
+                                    xnSigSys.Attributes["Applicable"].Value = "Disabled";
                                 }
                             }
                             else
@@ -296,9 +296,9 @@ namespace cpservices
                                 // below run either way.
                                 if (!DisabledByModel("CH_TXFREQ", listId))
                                 {
-                                    ((XmlNode)xnTxFreq.Attributes["Applicable"]).Value = "Enabled";
-                                    ((XmlNode)xnBcLo.Attributes["Applicable"]).Value = "Enabled";
-                                    ((XmlNode)xnVoxen.Attributes["Applicable"]).Value = "Enabled";
+                                    xnTxFreq.Attributes["Applicable"].Value = "Enabled";
+                                    xnBcLo.Attributes["Applicable"].Value = "Enabled";
+                                    xnVoxen.Attributes["Applicable"].Value = "Enabled";
                                     // On 8K codeplugs, PTT ID depends on the global DTMF PTT ID
                                     // type. On other codeplugs it depends on the channel's
                                     // transmit signalling system starting with MDCC_ or DTMF_.
@@ -308,13 +308,13 @@ namespace cpservices
                                         GetPtrToSpecificNode("RWS_DTMFPTTIDTYPE", 0, -1, out xnDtmfPttid);
                                         if (xnDtmfPttid.InnerText != "NONE")
                                         {
-                                            ((XmlNode)xnPttId.Attributes["Applicable"]).Value = "Enabled";
+                                            xnPttId.Attributes["Applicable"].Value = "Enabled";
                                         }
                                     }
                                     else if (xnSigSys.InnerText.StartsWith("MDCC_") ||
                                         xnSigSys.InnerText.StartsWith("DTMF_"))
                                     {
-                                        ((XmlNode)xnPttId.Attributes["Applicable"]).Value = "Enabled";
+                                        xnPttId.Attributes["Applicable"].Value = "Enabled";
                                     }
                                     else
                                     {
@@ -328,10 +328,10 @@ namespace cpservices
                                     // setting is "VARIABLE".
                                     if (xnPwrField.InnerText == "VARIABLE")
                                     {
-                                        ((XmlNode)xnTxPwr.Attributes["Applicable"]).Value = "Enabled";
+                                        xnTxPwr.Attributes["Applicable"].Value = "Enabled";
                                     }
 
-                                    ((XmlNode)xnTxIdsq.Attributes["Applicable"]).Value = "Enabled";
+                                    xnTxIdsq.Attributes["Applicable"].Value = "Enabled";
                                 }
 
                                 // The transmit squelch type decides which tone fields apply. CSQ
@@ -340,33 +340,33 @@ namespace cpservices
                                 switch (xnTxIdsq.InnerText)
                                 {
                                     case "CSQ":
-                                        ((XmlNode)xnTxDpl.Attributes["Applicable"]).Value = "Disabled";
-                                        ((XmlNode)xnTxDplpol.Attributes["Applicable"]).Value = "Disabled";
-                                        ((XmlNode)xnTxTplFreq.Attributes["Applicable"]).Value = "Disabled";
-                                        ((XmlNode)xnTxTplCol.Attributes["Applicable"]).Value = "Disabled";
-                                        ((XmlNode)xnTplBurst.Attributes["Applicable"]).Value = "Disabled";
-                                        ((XmlNode)xnTurnOff.Attributes["Applicable"]).Value = "Disabled";
+                                        xnTxDpl.Attributes["Applicable"].Value = "Disabled";
+                                        xnTxDplpol.Attributes["Applicable"].Value = "Disabled";
+                                        xnTxTplFreq.Attributes["Applicable"].Value = "Disabled";
+                                        xnTxTplCol.Attributes["Applicable"].Value = "Disabled";
+                                        xnTplBurst.Attributes["Applicable"].Value = "Disabled";
+                                        xnTurnOff.Attributes["Applicable"].Value = "Disabled";
                                         break;
                                     case "TPL":
-                                        ((XmlNode)xnTxDpl.Attributes["Applicable"]).Value = "Disabled";
-                                        ((XmlNode)xnTxDplpol.Attributes["Applicable"]).Value = "Disabled";
-                                        ((XmlNode)xnTurnOff.Attributes["Applicable"]).Value = "Disabled";
+                                        xnTxDpl.Attributes["Applicable"].Value = "Disabled";
+                                        xnTxDplpol.Attributes["Applicable"].Value = "Disabled";
+                                        xnTurnOff.Attributes["Applicable"].Value = "Disabled";
                                         if (!DisabledByModel("CH_TXTPLFREQ", listId))
                                         {
-                                            ((XmlNode)xnTxTplFreq.Attributes["Applicable"]).Value = "Enabled";
-                                            ((XmlNode)xnTxTplCol.Attributes["Applicable"]).Value = "Enabled";
-                                            ((XmlNode)xnTplBurst.Attributes["Applicable"]).Value = "Enabled";
+                                            xnTxTplFreq.Attributes["Applicable"].Value = "Enabled";
+                                            xnTxTplCol.Attributes["Applicable"].Value = "Enabled";
+                                            xnTplBurst.Attributes["Applicable"].Value = "Enabled";
                                         }
                                         break;
                                     case "DPL":
-                                        ((XmlNode)xnTxTplFreq.Attributes["Applicable"]).Value = "Disabled";
-                                        ((XmlNode)xnTxTplCol.Attributes["Applicable"]).Value = "Disabled";
-                                        ((XmlNode)xnTplBurst.Attributes["Applicable"]).Value = "Disabled";
+                                        xnTxTplFreq.Attributes["Applicable"].Value = "Disabled";
+                                        xnTxTplCol.Attributes["Applicable"].Value = "Disabled";
+                                        xnTplBurst.Attributes["Applicable"].Value = "Disabled";
                                         if (!DisabledByModel("CH_TXDPLCODE", listId))
                                         {
-                                            ((XmlNode)xnTxDpl.Attributes["Applicable"]).Value = "Enabled";
-                                            ((XmlNode)xnTxDplpol.Attributes["Applicable"]).Value = "Enabled";
-                                            ((XmlNode)xnTurnOff.Attributes["Applicable"]).Value = "Enabled";
+                                            xnTxDpl.Attributes["Applicable"].Value = "Enabled";
+                                            xnTxDplpol.Attributes["Applicable"].Value = "Enabled";
+                                            xnTurnOff.Attributes["Applicable"].Value = "Enabled";
                                         }
                                         break;
                                 }
@@ -378,13 +378,13 @@ namespace cpservices
                                 {
                                     xnTaEn.InnerText = "0";
                                     if (!DisabledByModel("CH_TA", listId))
-                                        ((XmlNode)xnTa.Attributes["Applicable"]).Value = "Enabled";
+                                        xnTa.Attributes["Applicable"].Value = "Enabled";
                                 }
                                 else
                                 {
                                     xnTa.InnerText = "0";
                                     xnTaEn.InnerText = "1";
-                                    ((XmlNode)xnTa.Attributes["Applicable"]).Value = "Disabled";
+                                    xnTa.Attributes["Applicable"].Value = "Disabled";
                                 }
                             }
 
@@ -505,13 +505,13 @@ namespace cpservices
                             {
                                 xnTaField.InnerText = "0";
                                 xnTaEnField.InnerText = "1";
-                                ((XmlNode)xnTaField.Attributes["Applicable"]).Value = "Disabled";
+                                xnTaField.Attributes["Applicable"].Value = "Disabled";
                             }
                             else
                             {
                                 xnTaEnField.InnerText = "0";
                                 if (!DisabledByModel("CH_TA", listId))
-                                    ((XmlNode)xnTaField.Attributes["Applicable"]).Value = "Enabled";
+                                    xnTaField.Attributes["Applicable"].Value = "Enabled";
                             }
 
                             XmlNode xmlImported1 = xdUpdatedNodes.ImportNode(xnTaField, true);
@@ -529,9 +529,9 @@ namespace cpservices
                                 foreach (XmlNode xmlNodeChPttidenGrp in xnChPtridenField.ChildNodes)
                                 {
                                     XmlNode xnChPtriden = xmlNodeChPttidenGrp.SelectSingleNode("CH_PTTIDEN");
-                                    if (((XmlNode)xnChPtriden.Attributes["Applicable"]).Value.Equals("Enabled"))
+                                    if (xnChPtriden.Attributes["Applicable"].Value.Equals("Enabled"))
                                     {
-                                        ((XmlNode)xnChPtriden.Attributes["Applicable"]).Value = "Disabled";
+                                        xnChPtriden.Attributes["Applicable"].Value = "Disabled";
                                         // A disabled PTT ID is also cleared to "0", so no hidden
                                         // value stays on.
                                         xnChPtriden.InnerText = "0";
@@ -545,7 +545,7 @@ namespace cpservices
                                 foreach (XmlNode xmlNodeChPttidenGrp in xnChPtridenField.ChildNodes)
                                 {
                                     XmlNode xnChPtriden = xmlNodeChPttidenGrp.SelectSingleNode("CH_PTTIDEN");
-                                    if (((XmlNode)xnChPtriden.Attributes["Applicable"]).Value.Equals("Disabled"))
+                                    if (xnChPtriden.Attributes["Applicable"].Value.Equals("Disabled"))
                                     {
                                         // The model check is made for the channel in the loop.
                                         if (!DisabledByModel("CH_PTTIDEN", Convert.ToInt32(xmlNodeChPttidenGrp.Attributes[LISTID].Value, NumberFormatInfo.InvariantInfo)))
@@ -554,7 +554,7 @@ namespace cpservices
                                             // Receive-only channels keep PTT ID disabled.
                                             if (xnChRxOnly.InnerText != "1")
                                             {
-                                                ((XmlNode)xnChPtriden.Attributes["Applicable"]).Value = "Enabled";
+                                                xnChPtriden.Attributes["Applicable"].Value = "Enabled";
                                             }
                                         }
 
@@ -817,11 +817,11 @@ namespace cpservices
                             // only when nothing else uses that system.
                             if (intCommon)
                             {
-                                ((XmlNode)xnDtmfEnable.Attributes["Applicable"]).Value = "Enabled";
+                                xnDtmfEnable.Attributes["Applicable"].Value = "Enabled";
                             }
                             else
                             {
-                                ((XmlNode)xnDtmfEnable.Attributes["Applicable"]).Value = "Disabled";
+                                xnDtmfEnable.Attributes["Applicable"].Value = "Disabled";
                             }
 
                             XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnDtmfEnable, true);
@@ -830,7 +830,7 @@ namespace cpservices
                             //The newly selected sys can not be enabled
                             int intParsedVal = int.Parse(fldValue, System.Globalization.NumberFormatInfo.InvariantInfo);
                             GetPtrToSpecificNode("DTMF_ENABLE", intParsedVal, -1, out xnDtmfEnable);
-                            ((XmlNode)xnDtmfEnable.Attributes["Applicable"]).Value = "Disabled";
+                            xnDtmfEnable.Attributes["Applicable"].Value = "Disabled";
                             xmlImported = xdUpdatedNodes.ImportNode(xnDtmfEnable, true);
                             xdUpdatedNodes.DocumentElement.AppendChild(xmlImported);
                             break;
@@ -1009,7 +1009,7 @@ namespace cpservices
                                     case "DTMF":
                                         {
                                             GetPtrToSpecificNode("DTMF_ENABLE", chNumSplit, -1, out xnPCIISys);
-                                            ((XmlNode)xnPCIISys.Attributes["Applicable"]).Value = "Disabled";
+                                            xnPCIISys.Attributes["Applicable"].Value = "Disabled";
                                             XmlNode xmlImported3 = xdUpdatedNodes.ImportNode(xnPCIISys, true);
                                             xdUpdatedNodes.DocumentElement.AppendChild(xmlImported3);
                                             break;
@@ -1017,7 +1017,7 @@ namespace cpservices
                                     case "MDCC":
                                         {
                                             GetPtrToSpecificNode("MDC_ENABLE", chNumSplit, -1, out xnPCIISys);
-                                            ((XmlNode)xnPCIISys.Attributes["Applicable"]).Value = "Disabled";
+                                            xnPCIISys.Attributes["Applicable"].Value = "Disabled";
                                             XmlNode xmlImported3 = xdUpdatedNodes.ImportNode(xnPCIISys, true);
                                             xdUpdatedNodes.DocumentElement.AppendChild(xmlImported3);
                                             break;
@@ -1025,7 +1025,7 @@ namespace cpservices
                                     case "QCII":
                                         {
                                             GetPtrToSpecificNode("QCII_ENABLE", chNumSplit, -1, out xnPCIISys);
-                                            ((XmlNode)xnPCIISys.Attributes["Applicable"]).Value = "Disabled";
+                                            xnPCIISys.Attributes["Applicable"].Value = "Disabled";
                                             XmlNode xmlImported3 = xdUpdatedNodes.ImportNode(xnPCIISys, true);
                                             xdUpdatedNodes.DocumentElement.AppendChild(xmlImported3);
                                             break;
@@ -1047,14 +1047,14 @@ namespace cpservices
                             {
                                 //Talkaround override code, disable TalkArndCh even though its possible, since RXonly mode is on
                                 xnTaField.InnerText = "0";
-                                ((XmlNode)xnTaField.Attributes["Applicable"]).Value = "Disabled";
+                                xnTaField.Attributes["Applicable"].Value = "Disabled";
                                 xnTaEnField.InnerText = "0";
                             }
                             else if (CheckTalkaround(fldName, fldValue, listId))
                             {
 
                                 if (!DisabledByModel("CH_TA", listId))
-                                    ((XmlNode)xnTaField.Attributes["Applicable"]).Value = "Enabled";
+                                    xnTaField.Attributes["Applicable"].Value = "Enabled";
                                 xnTaEnField.InnerText = "0";
 
                             }
@@ -1062,7 +1062,7 @@ namespace cpservices
                             {
                                 //Disable talkaround capability
                                 xnTaField.InnerText = "0";
-                                ((XmlNode)xnTaField.Attributes["Applicable"]).Value = "Disabled";
+                                xnTaField.Attributes["Applicable"].Value = "Disabled";
                                 xnTaEnField.InnerText = "1";
                             }
                             XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnTaField, true);
@@ -1192,7 +1192,7 @@ namespace cpservices
                                     case "DTMF":
                                         {
                                             GetPtrToSpecificNode("DTMF_ENABLE", sysNumVal, -1, out xnPCIISys);
-                                            ((XmlNode)xnPCIISys.Attributes["Applicable"]).Value = "Disabled";
+                                            xnPCIISys.Attributes["Applicable"].Value = "Disabled";
                                             XmlNode xmlImported3 = xdUpdatedNodes.ImportNode(xnPCIISys, true);
                                             xdUpdatedNodes.DocumentElement.AppendChild(xmlImported3);
                                             break;
@@ -1200,7 +1200,7 @@ namespace cpservices
                                     case "MDCC":
                                         {
                                             GetPtrToSpecificNode("MDC_ENABLE", sysNumVal, -1, out xnPCIISys);
-                                            ((XmlNode)xnPCIISys.Attributes["Applicable"]).Value = "Disabled";
+                                            xnPCIISys.Attributes["Applicable"].Value = "Disabled";
                                             XmlNode xmlImported3 = xdUpdatedNodes.ImportNode(xnPCIISys, true);
                                             xdUpdatedNodes.DocumentElement.AppendChild(xmlImported3);
                                             break;
@@ -1208,7 +1208,7 @@ namespace cpservices
                                     case "QCII":
                                         {
                                             GetPtrToSpecificNode("QCII_ENABLE", sysNumVal, -1, out xnPCIISys);
-                                            ((XmlNode)xnPCIISys.Attributes["Applicable"]).Value = "Disabled";
+                                            xnPCIISys.Attributes["Applicable"].Value = "Disabled";
                                             XmlNode xmlImported3 = xdUpdatedNodes.ImportNode(xnPCIISys, true);
                                             xdUpdatedNodes.DocumentElement.AppendChild(xmlImported3);
                                             break;
@@ -1225,11 +1225,11 @@ namespace cpservices
                             // and cleared to "0". Only MDCC and DTMF systems carry a PTT ID.
                             if (newSigSys == "MDCC" || newSigSys == "DTMF")
                             {
-                                ((XmlNode)xnPttId.Attributes["Applicable"]).Value = "Enabled";
+                                xnPttId.Attributes["Applicable"].Value = "Enabled";
                             }
                             else
                             {
-                                ((XmlNode)xnPttId.Attributes["Applicable"]).Value = "Disabled";
+                                xnPttId.Attributes["Applicable"].Value = "Disabled";
                                 xnPttId.InnerText = "0";
                             }
 
@@ -1246,14 +1246,14 @@ namespace cpservices
                             {
                                 //Talkaround override code, disable TalkArndCh even though its possible, since RXonly mode is on
                                 xnTaField.InnerText = "0";
-                                ((XmlNode)xnTaField.Attributes["Applicable"]).Value = "Disabled";
+                                xnTaField.Attributes["Applicable"].Value = "Disabled";
                                 xnTaEnField.InnerText = "0";
                             }
                             else if (CheckTalkaround(fldName, fldValue, listId))
                             {
 
                                 if (!DisabledByModel("CH_TA", listId))
-                                    ((XmlNode)xnTaField.Attributes["Applicable"]).Value = "Enabled";
+                                    xnTaField.Attributes["Applicable"].Value = "Enabled";
                                 xnTaEnField.InnerText = "0";
 
                             }
@@ -1261,7 +1261,7 @@ namespace cpservices
                             {
                                 //Disable talkaround capability
                                 xnTaField.InnerText = "0";
-                                ((XmlNode)xnTaField.Attributes["Applicable"]).Value = "Disabled";
+                                xnTaField.Attributes["Applicable"].Value = "Disabled";
                                 xnTaEnField.InnerText = "1";
                             }
                             xmlImported = xdUpdatedNodes.ImportNode(xnTaField, true);
@@ -1317,11 +1317,11 @@ namespace cpservices
                                 GetPtrToSpecificNode("PHONE_ENABLE", prevPhoneSys - 1, -1, out xnPhoneEnable);
                                 if (enableDpd)
                                 {
-                                    ((XmlNode)xnPhoneEnable.Attributes["Applicable"]).Value = "Enabled";
+                                    xnPhoneEnable.Attributes["Applicable"].Value = "Enabled";
                                 }
                                 else
                                 {
-                                    ((XmlNode)xnPhoneEnable.Attributes["Applicable"]).Value = "Disabled";
+                                    xnPhoneEnable.Attributes["Applicable"].Value = "Disabled";
                                 }
 
                                 XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnPhoneEnable, true);
@@ -1336,7 +1336,7 @@ namespace cpservices
                             {
                                 XmlNode xnPHNENable = null;
                                 GetPtrToSpecificNode("PHONE_ENABLE", phoneSys - 1, -1, out xnPHNENable);
-                                ((XmlNode)xnPHNENable.Attributes["Applicable"]).Value = "Disabled";
+                                xnPHNENable.Attributes["Applicable"].Value = "Disabled";
                                 XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnPHNENable, true);
                                 xdUpdatedNodes.DocumentElement.AppendChild(xmlImported);
                             }
