@@ -568,15 +568,15 @@ namespace cpservices
 						// the model has no phone option.
 						XmlNode enable_phone_fixup = xdCPData.SelectSingleNode("//MD_PHONE");
 						XmlNode tmpNode = topNode.SelectSingleNode("CH_PHONEEN");
-						XmlAttribute myIncorrectPointeeAttribute8k = tmpNode.Attributes["Applicable"];
+						XmlAttribute phoneEnApplicable = tmpNode.Attributes["Applicable"];
 						if (enable_phone_fixup.InnerText == "0")
 						{
 							tmpNode.InnerText = "0";
-							myIncorrectPointeeAttribute8k.InnerText = "NA";
+							phoneEnApplicable.InnerText = "NA";
 						}
 						else
 						{
-							myIncorrectPointeeAttribute8k.InnerText = "Enabled";
+							phoneEnApplicable.InnerText = "Enabled";
 						}
 					}
 
