@@ -336,14 +336,14 @@ namespace cpservices
 
 			// Update the channel widget here
 			XmlNode rxOnly = topNode.SelectSingleNode("CH_RXONLY");
-			bool rxVisible = false;
+			bool isRxOnly = false;
 			if (rxOnly.InnerText.Equals("1"))
 			{
-			    rxVisible = true;
+			    isRxOnly = true;
 			} 
             else
 		    {
-                rxVisible = false;
+                isRxOnly = false;
 		    }
 			// Unless the model disables TX frequency for this channel, every point is first marked
 			// Enabled. The steps that follow then switch individual points to Disabled or NA, so
@@ -442,7 +442,7 @@ namespace cpservices
 								// wherever CheckTalkaround rejects the RX frequency. Otherwise it
 								// is unlocked. The CH_TALKACTEN flag is set opposite to CH_TA in
 								// both branches.
-								if (rxVisible || !CheckTalkaround(rxFreqNode.Name, rxFreqNode.InnerText, pt))
+								if (isRxOnly || !CheckTalkaround(rxFreqNode.Name, rxFreqNode.InnerText, pt))
 								{
 									ta.InnerText = "0"; // Also disables widget below
 									taen.InnerText = "1";
@@ -465,7 +465,7 @@ namespace cpservices
 									switch (enable_txpower_fixup.InnerText)
 									{
 										case "VARIABLE":
-											if (!rxVisible)
+											if (!isRxOnly)
 											{
 												node.Attributes["Applicable"].InnerText = "Enabled";
 											}
