@@ -583,14 +583,14 @@ namespace cpservices
 					//ENABLE ALL CHANNEL ATTRIBUTE POINTS
 					{
 						XmlNode curNode2;
-						Boolean validChannels = false;
+						Boolean isAvailable = false;
 						// Points the firmware does not offer are marked NA last, so this overrides
 						// any Enabled set earlier in the method.
 						foreach (XmlNode curNode in topNode.ChildNodes)
 						{
 							//determine if switch is available in fw, disable the point if not
-							validChannels = fldRangeObj.ValidateAvail(curNode.Name);
-							if (!validChannels)
+							isAvailable = fldRangeObj.ValidateAvail(curNode.Name);
+							if (!isAvailable)
 							{
 
 								curNode2 = curNode.Attributes["Applicable"];
