@@ -129,8 +129,7 @@ namespace cpservices
 						XmlNode node4 = guiData.DocumentElement.SelectSingleNode("//PHONE_SYS[./PHONE_ALIAS/text()=" + ToXPathLiteral(node.InnerText) + "]");
 						if (node4 != null && node4.SelectSingleNode("PHONE_ENABLE").InnerText == "1")
 						{
-							Int32 index2 = (int.Parse(node4.Attributes[LISTID].InnerText,NumberFormatInfo.InvariantInfo) + 1);
-							node.InnerText = (index2).ToString();
+							node.InnerText = (int.Parse(node4.Attributes[LISTID].InnerText,NumberFormatInfo.InvariantInfo) + 1).ToString();
 						}
 						else
 						{
