@@ -1501,25 +1501,25 @@ namespace cpservices
                     //Update values: if the mdc_dos automute value changes from 0, enable automute type and auto mute delay, and vice versa.
                     case "MDC_DOS_AUTOMUTE":
                         {
-                            XmlNode xnMDCAutomuynetype = null;
+                            XmlNode xnMDCAutomuteType = null;
                             XmlNode xnMDCAutomute = null;
-                            GetPtrToSpecificNode("MDC_DOSCRITYPE", listId, listLetId, out xnMDCAutomuynetype);
+                            GetPtrToSpecificNode("MDC_DOSCRITYPE", listId, listLetId, out xnMDCAutomuteType);
                             GetPtrToSpecificNode("MDC_DOS_COAST", listId, listLetId, out xnMDCAutomute);
 
                             // An automute value of 0 disables both related settings. Any other
                             // value enables both.
                             if (fldValue.Equals("0"))
                             {
-                                xnMDCAutomuynetype.Attributes["Applicable"].Value = "Disabled";
+                                xnMDCAutomuteType.Attributes["Applicable"].Value = "Disabled";
                                 xnMDCAutomute.Attributes["Applicable"].Value = "Disabled";
                             }
                             else
                             {
-                                xnMDCAutomuynetype.Attributes["Applicable"].Value = "Enabled";
+                                xnMDCAutomuteType.Attributes["Applicable"].Value = "Enabled";
                                 xnMDCAutomute.Attributes["Applicable"].Value = "Enabled";
                             }
 
-                            XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnMDCAutomuynetype, true);
+                            XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnMDCAutomuteType, true);
                             xdUpdatedNodes.DocumentElement.AppendChild(xmlImported);
 
                             xmlImported = xdUpdatedNodes.ImportNode(xnMDCAutomute, true);
