@@ -1481,19 +1481,19 @@ namespace cpservices
                     //Disable the MDC ptt sidetone when no ptt id or only a post ptt id is sent
                     case "MDC_PTTIDTYPE":
                         {
-                            XmlNode xnMDCTxIdType = null;
-                            GetPtrToSpecificNode("MDC_PTTSIDETONE", listId, listLetId, out xnMDCTxIdType);
+                            XmlNode xnMDCSidetone = null;
+                            GetPtrToSpecificNode("MDC_PTTSIDETONE", listId, listLetId, out xnMDCSidetone);
                             // Sidetone applies only when an ID is sent at PTT press. "NONE" and
                             // "POST" (post-transmission only) disable it.
                             if ((fldValue == "NONE") || (fldValue == "POST"))
                             {
-                                xnMDCTxIdType.Attributes["Applicable"].Value = "Disabled";
+                                xnMDCSidetone.Attributes["Applicable"].Value = "Disabled";
                             }
                             else
                             {
-                                xnMDCTxIdType.Attributes["Applicable"].Value = "Enabled";
+                                xnMDCSidetone.Attributes["Applicable"].Value = "Enabled";
                             }
-                            XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnMDCTxIdType, true);
+                            XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnMDCSidetone, true);
                             xdUpdatedNodes.DocumentElement.AppendChild(xmlImported);
                         }
                         break;
@@ -1529,17 +1529,17 @@ namespace cpservices
 
                     case "DTMF_PTTIDTYPE":
                         {
-                            XmlNode xnDTMFTxIdType = null;
-                            GetPtrToSpecificNode("DTMF_PTTSIDETONE", listId, listLetId, out xnDTMFTxIdType);
+                            XmlNode xnDTMFSidetone = null;
+                            GetPtrToSpecificNode("DTMF_PTTSIDETONE", listId, listLetId, out xnDTMFSidetone);
                             if ((fldValue == "NONE") || (fldValue == "POST"))
                             {
-                                xnDTMFTxIdType.Attributes["Applicable"].Value = "Disabled";
+                                xnDTMFSidetone.Attributes["Applicable"].Value = "Disabled";
                             }
                             else
                             {
-                                xnDTMFTxIdType.Attributes["Applicable"].Value = "Enabled";
+                                xnDTMFSidetone.Attributes["Applicable"].Value = "Enabled";
                             }
-                            XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnDTMFTxIdType, true);
+                            XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnDTMFSidetone, true);
                             xdUpdatedNodes.DocumentElement.AppendChild(xmlImported);
                         }
                         break;
