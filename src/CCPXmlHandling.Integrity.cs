@@ -738,7 +738,7 @@ namespace cpservices
                             int dtmfSys = int.Parse(fldValue, System.Globalization.NumberFormatInfo.InvariantInfo);
 
                             //Stays true while no other channel uses the previously selected sys
-                            bool intCommon = true;
+                            bool prevSysFree = true;
 
                             //Previously selected sys of this channel
                             int prevDtmfSys = 0;
@@ -763,13 +763,13 @@ namespace cpservices
                                 // update still selects it.
                                 if (chNode == null && prevDtmfSys == dtmfSys)
                                 {
-                                    intCommon = false;
+                                    prevSysFree = false;
                                     break;
                                 }
                             }
 
                             //Check the rx signal systems of all channels
-                            if (intCommon)
+                            if (prevSysFree)
                             {
                                 System.Xml.XmlNodeList rxCheckNodes = guiData.DocumentElement.SelectNodes("//CH_RXSIGSYS");
                                 for (int i = 0; i < rxCheckNodes.Count; i++)
@@ -784,7 +784,7 @@ namespace cpservices
                                         dtmfSys = int.Parse(rxCheckNodes[i].InnerText.Substring(indexOfSelector + 1), System.Globalization.NumberFormatInfo.InvariantInfo);
                                         if (rxSigSys == "DTMF" && prevDtmfSys == dtmfSys)
                                         {
-                                            intCommon = false;
+                                            prevSysFree = false;
                                             break;
                                         }
                                     }
@@ -792,7 +792,7 @@ namespace cpservices
                             }
 
                             //Check the tx signal systems of all channels
-                            if (intCommon)
+                            if (prevSysFree)
                             {
                                 System.Xml.XmlNodeList txCheckNodes = guiData.DocumentElement.SelectNodes("//CH_TXSIGSYS");
                                 for (int i = 0; i < txCheckNodes.Count; i++)
@@ -804,7 +804,7 @@ namespace cpservices
                                         dtmfSys = int.Parse(txCheckNodes[i].InnerText.Substring(indexOfSelector + 1), System.Globalization.NumberFormatInfo.InvariantInfo);
                                         if (txSigSys == "DTMF" && prevDtmfSys == dtmfSys)
                                         {
-                                            intCommon = false;
+                                            prevSysFree = false;
                                             break;
                                         }
                                     }
@@ -815,7 +815,7 @@ namespace cpservices
                             GetPtrToSpecificNode("DTMF_ENABLE", prevDtmfSys, -1, out xnDtmfEnable);
                             // The previous system's DTMF_ENABLE control becomes editable again
                             // only when nothing else uses that system.
-                            if (intCommon)
+                            if (prevSysFree)
                             {
                                 xnDtmfEnable.Attributes["Applicable"].Value = "Enabled";
                             }
