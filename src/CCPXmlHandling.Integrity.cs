@@ -520,45 +520,45 @@ namespace cpservices
                         break;
                     case "RWS_DTMFPTTIDTYPE":
                         {
-                            XmlNode xnChPtridenField = null;
+                            XmlNode xnChannelGrp = null;
                             // The DTMF PTT ID type is global, so every channel under CHANNEL_GRP
                             // is visited, not only listId.
-                            GetPtrToSpecificNode("CHANNEL_GRP", 0, -1, out xnChPtridenField);
+                            GetPtrToSpecificNode("CHANNEL_GRP", 0, -1, out xnChannelGrp);
                             if (fldValue.Equals("NONE"))
                             {
-                                foreach (XmlNode xmlNodeChPttidenGrp in xnChPtridenField.ChildNodes)
+                                foreach (XmlNode xnChannel in xnChannelGrp.ChildNodes)
                                 {
-                                    XmlNode xnChPtriden = xmlNodeChPttidenGrp.SelectSingleNode("CH_PTTIDEN");
-                                    if (xnChPtriden.Attributes["Applicable"].Value.Equals("Enabled"))
+                                    XmlNode xnChPttIden = xnChannel.SelectSingleNode("CH_PTTIDEN");
+                                    if (xnChPttIden.Attributes["Applicable"].Value.Equals("Enabled"))
                                     {
-                                        xnChPtriden.Attributes["Applicable"].Value = "Disabled";
+                                        xnChPttIden.Attributes["Applicable"].Value = "Disabled";
                                         // A disabled PTT ID is also cleared to "0", so no hidden
                                         // value stays on.
-                                        xnChPtriden.InnerText = "0";
-                                        XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnChPtriden, true);
+                                        xnChPttIden.InnerText = "0";
+                                        XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnChPttIden, true);
                                         xdUpdatedNodes.DocumentElement.AppendChild(xmlImported);
                                     }
                                 }
                             }
                             else
                             {
-                                foreach (XmlNode xmlNodeChPttidenGrp in xnChPtridenField.ChildNodes)
+                                foreach (XmlNode xnChannel in xnChannelGrp.ChildNodes)
                                 {
-                                    XmlNode xnChPtriden = xmlNodeChPttidenGrp.SelectSingleNode("CH_PTTIDEN");
-                                    if (xnChPtriden.Attributes["Applicable"].Value.Equals("Disabled"))
+                                    XmlNode xnChPttIden = xnChannel.SelectSingleNode("CH_PTTIDEN");
+                                    if (xnChPttIden.Attributes["Applicable"].Value.Equals("Disabled"))
                                     {
                                         // The model check is made for the channel in the loop.
-                                        if (!DisabledByModel("CH_PTTIDEN", Convert.ToInt32(xmlNodeChPttidenGrp.Attributes[LISTID].Value, NumberFormatInfo.InvariantInfo)))
+                                        if (!DisabledByModel("CH_PTTIDEN", Convert.ToInt32(xnChannel.Attributes[LISTID].Value, NumberFormatInfo.InvariantInfo)))
                                         {
-                                            XmlNode xnChRxOnly = xmlNodeChPttidenGrp.SelectSingleNode("CH_RXONLY");
+                                            XmlNode xnChRxOnly = xnChannel.SelectSingleNode("CH_RXONLY");
                                             // Receive-only channels keep PTT ID disabled.
                                             if (xnChRxOnly.InnerText != "1")
                                             {
-                                                xnChPtriden.Attributes["Applicable"].Value = "Enabled";
+                                                xnChPttIden.Attributes["Applicable"].Value = "Enabled";
                                             }
                                         }
 
-                                        XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnChPtriden, true);
+                                        XmlNode xmlImported = xdUpdatedNodes.ImportNode(xnChPttIden, true);
                                         xdUpdatedNodes.DocumentElement.AppendChild(xmlImported);
                                     }
                                 }
