@@ -30,7 +30,7 @@ namespace cpservices
          // The system with the same alias is reused only if it is enabled.
          if (xnSelectedDTMFSys != null && xnSelectedDTMFSys.SelectSingleNode("DTMF_ENABLE").InnerText == "1")
          {
-            xnCall.InnerText = ((XmlNode)xnSelectedDTMFSys.Attributes[LISTID]).InnerText;
+            xnCall.InnerText = xnSelectedDTMFSys.Attributes[LISTID].InnerText;
          }
          else
          {
@@ -43,7 +43,7 @@ namespace cpservices
             // Falls back to the first enabled system, so at least one DTMF_SYS must have
             // DTMF_ENABLE equal to 1 here.
             XmlNode xnSelectedSys = xmlEnabledSysList[0];
-            xnCall.InnerText = ((XmlNode)xnSelectedSys.Attributes[LISTID]).InnerText;
+            xnCall.InnerText = xnSelectedSys.Attributes[LISTID].InnerText;
 
          }
 
@@ -58,8 +58,8 @@ namespace cpservices
          //store enable state of src call, avoid to be modified when paste on the same archive
          XmlNode xnCallEnable = xmlCallSrc.SelectSingleNode("DTMFC_ENABLE");
          string szCallEnableState = xnCallEnable.InnerText;
-         // The Applicable attribute must exist on DTMFC_ENABLE or this cast dereference fails.
-         string szCallEnableApp = ((XmlNode)xnCallEnable.Attributes["Applicable"]).InnerText;
+         // The Applicable attribute must exist on DTMFC_ENABLE or this dereference fails.
+         string szCallEnableApp = xnCallEnable.Attributes["Applicable"].InnerText;
 
 
          XmlNode xmlCall = xmlCallTab.DocumentElement.SelectSingleNode(typeName);
@@ -72,7 +72,7 @@ namespace cpservices
          GetPtrToSpecificNode("DTMF_ENABLE", dtmfIndexInSys, -1, out xnDTMFSysEnable);
          //Force xnSysEnable = 1
          xnDTMFSysEnable.InnerText = "1";
-         ((XmlNode)xnDTMFSysEnable.Attributes["Applicable"]).Value = "Disabled";
+         xnDTMFSysEnable.Attributes["Applicable"].Value = "Disabled";
 
          //disable saved call's refered sys 
          XmlDocument xmlCallSysEnableUpd = new XmlDocument();
@@ -84,16 +84,16 @@ namespace cpservices
          // The update document carries the system reference and the call's ListID so ChkIntegrity
          // can check the call against that system.
          XmlNode xmlCallSysEnableNode = xmlCallSysEnableUpdDocOwner.CreateElement("DTMFC_SYSTEM");//Creates an element node
-         XmlNode xmlCallSysEnableVNew = ((XmlNode)xmlCallTab).SelectSingleNode("//DTMFC_SYSTEM");
+         XmlNode xmlCallSysEnableVNew = xmlCallTab.SelectSingleNode("//DTMFC_SYSTEM");
          xmlCallSysEnableNode.InnerText = xmlCallSysEnableVNew.InnerText;
 
          XmlAttribute xmlCallSysEnableApplicable = xmlCallSysEnableUpd.CreateAttribute("Applicable");
-         ((XmlNode)xmlCallSysEnableApplicable).Value = "Enabled";
+         xmlCallSysEnableApplicable.Value = "Enabled";
          xmlCallSysEnableNode.Attributes.Append(xmlCallSysEnableApplicable);
 
 
          XmlAttribute xmlCallSysEnableListID = xmlCallSysEnableUpd.CreateAttribute(LISTID);
-         ((XmlNode)xmlCallSysEnableListID).Value = (addedID).ToString();
+         xmlCallSysEnableListID.Value = (addedID).ToString();
          xmlCallSysEnableNode.Attributes.Append(xmlCallSysEnableListID);
 
          xmlCallSysEnableUpdRoot.AppendChild(xmlCallSysEnableNode);
@@ -110,14 +110,14 @@ namespace cpservices
 
          //change ListID for new call, a little different from PasteQuickKey
          string newID = addedID.ToString(System.Globalization.NumberFormatInfo.InvariantInfo);
-         ((XmlNode)xmlCall.Attributes[LISTID]).InnerText = newID;//modify type's ListAttr
-         ((XmlNode)xmlCallSrc.Attributes[LISTID]).InnerText = newID;//modify arch ListAttr
+         xmlCall.Attributes[LISTID].InnerText = newID;//modify type's ListAttr
+         xmlCallSrc.Attributes[LISTID].InnerText = newID;//modify arch ListAttr
 
          //call's childnodes ListAttr 
          for (int iChangeListId = 0; iChangeListId < xmlCall.ChildNodes.Count; iChangeListId++)
          {
-            ((XmlNode)xmlCall.ChildNodes[iChangeListId].Attributes[LISTID]).InnerText = newID;//type childnodes ListAttr
-            ((XmlNode)xmlCallSrc.ChildNodes[iChangeListId].Attributes[LISTID]).InnerText = newID; //arch childnodes ListAttr
+            xmlCall.ChildNodes[iChangeListId].Attributes[LISTID].InnerText = newID;//type childnodes ListAttr
+            xmlCallSrc.ChildNodes[iChangeListId].Attributes[LISTID].InnerText = newID; //arch childnodes ListAttr
          }
 
 
@@ -132,7 +132,7 @@ namespace cpservices
          {
             xnCallEnable = xmlCallSrc.SelectSingleNode("DTMFC_ENABLE");
             xnCallEnable.InnerText = szCallEnableState;
-            ((XmlNode)xnCallEnable.Attributes["Applicable"]).InnerText = "Disabled";
+            xnCallEnable.Attributes["Applicable"].InnerText = "Disabled";
          }
 
 
@@ -167,12 +167,12 @@ namespace cpservices
 
          //change ListID for new call, a little different from PasteQuickKey
          string newID = addedID.ToString(System.Globalization.NumberFormatInfo.InvariantInfo);
-         ((XmlNode)xmlCallSrc.Attributes[LISTID]).InnerText = newID;//modify this->guiData ListAttr
+         xmlCallSrc.Attributes[LISTID].InnerText = newID;//modify this->guiData ListAttr
          // Every child of the pasted node gets the call's ListID. The loop has no type-level copy
          // to update, unlike the DTMF paste.
          for (int iChangeListId = 0; iChangeListId < xmlCallSrc.ChildNodes.Count; iChangeListId++)
          {
-            ((XmlNode)xmlCallSrc.ChildNodes[iChangeListId].Attributes[LISTID]).InnerText = newID; //this->guiData childnodes ListAttr
+            xmlCallSrc.ChildNodes[iChangeListId].Attributes[LISTID].InnerText = newID; //this->guiData childnodes ListAttr
          }
 
 
@@ -250,7 +250,7 @@ namespace cpservices
          else
          {
             // Reuses the matched call's ListID so the paste overwrites that entry.
-            addedID = Convert.ToInt32(((XmlNode)xmlCallSrc.Attributes[LISTID]).InnerText,
+            addedID = Convert.ToInt32(xmlCallSrc.Attributes[LISTID].InnerText,
                System.Globalization.NumberFormatInfo.InvariantInfo);
          }
 
@@ -308,16 +308,16 @@ namespace cpservices
 
          // The update document must already contain a typeName node. Its ListID and those of its
          // children are rewritten to match the pasted call.
-         XmlNode xnType = ((XmlNode)xdUpdDoc.DocumentElement).SelectSingleNode(typeName);
-         ((XmlNode)xnType.Attributes[LISTID]).InnerText = newID;//modify type listattr;
-         ((XmlNode)xmlCall.Attributes[LISTID]).InnerText = newID;//modify arch listattr
+         XmlNode xnType = xdUpdDoc.DocumentElement.SelectSingleNode(typeName);
+         xnType.Attributes[LISTID].InnerText = newID;//modify type listattr;
+         xmlCall.Attributes[LISTID].InnerText = newID;//modify arch listattr
 
          // The loop runs over the type node's children and indexes the call's children the same
          // way. Both are assumed to have at least as many children in the same order.
          for (int i = 0; i < xnType.ChildNodes.Count; i++)
          {
-            ((XmlNode)xnType.ChildNodes[i].Attributes[LISTID]).InnerText = newID; //modify all types childnode's listattr
-            ((XmlNode)xmlCall.ChildNodes[i].Attributes[LISTID]).InnerText = newID;//modify all arch childnode's listattr
+            xnType.ChildNodes[i].Attributes[LISTID].InnerText = newID; //modify all types childnode's listattr
+            xmlCall.ChildNodes[i].Attributes[LISTID].InnerText = newID;//modify all arch childnode's listattr
          }
 
          if (pasteOnLogicalSameArchive)
@@ -326,7 +326,7 @@ namespace cpservices
             // the new CALL_GRP wrapper.
             XmlNode xmlCallNode = xdUpdDoc.CreateElement("CALL_GRP");
             xmlCallNode.AppendChild(xnType);
-            ((XmlNode)xdUpdDoc.DocumentElement).AppendChild(xmlCallNode);
+            xdUpdDoc.DocumentElement.AppendChild(xmlCallNode);
          }
 
       }
@@ -363,7 +363,7 @@ namespace cpservices
          // and a target that was the only child leaves nothing to anchor on.
          for (int i = 0; i < xmlGroup.ChildNodes.Count; i++)
          {
-            if (!(xmlGroup.ChildNodes[i].Name != typeName) && ((XmlNode)xmlGroup.ChildNodes[i].Attributes[LISTID]).InnerText == strListID)
+            if (!(xmlGroup.ChildNodes[i].Name != typeName) && xmlGroup.ChildNodes[i].Attributes[LISTID].InnerText == strListID)
             {
                // The first child has no previous sibling, so only a following neighbour can be
                // used. If it is also the last child, xmlNeighbor stays null and the copy is
@@ -515,13 +515,13 @@ namespace cpservices
          {
             // Offset, length, conversion id and mask are read from the field's description node.
             // The "type" attribute decides whether the field spans bytes or lives in one byte.
-            int iOffset = int.Parse(((XmlNode)xnField[STR_OFFSET]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-            string sCnvID = ((XmlNode)xnField[STR_CONVERSION]).InnerText;
-            string sUnit = ((XmlNode)xnField.Attributes["type"]).Value;
-            int iLength = int.Parse(((XmlNode)xnField[STR_LENGTH]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+            int iOffset = int.Parse(xnField[STR_OFFSET].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+            string sCnvID = xnField[STR_CONVERSION].InnerText;
+            string sUnit = xnField.Attributes["type"].Value;
+            int iLength = int.Parse(xnField[STR_LENGTH].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
 
             byte bMask;
-            m_cdcDataConvert.CvtHexstringToByte(((XmlNode)xnField[STR_MASK]).InnerText, out bMask);
+            m_cdcDataConvert.CvtHexstringToByte(xnField[STR_MASK].InnerText, out bMask);
 
             sGUIValue = string.Empty;
             ArrayList alCPValue = new ArrayList();
@@ -621,8 +621,8 @@ namespace cpservices
          XmlDocument xdGUIDoc = xnParent.OwnerDocument;
          XmlNode xnCount = xlGroupRoot[0];
          XmlNode xnStep = xlGroupRoot[1];
-         int iOffset = int.Parse(((XmlNode)xnCount[STR_OFFSET]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo) + iParentOffset;
-         int iStep = int.Parse(((XmlNode)xnStep[STR_STEP]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+         int iOffset = int.Parse(xnCount[STR_OFFSET].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo) + iParentOffset;
+         int iStep = int.Parse(xnStep[STR_STEP].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
          int iCount = 2;
 
          // The type name is the group name minus "_GRP", so "CALL_GRP" looks up the child "CALL".
@@ -652,13 +652,13 @@ namespace cpservices
             XmlNode xnConfig = xdGUIDoc.CreateNode(XmlNodeType.Element, sName, string.Empty);
 
             XmlAttribute xaApplicable = xdGUIDoc.CreateAttribute("Applicable");
-            ((XmlNode)xaApplicable).Value = "Enabled";
+            xaApplicable.Value = "Enabled";
             xnConfig.Attributes.Append(xaApplicable);
 
             // Each instance gets its loop index as ListID. Each of its fields gets the same ListID
             // plus a ListLetID.
             XmlAttribute xaListID = xdGUIDoc.CreateAttribute(LISTID);
-            ((XmlNode)xaListID).Value = i.ToString();
+            xaListID.Value = i.ToString();
             xnConfig.Attributes.Append(xaListID);
 
             xnParent.AppendChild(xnConfig);
@@ -675,16 +675,16 @@ namespace cpservices
                   XmlNode xnCfgField = xdGUIDoc.CreateNode(XmlNodeType.Element, xnField.Name, string.Empty);
 
                   XmlAttribute xaFldApplicable = xdGUIDoc.CreateAttribute("Applicable");
-                  ((XmlNode)xaFldApplicable).Value = "Enabled";
+                  xaFldApplicable.Value = "Enabled";
                   xnCfgField.Attributes.Append(xaFldApplicable);
 
                   XmlAttribute xaFldListID = xdGUIDoc.CreateAttribute(LISTID);
-                  ((XmlNode)xaFldListID).Value = i.ToString();
+                  xaFldListID.Value = i.ToString();
                   xnCfgField.Attributes.Append(xaFldListID);
 
 
                   XmlAttribute xaFldListLetID = xdGUIDoc.CreateAttribute(LISTLETID);
-                  ((XmlNode)xaFldListLetID).Value = ListLetID.ToString();
+                  xaFldListLetID.Value = ListLetID.ToString();
                   xnCfgField.Attributes.Append(xaFldListLetID);
 
                   xnCfgField.InnerText = sGUIValue;
@@ -718,7 +718,7 @@ namespace cpservices
             // The section element is appended to the document root first. Any failure here is
             // reported as an invalid operation under "ReadCodeplug".
             xnSection = xdGUIDoc.CreateNode(XmlNodeType.Element, sSection, "");
-            ((XmlNode)xdGUIDoc.DocumentElement).AppendChild(xnSection);
+            xdGUIDoc.DocumentElement.AppendChild(xnSection);
          }
          catch
          {
@@ -731,15 +731,15 @@ namespace cpservices
             throw e;
          }
 
-         XmlNode xnSectNode = ((XmlNode)this.m_xdPackUnpackDoc.DocumentElement)[sSection];
+         XmlNode xnSectNode = this.m_xdPackUnpackDoc.DocumentElement[sSection];
 
          XmlNodeList xlSectChild = xnSectNode.ChildNodes;
          // Index 1 starts after the first child of the section description, so that child is never
          // unpacked as a field.
          int iStartIndex = 1;
          XmlNode xnLoc = xnSectNode[STR_LOCATION];
-         int iLength = int.Parse(((XmlNode)xnLoc[STR_LENGTH]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-         int iOffset = int.Parse(((XmlNode)xnLoc[STR_OFFSET]).InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+         int iLength = int.Parse(xnLoc[STR_LENGTH].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
+         int iOffset = int.Parse(xnLoc[STR_OFFSET].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
          
          byte[] arTempBytes = new byte[100];//initially 100 elememts, byte 0-99
          arTempBytes[5] = 1;
@@ -760,7 +760,7 @@ namespace cpservices
                XmlNode xnCfg = xdGUIDoc.CreateNode(XmlNodeType.Element, xnSectChild.Name, string.Empty);
 
                XmlAttribute xaApplicable = xdGUIDoc.CreateAttribute("Applicable");
-               ((XmlNode)xaApplicable).Value = "Enabled";
+               xaApplicable.Value = "Enabled";
                xnCfg.Attributes.Append(xaApplicable);
 
                xnCfg.InnerText = sGUIValue;
@@ -969,18 +969,18 @@ namespace cpservices
             {
                // Nodes without a ListID are not cached. Nodes without a ListLetID are stored under
                // -1.
-               if ((XmlNode)xnList[i].Attributes[LISTID] != null)
+               if (xnList[i].Attributes[LISTID] != null)
                {
-                  int iListID = int.Parse(((XmlNode)xnList[i].Attributes[LISTID]).Value, System.Globalization.NumberFormatInfo.InvariantInfo);
+                  int iListID = int.Parse(xnList[i].Attributes[LISTID].Value, System.Globalization.NumberFormatInfo.InvariantInfo);
 
                   if (iList.ContainsKey(iListID))
                   {
                      Hashtable srcListLetIDTable = (Hashtable)iList[iListID];
                      // A second node with the same ListID and ListLetID is left out, so the first
                      // in document order answers, as the XPath lookup does.
-                     if ((XmlNode)xnList[i].Attributes[LISTLETID] != null)
+                     if (xnList[i].Attributes[LISTLETID] != null)
                      {
-                        int iListLetID = int.Parse(((XmlNode)xnList[i].Attributes[LISTLETID]).Value, System.Globalization.NumberFormatInfo.InvariantInfo);
+                        int iListLetID = int.Parse(xnList[i].Attributes[LISTLETID].Value, System.Globalization.NumberFormatInfo.InvariantInfo);
                         if (!srcListLetIDTable.ContainsKey(iListLetID))
                            srcListLetIDTable.Add(iListLetID, xnList[i]);
                      }
@@ -990,8 +990,8 @@ namespace cpservices
                   else
                   {
                      Hashtable srcListLetIDTable = new Hashtable();
-                     if ((XmlNode)xnList[i].Attributes[LISTLETID] != null)
-                        srcListLetIDTable.Add(int.Parse(((XmlNode)xnList[i].Attributes[LISTLETID]).Value, System.Globalization.NumberFormatInfo.InvariantInfo), xnList[i]);
+                     if (xnList[i].Attributes[LISTLETID] != null)
+                        srcListLetIDTable.Add(int.Parse(xnList[i].Attributes[LISTLETID].Value, System.Globalization.NumberFormatInfo.InvariantInfo), xnList[i]);
                      else
                         srcListLetIDTable.Add(-1, xnList[i]);
                      iList.Add(iListID, srcListLetIDTable);
