@@ -432,7 +432,7 @@ namespace cpservices
 			xdNewDoc.LoadXml(xdUpdXMLDoc.OuterXml);
 
 			// Deleting the attached nodes that may be present in the Xml Doc
-			XmlNode delElement = (XmlNode)xdNewDoc.DocumentElement.SelectSingleNode("DELETED");
+			XmlNode delElement = xdNewDoc.DocumentElement.SelectSingleNode("DELETED");
 
 			if(delElement != null) delElement.ParentNode.RemoveChild(delElement);
 
@@ -524,7 +524,7 @@ namespace cpservices
 			// in an error followed by a crash
 
 			// Adding the DELETED Element
-			XmlNode delElement = (XmlNode)xdUpdNodes.DocumentElement.SelectSingleNode("DELETED");
+			XmlNode delElement = xdUpdNodes.DocumentElement.SelectSingleNode("DELETED");
 			// Only one DELETED element per document. A second one would be skipped by
 			// SelectSingleNode, and its entries would never be replayed.
 			if(delElement==null)
