@@ -1014,16 +1014,16 @@ namespace cpservices
 
 								// New text box is creadted at the moment a new codeplug
 								// item is added for a codeplug item
-								DataColumn xxColumn = new DataColumn(ssColumnName);
-								if(xxColumn == null)
+								DataColumn dtTextColumn = new DataColumn(ssColumnName);
+								if(dtTextColumn == null)
 								{
 									CCustomException exception = CCustomExceptionHandler.CreateException(1042,GetType().ToString(),FTN_MERGE_UPDATE_EXIST_TBL,Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
 									throw exception;
 								}
 								// SimpleContent makes the value come out as the element's text in
 								// the XML view, not as a child element.
-								xxColumn.ColumnMapping=MappingType.SimpleContent;
-								dtTargetTable.Columns.Add(xxColumn);
+								dtTextColumn.ColumnMapping=MappingType.SimpleContent;
+								dtTargetTable.Columns.Add(dtTextColumn);
 							}
 
 							if(! (xxxdtTarget[ssColumnName].ToString().Equals(sTagValue)))
@@ -1252,20 +1252,20 @@ namespace cpservices
 
 								// New text box is creadted at the moment a new codeplug
 								// item is added for a codeplug item
-								DataColumn xxColumn = new DataColumn(ssColumnName);
-								if(xxColumn == null)
+								DataColumn dtTextColumn = new DataColumn(ssColumnName);
+								if(dtTextColumn == null)
 								{
 									CCustomException exception = CCustomExceptionHandler.CreateException(1042,GetType().ToString(),FTN_MERGE_UPDATE_EXIST_TBL,Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
 									throw exception;
 								}
-								xxColumn.ColumnMapping=MappingType.SimpleContent;
+								dtTextColumn.ColumnMapping=MappingType.SimpleContent;
 								// Adding a column to a dataset bound to an XmlDataDocument throws.
 								// The catch swaps in a copy and restarts on it. When not bound,
 								// the error is swallowed here, and the write to the missing column
 								// below then throws into the outer catch.
 								try
 								{
-									dtTargetTable.Columns.Add(xxColumn);
+									dtTargetTable.Columns.Add(dtTextColumn);
 								}
 								catch(System.Exception)
 								{
@@ -1462,14 +1462,14 @@ namespace cpservices
 					// value. An element with only child elements adds none.
 					if(dtTargetTable.Columns[sTableName+TEXTSUBSTRING] == null)
 					{
-						DataColumn xxa =new DataColumn(sTableName+TEXTSUBSTRING);
-						if(xxa == null)
+						DataColumn dtTextColumn =new DataColumn(sTableName+TEXTSUBSTRING);
+						if(dtTextColumn == null)
 						{
 							CCustomException exception= CCustomExceptionHandler.CreateException(1093,GetType().ToString(),FTN_MERGE_EXST_TBL_NEWROW,Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
 							throw exception;
 						}
-						xxa.ColumnMapping=MappingType.SimpleContent;
-						dtTargetTable.Columns.Add(xxa);
+						dtTextColumn.ColumnMapping=MappingType.SimpleContent;
+						dtTargetTable.Columns.Add(dtTextColumn);
 					}
 				}
 
@@ -1689,14 +1689,14 @@ namespace cpservices
 				{
 					if(dtTargetTable.Columns[sTableName+TEXTSUBSTRING] == null)
 					{
-						DataColumn xxa =new DataColumn(sTableName+TEXTSUBSTRING);
-						if(xxa == null)
+						DataColumn dtTextColumn =new DataColumn(sTableName+TEXTSUBSTRING);
+						if(dtTextColumn == null)
 						{
 							CCustomException exception= CCustomExceptionHandler.CreateException(1093,GetType().ToString(),FTN_MERGE_EXST_TBL_NEWROW,Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
 							throw exception;
 						}
-						xxa.ColumnMapping=MappingType.SimpleContent;
-						dtTargetTable.Columns.Add(xxa);
+						dtTextColumn.ColumnMapping=MappingType.SimpleContent;
+						dtTargetTable.Columns.Add(dtTextColumn);
 					}
 				}
 
@@ -1917,14 +1917,14 @@ namespace cpservices
 				// child tables link to this table through that column.
 				if(blFlagHaveChild==true)
 				{
-					DataColumn xxx = new DataColumn(sTableName+IDSUBSTRING);
-					if(xxx==null)
+					DataColumn dtNewColumn = new DataColumn(sTableName+IDSUBSTRING);
+					if(dtNewColumn==null)
 					{
 						CCustomException exception= CCustomExceptionHandler.CreateException(1042,GetType().ToString(),FTN_MERGECREATENEWTABLE,Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
 						throw exception;
 					}
-					xxx.ColumnMapping=MappingType.Element;
-					dtTargetLevel.Columns.Add(xxx);
+					dtNewColumn.ColumnMapping=MappingType.Element;
+					dtTargetLevel.Columns.Add(dtNewColumn);
 
 				}
 				
@@ -1933,27 +1933,27 @@ namespace cpservices
 				// in the first row.
 				for(int ii=0;ii<xnCurrNode.Attributes.Count;ii++)
 				{
-					DataColumn xxx= new DataColumn(xnCurrNode.Attributes[ii].Name);
-					if(xxx==null)
+					DataColumn dtNewColumn= new DataColumn(xnCurrNode.Attributes[ii].Name);
+					if(dtNewColumn==null)
 					{
 						CCustomException exception= CCustomExceptionHandler.CreateException(1042,GetType().ToString(),FTN_MERGECREATENEWTABLE,Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
 						throw exception;
 					}
-					xxx.ColumnMapping=MappingType.Element;
-					dtTargetLevel.Columns.Add(xxx);
+					dtNewColumn.ColumnMapping=MappingType.Element;
+					dtTargetLevel.Columns.Add(dtNewColumn);
 				}
 
 				if(blTagValue ==true)
 				{
-					DataColumn xxx = new DataColumn(sTableName+TEXTSUBSTRING);
-					if(xxx==null)
+					DataColumn dtNewColumn = new DataColumn(sTableName+TEXTSUBSTRING);
+					if(dtNewColumn==null)
 					{
 						CCustomException exception= CCustomExceptionHandler.CreateException(1042,GetType().ToString(),FTN_MERGECREATENEWTABLE,Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
 						throw exception;
 					}
 					
-					xxx.ColumnMapping=MappingType.Element;
-					dtTargetLevel.Columns.Add(xxx);
+					dtNewColumn.ColumnMapping=MappingType.Element;
+					dtTargetLevel.Columns.Add(dtNewColumn);
 
 				}
 
@@ -1963,14 +1963,14 @@ namespace cpservices
 				{
 				// The <parent>_Id column is the foreign key back to the parent row. It must exist
 				// before the relation below is built.
-				DataColumn xxx= new DataColumn(sTargetTableName+IDSUBSTRING);
-				if(xxx==null)
+				DataColumn dtNewColumn= new DataColumn(sTargetTableName+IDSUBSTRING);
+				if(dtNewColumn==null)
 				{
 					CCustomException exception= CCustomExceptionHandler.CreateException(1042,GetType().ToString(),FTN_MERGECREATENEWTABLE,Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
 					throw exception;
 				}
-				xxx.ColumnMapping=MappingType.Element;
-				dtTargetLevel.Columns.Add(xxx);
+				dtNewColumn.ColumnMapping=MappingType.Element;
+				dtTargetLevel.Columns.Add(dtNewColumn);
 				}
 
 				m_dsDataSet.Tables.Add(dtTargetLevel);
@@ -2179,51 +2179,51 @@ namespace cpservices
 				}
 				if(blFlagHaveChild==true)
 				{
-					DataColumn xxx = new DataColumn(sTableName+IDSUBSTRING);
-					if(xxx==null)
+					DataColumn dtNewColumn = new DataColumn(sTableName+IDSUBSTRING);
+					if(dtNewColumn==null)
 					{
 						CCustomException exception= CCustomExceptionHandler.CreateException(1042,GetType().ToString(),FTN_MERGECREATENEWTABLE,Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
 						throw exception;
 					}
-					dtTargetLevel.Columns.Add(xxx);
+					dtTargetLevel.Columns.Add(dtNewColumn);
 				}
 
 				for(int ii=0;ii<xnCurrNode.Attributes.Count;ii++)
 				{
-					DataColumn xxx= new DataColumn(xnCurrNode.Attributes[ii].Name);
-					if(xxx==null)
+					DataColumn dtNewColumn= new DataColumn(xnCurrNode.Attributes[ii].Name);
+					if(dtNewColumn==null)
 					{
 						CCustomException exception= CCustomExceptionHandler.CreateException(1042,GetType().ToString(),FTN_MERGECREATENEWTABLE,Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
 						throw exception;
 					}
-					dtTargetLevel.Columns.Add(xxx);
+					dtTargetLevel.Columns.Add(dtNewColumn);
 				}
 
 				if(blTagValue ==true)
 				{
-					DataColumn xxx = new DataColumn(sTableName+TEXTSUBSTRING);
-					if(xxx==null)
+					DataColumn dtNewColumn = new DataColumn(sTableName+TEXTSUBSTRING);
+					if(dtNewColumn==null)
 					{
 						CCustomException exception= CCustomExceptionHandler.CreateException(1042,GetType().ToString(),FTN_MERGECREATENEWTABLE,Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
 						throw exception;
 					}
-					xxx.ColumnMapping=MappingType.Element;
+					dtNewColumn.ColumnMapping=MappingType.Element;
 
-					dtTargetLevel.Columns.Add(xxx);
+					dtTargetLevel.Columns.Add(dtNewColumn);
 				}
 
 
 
 				
 				{
-					DataColumn xxx= new DataColumn(sTargetTableName+IDSUBSTRING);
-					if(xxx==null)
+					DataColumn dtNewColumn= new DataColumn(sTargetTableName+IDSUBSTRING);
+					if(dtNewColumn==null)
 					{
 						CCustomException exception= CCustomExceptionHandler.CreateException(1042,GetType().ToString(),FTN_MERGECREATENEWTABLE,Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
 						throw exception;
 					}
-					xxx.ColumnMapping=MappingType.Element;
-					dtTargetLevel.Columns.Add(xxx);
+					dtNewColumn.ColumnMapping=MappingType.Element;
+					dtTargetLevel.Columns.Add(dtNewColumn);
 				}
 
 				dsDataSet.Tables.Add(dtTargetLevel);
