@@ -943,24 +943,24 @@ namespace cpservices
 				// here there is no multi level reference of table -> and there is a fixed structure of the main
 				// table with lets in the form of a _Id column extending the main table
 				
-				DataRow xxxdtTarget = null;
+				DataRow dtFoundRow = null;
 				if(blRecordExistsInTable ==true)
 				{
 					// Updating the record found to be present on the data table
-					// in this context xxxdtTarget is a pointer to the data rows
+					// in this context dtFoundRow is a pointer to the data rows
 					// in the dataset we need to be able to do ReadOnly o face prune operations 
 					// by us as well as the customer
-					xxxdtTarget=dtTargetTable.Rows[iCurrentTargetRow];
-					if(xxxdtTarget.RowState != DataRowState.Deleted )
+					dtFoundRow=dtTargetTable.Rows[iCurrentTargetRow];
+					if(dtFoundRow.RowState != DataRowState.Deleted )
 					{
 						// Checking For Applicable
 						if( dtTargetTable.Columns[ "Applicable" ] != null )
 						{
 							if(xnCurrNode.Attributes["Applicable"] != null)
 							{
-								if(! (xxxdtTarget["Applicable"].ToString().Equals(xnCurrNode.Attributes["Applicable"].Value)))
+								if(! (dtFoundRow["Applicable"].ToString().Equals(xnCurrNode.Attributes["Applicable"].Value)))
 								{
-									xxxdtTarget["Applicable"] = xnCurrNode.Attributes["Applicable"].Value;
+									dtFoundRow["Applicable"] = xnCurrNode.Attributes["Applicable"].Value;
 								}
 							}
 							else
@@ -986,9 +986,9 @@ namespace cpservices
 						{
 							if(xnCurrNode.Attributes["TypeID"] != null)
 							{
-								if(! (xxxdtTarget["TypeID"].ToString().Equals(xnCurrNode.Attributes["TypeID"].Value)))
+								if(! (dtFoundRow["TypeID"].ToString().Equals(xnCurrNode.Attributes["TypeID"].Value)))
 								{
-									xxxdtTarget["TypeID"] = xnCurrNode.Attributes["TypeID"].Value;
+									dtFoundRow["TypeID"] = xnCurrNode.Attributes["TypeID"].Value;
 								}
 							}
 							else
@@ -1026,10 +1026,10 @@ namespace cpservices
 								dtTargetTable.Columns.Add(dtTextColumn);
 							}
 
-							if(! (xxxdtTarget[ssColumnName].ToString().Equals(sTagValue)))
+							if(! (dtFoundRow[ssColumnName].ToString().Equals(sTagValue)))
 							{
 								//Updating the corresponding value
-								xxxdtTarget[ssColumnName] = sTagValue;
+								dtFoundRow[ssColumnName] = sTagValue;
 							}
 						}
 
@@ -1041,10 +1041,10 @@ namespace cpservices
 						// in the future where we are
 						// trying to do operations on the code
 						
-						if(xxxdtTarget != null)
+						if(dtFoundRow != null)
 						{
 							// Now Accepting the changes - On Confirmation
-							xxxdtTarget.AcceptChanges();
+							dtFoundRow.AcceptChanges();
 						}
 					}
 				}
@@ -1054,7 +1054,7 @@ namespace cpservices
 					// we are creating another XmlNode object
 					// the data handling reference is now 
 					// changed creating the possibility for 
-					// the xxxdtTarget to be not synched with
+					// the dtFoundRow to be not synched with
 					// our original record
 				
 					// Appending a record in the existing Xml Table
@@ -1181,24 +1181,24 @@ namespace cpservices
 				// here there is no multi level reference of table -> and there is a fixed structure of the main
 				// table with lets in the form of a _Id column extending the main table
 				
-				DataRow xxxdtTarget = null;
+				DataRow dtFoundRow = null;
 				if(blRecordExistsInTable ==true)
 				{
 					// Updating the record found to be present on the data table
-					// in this context xxxdtTarget is a pointer to the data rows
+					// in this context dtFoundRow is a pointer to the data rows
 					// in the dataset we need to be able to do ReadOnly o face prune operations 
 					// by us as well as the customer
-					xxxdtTarget=dtTargetTable.Rows[iCurrentTargetRow];
-					if(xxxdtTarget.RowState != DataRowState.Deleted )
+					dtFoundRow=dtTargetTable.Rows[iCurrentTargetRow];
+					if(dtFoundRow.RowState != DataRowState.Deleted )
 					{
 						// Checking For Applicable
 						if( dtTargetTable.Columns[ "Applicable" ] != null )
 						{
 							if(xnCurrNode.Attributes["Applicable"] != null)
 							{
-								if(! (xxxdtTarget["Applicable"].ToString().Equals(xnCurrNode.Attributes["Applicable"].Value)))
+								if(! (dtFoundRow["Applicable"].ToString().Equals(xnCurrNode.Attributes["Applicable"].Value)))
 								{
-									xxxdtTarget["Applicable"] = xnCurrNode.Attributes["Applicable"].Value;
+									dtFoundRow["Applicable"] = xnCurrNode.Attributes["Applicable"].Value;
 								}
 							}
 							else
@@ -1224,9 +1224,9 @@ namespace cpservices
 						{
 							if(xnCurrNode.Attributes["TypeID"] != null)
 							{
-								if(! (xxxdtTarget["TypeID"].ToString().Equals(xnCurrNode.Attributes["TypeID"].Value)))
+								if(! (dtFoundRow["TypeID"].ToString().Equals(xnCurrNode.Attributes["TypeID"].Value)))
 								{
-									xxxdtTarget["TypeID"] = xnCurrNode.Attributes["TypeID"].Value;
+									dtFoundRow["TypeID"] = xnCurrNode.Attributes["TypeID"].Value;
 								}
 							}
 							else
@@ -1278,10 +1278,10 @@ namespace cpservices
 								}
 							}
 
-							if(! (xxxdtTarget[ssColumnName].ToString().Equals(sTagValue)))
+							if(! (dtFoundRow[ssColumnName].ToString().Equals(sTagValue)))
 							{
 								//Updating the corresponding value
-								xxxdtTarget[ssColumnName] = sTagValue;
+								dtFoundRow[ssColumnName] = sTagValue;
 							}
 						}
 
@@ -1293,10 +1293,10 @@ namespace cpservices
 						// in the future where we are
 						// trying to do operations on the code
 						
-						if(xxxdtTarget != null)
+						if(dtFoundRow != null)
 						{
 							// Now Accepting the changes - On Confirmation
-							xxxdtTarget.AcceptChanges();
+							dtFoundRow.AcceptChanges();
 						}
 					}
 				}
@@ -1306,7 +1306,7 @@ namespace cpservices
 					// we are creating another XmlNode object
 					// the data handling reference is now 
 					// changed creating the possibility for 
-					// the xxxdtTarget to be not synched with
+					// the dtFoundRow to be not synched with
 					// our original record
 				
 					// Appending a record in the existing Xml Table
