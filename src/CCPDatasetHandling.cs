@@ -220,11 +220,11 @@ namespace cpservices
 				return;
 			}
 			// Clone the dataset
-			System.Data.DataSet newdataset = dsDataSet;
+			System.Data.DataSet oldDataset = dsDataSet;
 			// Clone the dataset
-			dsDataSet = newdataset.Copy();
+			dsDataSet = oldDataset.Copy();
 			// Clear the old dataset from memory
-			newdataset.Dispose();
+			oldDataset.Dispose();
 		}
 
 		//Bug Fixed -14.2
@@ -668,8 +668,8 @@ namespace cpservices
 		// Handling call for data updation from the class object
 		public void MergeUpdates(ref System.Data.DataSet dsDataSet, ref XmlDocument xdUpdNodes)
 		{
-			XmlNode xndelNode = xdUpdNodes.DocumentElement;
-			ProcessMergeNode(ref dsDataSet,xndelNode);
+			XmlNode xnRoot = xdUpdNodes.DocumentElement;
+			ProcessMergeNode(ref dsDataSet,xnRoot);
 		}
 		
 		
@@ -690,8 +690,8 @@ namespace cpservices
 		// Handling call for data updation by the components
 		public void MergeUpdates(ref XmlDocument xdUpdNodes)
 		{
-			XmlNode xndelNode = xdUpdNodes.DocumentElement;
-			ProcessMergeNode(ref xndelNode);
+			XmlNode xnRoot = xdUpdNodes.DocumentElement;
+			ProcessMergeNode(ref xnRoot);
 		}
 
 		// Recursive call handling for data updation from XML Docs
