@@ -202,8 +202,7 @@ namespace cpservices
 			// it. GetDataset disposes it later.
 			theOldDataSet = m_dsDataSet;
 			// Clone the dataset
-			System.Data.DataSet newDataset = m_dsDataSet.Copy();
-			m_dsDataSet = newDataset;
+			m_dsDataSet = m_dsDataSet.Copy();
 			m_isDatasetReady = true;
 		}
 
