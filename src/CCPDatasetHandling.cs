@@ -651,12 +651,12 @@ namespace cpservices
 						XmlNode delXmlNode = xdDelNew.DocumentElement;
 						for(int i=0;i < delXmlNode.ChildNodes.Count;i++)
 						{
-							XmlNode nodeX = delXmlNode.ChildNodes[i];
-							String sTableName = nodeX.Name;
+							XmlNode xnDelEntry = delXmlNode.ChildNodes[i];
+							String sTableName = xnDelEntry.Name;
 							// Each deletion entry must carry ListID and ListLetID attributes.
 							// DataDelete always writes both, using -1 for a main list item.
-							int iListID = Convert.ToInt32(nodeX.Attributes["ListID"].Value,NumberFormatInfo.InvariantInfo);
-							int iListLetID = int.Parse(nodeX.Attributes["ListLetID"].Value,NumberFormatInfo.InvariantInfo);
+							int iListID = Convert.ToInt32(xnDelEntry.Attributes["ListID"].Value,NumberFormatInfo.InvariantInfo);
+							int iListLetID = int.Parse(xnDelEntry.Attributes["ListLetID"].Value,NumberFormatInfo.InvariantInfo);
 							
 							DataDelete(dsDataSet,sTableName,iListID,iListLetID);
 						}
