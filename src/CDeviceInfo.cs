@@ -99,24 +99,24 @@ namespace cpservices
                     }
                     catch
                     {
-                        CCustomException eeeeException;
-                        eeeeException = CCustomExceptionHandler.CreateException((uint)CCustomException.HRESULT.ERR_FILE_XMLFILE_LOAD, this.GetType().ToString(), "CDeviceInfo", System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                        throw eeeeException;
+                        CCustomException eException;
+                        eException = CCustomExceptionHandler.CreateException((uint)CCustomException.HRESULT.ERR_FILE_XMLFILE_LOAD, this.GetType().ToString(), "CDeviceInfo", System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
+                        throw eException;
                     }
                 }
                 else
                 {
-                    CCustomException eeeException = CCustomExceptionHandler.CreateException((uint)CCustomException.HRESULT.ERR_RADIODATABASE_NOTFOUND, this.GetType().ToString(), "CDeviceInfo", System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw eeeException;
+                    CCustomException eException = CCustomExceptionHandler.CreateException((uint)CCustomException.HRESULT.ERR_RADIODATABASE_NOTFOUND, this.GetType().ToString(), "CDeviceInfo", System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
+                    throw eException;
                 }
             }
-            catch (CCustomException ceeeeCustomException)
+            catch (CCustomException ce)
             {
-                throw ceeeeCustomException;
+                throw ce;
             }
-            catch (System.Exception eeeeException)
+            catch (System.Exception e)
             {
-                CCustomExceptionHandler.HandleE(eeeeException);
+                CCustomExceptionHandler.HandleE(e);
             }
         }
 
