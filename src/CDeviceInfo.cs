@@ -83,11 +83,11 @@ namespace cpservices
                 {
                     try
                     {
-                        string sEncryptedData = string.Empty;
+                        string sPlainText = string.Empty;
                         // The file is decrypted into a string with the class's ASCII key and IV
                         // before parsing; the XML is never read from disk directly.
-                        secureObj.DecryptFile(sInstallPath + "/modelinfo.lmx", ref sEncryptedData, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
-                        XmlTextReader xmlreader = new XmlTextReader(new StringReader(sEncryptedData));
+                        secureObj.DecryptFile(sInstallPath + "/modelinfo.lmx", ref sPlainText, Encoding.ASCII.GetBytes(KEY), Encoding.ASCII.GetBytes(IV));
+                        XmlTextReader xmlreader = new XmlTextReader(new StringReader(sPlainText));
                         m_xdModelInfoXml.Load(xmlreader);
                         // Rejects a model list whose template version is newer than this code
                         // supports, before any lookup uses it.
