@@ -29,21 +29,21 @@ namespace cpservices
 			}
 			else
 			{
-				uint customErrortId=0;
+				uint customErrorId=0;
 				try
 				{
 					// A non-numeric prefix is reported as a format error rather than returning
 					// false.
-					customErrortId = uint.Parse(s.Substring(0,customErrorLength),NumberFormatInfo.InvariantInfo);
+					customErrorId = uint.Parse(s.Substring(0,customErrorLength),NumberFormatInfo.InvariantInfo);
 				}
 				catch
 				{
-					CCustomException eeException=CCustomExceptionHandler.CreateException((uint)CCustomException.HRESULT.ERR_INVALID_CUSTOMERROR_FORMAT,this.GetType().ToString(),"Validate",System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-					throw eeException;
+					CCustomException ce=CCustomExceptionHandler.CreateException((uint)CCustomException.HRESULT.ERR_INVALID_CUSTOMERROR_FORMAT,this.GetType().ToString(),"Validate",System.Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
+					throw ce;
 				}
 
 				// True only when the parsed id is one of the defined HRESULT values.
-				return System.Enum.IsDefined(typeof(CCustomException.HRESULT),(CCustomException.HRESULT)customErrortId);
+				return System.Enum.IsDefined(typeof(CCustomException.HRESULT),(CCustomException.HRESULT)customErrorId);
 			}
 
 		}
