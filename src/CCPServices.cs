@@ -170,7 +170,7 @@ namespace cpservices
 
 		public void WriteDevice(IRadioCodeplugController Communication, CCPTags.SetProgressBar pfSetProgressBar, bool clone)
 		{
-			string sRadioRegion	= string.Empty;
+			string sRadioCPVer	= string.Empty;
 			string sCPVer		= string.Empty;
 			
 			try
@@ -192,8 +192,8 @@ namespace cpservices
 				// Full update overrides radioCPVersion to "0.0" so that all static data gets written,
 				// but want to show actual number to user when file:saveAs.  Updating radioCP to the actual
 				// number after every write is necessary to correctly determine the next update type.
-				GetAndValidateRadioCPVer(Communication, out sRadioRegion);
-				m_cdiDeviceInfo.SetCPVer(sRadioRegion);
+				GetAndValidateRadioCPVer(Communication, out sRadioCPVer);
+				m_cdiDeviceInfo.SetCPVer(sRadioCPVer);
 
                 // Static-data progress is reported before the codeplug write, and read progress
                 // after the reset.
