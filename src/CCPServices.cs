@@ -632,8 +632,7 @@ namespace cpservices
 			}
 			catch (System.Exception e)
 			{
-				// This is a literal error code with no named constant.
-				CCustomExceptionHandler.HandleE(e, 1068u);
+				CCustomExceptionHandler.HandleE(e, (uint)CCustomException.HRESULT.cpem_GMDFFdE_U);
 			}
 		}
 
