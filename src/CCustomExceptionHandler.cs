@@ -18,10 +18,7 @@ namespace cpservices
 
 		public static uint GetHRESULTID(CCustomException eException)
 		{
-			uint nErrorID = 0;
-			nErrorID=eException.ErrorID;
-		
-			return nErrorID;
+			return eException.ErrorID;
 		}
 
 		/// <summary>
