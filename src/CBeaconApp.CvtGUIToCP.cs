@@ -875,7 +875,7 @@ namespace cpservices
 							default:
 							{
 								CCustomException cce =
-									CCustomExceptionHandler.CreateException(1064, this.GetType().ToString(), "CvtGUIToCP", Environment.StackTrace.ToString());
+									CCustomExceptionHandler.CreateException((uint)CPSERVICESERROR.CP_VALUE_NOT_FOUND, this.GetType().ToString(), "CvtGUIToCP", Environment.StackTrace.ToString());
 								throw cce;
 							}
 						}

@@ -257,7 +257,7 @@ namespace cpservices
 									// Error 1064 from the choice lookup is swallowed so that an
 									// unmatched code leaves the GUI value as returned; any other
 									// error is passed on.
-									if (e1.ErrorID != 1064)
+									if (e1.ErrorID != (uint)CPSERVICESERROR.CP_VALUE_NOT_FOUND)
 										throw e1;
 								}
 								break;

@@ -1356,7 +1356,7 @@ namespace cpservices
                                 // Error 1064 from the conversion is tolerated. conVal then stays
                                 // empty, and the code field is written empty. Any other error is
                                 // rethrown.
-                                if (cef.ErrorID != 1064) { throw cef; }
+                                if (cef.ErrorID != (uint)CPSERVICESERROR.CP_VALUE_NOT_FOUND) { throw cef; }
                             }
 
                             XmlNode xmlNodeFreq = null;
@@ -1376,7 +1376,7 @@ namespace cpservices
                             }
                             catch (CCustomException cef)
                             {
-                                if (cef.ErrorID != 1064) { throw cef; }
+                                if (cef.ErrorID != (uint)CPSERVICESERROR.CP_VALUE_NOT_FOUND) { throw cef; }
                             }
 
                             XmlNode xmlNodeFreq = null;
@@ -1396,7 +1396,7 @@ namespace cpservices
                             }
                             catch (CCustomException cef)
                             {
-                                if (cef.ErrorID != 1064) { throw cef; }
+                                if (cef.ErrorID != (uint)CPSERVICESERROR.CP_VALUE_NOT_FOUND) { throw cef; }
                             }
 
                             XmlNode xmlNodeFreq = null;
@@ -1416,7 +1416,7 @@ namespace cpservices
                             }
                             catch (CCustomException cef)
                             {
-                                if (cef.ErrorID != 1064) { throw cef; }
+                                if (cef.ErrorID != (uint)CPSERVICESERROR.CP_VALUE_NOT_FOUND) { throw cef; }
                             }
 
                             XmlNode xmlNodeFreq = null;

@@ -11,7 +11,7 @@ namespace custom_exception
 	public class CCustomException : Exception
 	{
 		/// <summary>
-		/// Error ids raised by name. An id that the code also raises as a literal keeps that number.
+		/// Error ids raised by name.
 		/// </summary>
 		public enum HRESULT : uint
 		{
