@@ -1243,7 +1243,7 @@ namespace cpservices
 
 							_UmeFreqSection = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_RX_PLL_N");
 							_UmeFreqPllSectionTypeAddressN = Convert.ToInt32(_UmeFreqSection["OFFSET"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-							m_cdcDataConvert.CntHexstringToInt(_UmeFreqSection["MASK"].InnerText, out _UmeFreqPllSectionTypeMaskN);
+							m_cdcDataConvert.CvtHexstringToInt(_UmeFreqSection["MASK"].InnerText, out _UmeFreqPllSectionTypeMaskN);
 
 							XmlNode _UmeSection2;
 							_UmeSection2 = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_RX_PLL_A");
@@ -1260,7 +1260,7 @@ namespace cpservices
 							XmlNode _UmeSection1;
 							_UmeSection1 = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_TX_PLL_N");
 							_UmeFreqPllSectionTypeAddressN = Convert.ToInt32(_UmeSection1["OFFSET"].InnerText, System.Globalization.NumberFormatInfo.InvariantInfo);
-							m_cdcDataConvert.CntHexstringToInt(_UmeSection1["MASK"].InnerText, out _UmeFreqPllSectionTypeMaskN);
+							m_cdcDataConvert.CvtHexstringToInt(_UmeSection1["MASK"].InnerText, out _UmeFreqPllSectionTypeMaskN);
 
 							XmlNode _UmeSection2;
 							_UmeSection2 = m_xdUnpackPackDoc.DocumentElement.SelectSingleNode("//CH_TX_PLL_A");

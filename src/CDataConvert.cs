@@ -1042,7 +1042,7 @@ namespace cpservices
         CCustomExceptionHandler.HandleE(err);
       }
     }
-    public void CntHexstringToInt(string sHex, out int returnValue)
+    public void CvtHexstringToInt(string sHex, out int returnValue)
     {
       int tempValue = 0;
       try
