@@ -244,7 +244,7 @@ namespace cpservices
                     XmlTextReader xtrReader = new XmlTextReader(new StringReader(sRetText));
                     xtrReader.XmlResolver = null;
                     m_xdRangeXML.Load(xtrReader);
-                    // This has the same effect as at 202: a bad template version surfaces as
+                    // This has the same effect as for validateavail above: a bad template version surfaces as
                     // RANGEXML_NOT_LOADED.
                     CheckCPVersion(ref m_xdRangeXML);
                 }
@@ -333,7 +333,7 @@ namespace cpservices
             {
                 XmlNode xnRangeNode = xnlRangeNodeList[0];
                 // Only the first RANGE node decides whether the field is multi-choice. The rest
-                // are assumed to carry OFFSET and LENGTH too; the conversions at 373 and 374 throw
+                // are assumed to carry OFFSET and LENGTH too; the OFFSET and LENGTH conversions below throw
                 // if one does not.
                 XmlNode xnOffsetNode = xnRangeNode.SelectSingleNode(CPRangeXML.OFFSET);
                 XmlNode xnLengthNode = xnRangeNode.SelectSingleNode(CPRangeXML.LENGTH);
@@ -507,7 +507,7 @@ namespace cpservices
                 //Variable to store "Max" value string.
                 string sMaxValue = xnRangeNode[CPRangeXML.MAX].InnerText;
                 // The scale is the largest decimal count among Min, Max and StepSize. Every figure
-                // is multiplied by 10 to that power, so the ratio at 528 is worked out on
+                // is multiplied by 10 to that power, so the ratio below is worked out on
                 // whole-number-sized values.
                 if (sMaxValue.IndexOf(CPRangeXML.DOT) != -1 && (sMaxValue.Length - 1 - sMaxValue.IndexOf(CPRangeXML.DOT)) > iCountMaxNoAfterPt)
                 {
@@ -1489,7 +1489,7 @@ namespace cpservices
                     {
                         XmlNode xnChildNode = xnlChildNodes_1[i];
                         // In correction mode the mere presence of a Default attribute is enough,
-                        // whatever its value. This is looser than the TRUE test at 1238.
+                        // whatever its value. This is looser than the TRUE test in GetDefaultValue.
                         if (xnChildNode.Attributes["Default"] != null)
                         {
                             sGUIVal = xnChildNode.Name;
