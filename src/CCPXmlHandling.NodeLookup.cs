@@ -74,15 +74,15 @@ namespace cpservices
                     // loop cannot run on without end when the id space is full.
                     if( iTryID > INT_65535 )
                     {
-                        CCustomException iExp = CCustomExceptionHandler.CreateException( 1081, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                        throw iExp;
+                        CCustomException cce = CCustomExceptionHandler.CreateException( 1081, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                        throw cce;
                     }
                 }
 
                 if( iNumOfAvailID != usNumOfItems )
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1081, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1081, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
             }
             else if( blCLIndicator )
@@ -91,8 +91,8 @@ namespace cpservices
                 // 1074).
                 if( iListID == -1 )
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1074, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1074, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
                 int iNumOfAvailID=0;
 
@@ -116,8 +116,8 @@ namespace cpservices
                     while( alAvailID.Contains(iTryID) ) iTryID++; //get the unique try id
                     if( iTryID > INT_65535 )
                     {
-                        CCustomException iExp = CCustomExceptionHandler.CreateException( 1081, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                        throw iExp;
+                        CCustomException cce = CCustomExceptionHandler.CreateException( 1081, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                        throw cce;
                     }
                     alAvailID.Add(iTryID);	//add the avail id
                     iNumOfAvailID++;
@@ -127,16 +127,16 @@ namespace cpservices
 
                 if( iNumOfAvailID != usNumOfItems )
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1081, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1081, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }            
             }
             // A type that matches no known suffix gets error 1080, and alAvailID is left as it
             // was.
             if( !blCLIndicator && !blother )
             {
-                CCustomException iExp = CCustomExceptionHandler.CreateException( 1080, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                throw iExp;
+                CCustomException cce = CCustomExceptionHandler.CreateException( 1080, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                throw cce;
             }            
         }
 
@@ -170,8 +170,8 @@ namespace cpservices
             }
             else
             {
-                CCustomException iExp = CCustomExceptionHandler.CreateException( 1076, this.GetType().ToString(), "UpdListletLink", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                throw iExp;
+                CCustomException cce = CCustomExceptionHandler.CreateException( 1076, this.GetType().ToString(), "UpdListletLink", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                throw cce;
             }
             //while enough ids have been found
             while( iNumOfAvailID < usNumOfItems ) // while there are only "n" avail items only being sought.
@@ -204,15 +204,15 @@ namespace cpservices
                 // As above, trial ids past INT_65535 raise 1081 rather than wrapping around.
                 if( iTryID > INT_65535 )
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1081, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1081, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
             }
 
             if( iNumOfAvailID != usNumOfItems )
             {
-                CCustomException iExp = CCustomExceptionHandler.CreateException( 1081, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                throw iExp;
+                CCustomException cce = CCustomExceptionHandler.CreateException( 1081, this.GetType().ToString(), "GetMinAvailID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                throw cce;
             }
         }
 
@@ -289,8 +289,8 @@ namespace cpservices
                 xnXMLNode = new XmlDocument();
                 if( xnXMLNode == null)
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1042, this.GetType().ToString(), "GetNodeUsingID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1042, this.GetType().ToString(), "GetNodeUsingID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
                 // Matches are imported under a new UPDATES root, so callers get copies and never
                 // the live guiData nodes.
@@ -302,8 +302,8 @@ namespace cpservices
                 // with 1075.
                 if( iListID == -1 && iListLetID != -1 )
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1075, this.GetType().ToString(), "GetNodeUsingID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1075, this.GetType().ToString(), "GetNodeUsingID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
 
                 //Check for 'Applicable' if avail is TRUE
@@ -373,8 +373,8 @@ namespace cpservices
             {
                 // A null reference, such as a missing attribute or document root, is reported as
                 // 1042.
-                CCustomException iExp = CCustomExceptionHandler.CreateException(1042, this.GetType().ToString(), "GetNodeUsingID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw iExp; 
+                CCustomException cce = CCustomExceptionHandler.CreateException(1042, this.GetType().ToString(), "GetNodeUsingID", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
+                throw cce; 
             }
             catch( Exception e )
             {
@@ -407,8 +407,8 @@ namespace cpservices
                 xnXMLNode = new XmlDocument();
                 if( xnXMLNode == null)
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1042, this.GetType().ToString(), "GetMatchingNodes", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1042, this.GetType().ToString(), "GetMatchingNodes", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
                 XmlNode xmlRoot = xnXMLNode.CreateNode(XmlNodeType.Element, "UPDATES", string.Empty);
                 xnXMLNode.AppendChild(xmlRoot);
@@ -416,8 +416,8 @@ namespace cpservices
 
                 if( iListID == -1 && iListLetID != -1 )
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1075, this.GetType().ToString(), "GetMatchingNodes", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1075, this.GetType().ToString(), "GetMatchingNodes", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
 
                 // This method does not check availability, so it always returns real data.
@@ -475,8 +475,8 @@ namespace cpservices
             }
             catch( NullReferenceException )
             {
-                CCustomException iExp = CCustomExceptionHandler.CreateException( 1042, this.GetType().ToString(), "GetMatchingNodes", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                throw iExp; 
+                CCustomException cce = CCustomExceptionHandler.CreateException( 1042, this.GetType().ToString(), "GetMatchingNodes", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                throw cce; 
             }
             catch( Exception e )
             {
@@ -501,8 +501,8 @@ namespace cpservices
                 // Specific lookups always need a list id (error 1074).
                 if( iListID == -1 )
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1074, this.GetType().ToString(), "GetPtrToSpecificNode", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1074, this.GetType().ToString(), "GetPtrToSpecificNode", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
                 xnXMLNode = null;
 
@@ -519,8 +519,8 @@ namespace cpservices
                 this.XPathQuery(sTagName, iListID, iListLetID, out xnXMLNode);
                 if( xnXMLNode == null )
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1060, this.GetType().ToString(), "GetPtrToSpecificNode", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1060, this.GetType().ToString(), "GetPtrToSpecificNode", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
                 
             }
@@ -552,8 +552,8 @@ namespace cpservices
             {
                 if( iListID == -1 )
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1074, this.GetType().ToString(), "GetPtrToSpecificNodeDirectly", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1074, this.GetType().ToString(), "GetPtrToSpecificNodeDirectly", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
                 xnXMLNode = null;
 
@@ -581,8 +581,8 @@ namespace cpservices
 
                 if( xnXMLNode == null )
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1060, this.GetType().ToString(), "GetPtrToSpecificNodeDirectly", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1060, this.GetType().ToString(), "GetPtrToSpecificNodeDirectly", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
 
             }
@@ -628,8 +628,8 @@ namespace cpservices
 
             if( xnXMLNode == null )
             {
-                CCustomException iExp = CCustomExceptionHandler.CreateException( 1060, this.GetType().ToString(), "XPathQuery", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                throw iExp;
+                CCustomException cce = CCustomExceptionHandler.CreateException( 1060, this.GetType().ToString(), "XPathQuery", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                throw cce;
             }
         }//fn XPathQuery
     
@@ -649,8 +649,8 @@ namespace cpservices
                 // A list id of -1 is rejected with 1074 before any query is built.
                 if(iListID == -1)
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException(1074, this.GetType().ToString(), "GetFieldValueDirect", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException(1074, this.GetType().ToString(), "GetFieldValueDirect", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
+                    throw cce;
                 }
                 XmlNode pXMLDataNode = null;
 
@@ -674,8 +674,8 @@ namespace cpservices
 
                 if(pXMLDataNode == null)
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException(1060, this.GetType().ToString(), "GetFieldValueDirect", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException(1060, this.GetType().ToString(), "GetFieldValueDirect", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
+                    throw cce;
                 }
 
                 // InnerText joins the text of all descendants, not only the node's own text.
@@ -712,8 +712,8 @@ namespace cpservices
                 bool result = true;
                 if( iListID == -1 )
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1074, this.GetType().ToString(), "GetPtrtoXmlNodeRetFound", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1074, this.GetType().ToString(), "GetPtrtoXmlNodeRetFound", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
                 xnXMLNode = null;
 
@@ -785,8 +785,8 @@ namespace cpservices
             {
                 if( iListID == -1 )
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1074, this.GetType().ToString(), "GetPtrToSpecificNode", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1074, this.GetType().ToString(), "GetPtrToSpecificNode", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
                 xnXMLNode = null;
 
@@ -822,8 +822,8 @@ namespace cpservices
 
                 if(!nodeFound)
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1060, this.GetType().ToString(), "GetPtrToSpecificNode", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1060, this.GetType().ToString(), "GetPtrToSpecificNode", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
             }
             catch( CCustomException ce )
@@ -907,15 +907,15 @@ namespace cpservices
                 }
                 else
                 {
-                    CCustomException iExp = CCustomExceptionHandler.CreateException( 1065, this.GetType().ToString(), "ValidateRange", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                    throw iExp;
+                    CCustomException cce = CCustomExceptionHandler.CreateException( 1065, this.GetType().ToString(), "ValidateRange", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                    throw cce;
                 }
             }
                 //Invalid condition
             else
             {
-                CCustomException iExp = CCustomExceptionHandler.CreateException( 1066, this.GetType().ToString(), "ValidateRange", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                throw iExp;
+                CCustomException cce = CCustomExceptionHandler.CreateException( 1066, this.GetType().ToString(), "ValidateRange", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                throw cce;
             }
             return blnRetVal;
         }
@@ -940,8 +940,8 @@ namespace cpservices
             // is counted.
             if( !fldRangeObj.ValidateAvail( sTypeID ) )
             {
-                CCustomException iExp = CCustomExceptionHandler.CreateException( 1049, this.GetType().ToString(), "CheckItemNum", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                throw iExp;
+                CCustomException cce = CCustomExceptionHandler.CreateException( 1049, this.GetType().ToString(), "CheckItemNum", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                throw cce;
             }
 
             int iCurItems = 0;
@@ -985,8 +985,8 @@ namespace cpservices
 
             if( xmlGUIDataNode == null)
             {
-                CCustomException iExp = CCustomExceptionHandler.CreateException( 1042, this.GetType().ToString(), "SetFieldValue", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                throw iExp;
+                CCustomException cce = CCustomExceptionHandler.CreateException( 1042, this.GetType().ToString(), "SetFieldValue", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                throw cce;
             }
             // Setting InnerText replaces all child content of the node with one text value.
             xmlGUIDataNode.InnerText = sFieldValue;
@@ -1006,8 +1006,8 @@ namespace cpservices
 
             if( xmlGUIDataNode == null)
             {
-                CCustomException iExp = CCustomExceptionHandler.CreateException( 1042, this.GetType().ToString(), "GetFieldValue", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
-                throw iExp;
+                CCustomException cce = CCustomExceptionHandler.CreateException( 1042, this.GetType().ToString(), "GetFieldValue", Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo) );
+                throw cce;
             }
             // InnerText includes the text of all descendants of the node.
             sFieldValue = xmlGUIDataNode.InnerText;
