@@ -99,49 +99,49 @@ namespace cpservices
 
             if (m_cdiDeviceInfo == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
 
             //Instantiate the CXMLProcess class instance.
             m_cxpXMLProcess = new CXMLProcess();
             if (m_cxpXMLProcess == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
 
             //Instantiate the "m_xdAvailXml" instance.
             m_xdAvailXml = new XmlDocument();
             if (m_xdAvailXml == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
 
             m_xdRangeXML = new XmlDocument();
             if (m_xdRangeXML == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
 
             //Instantiate the "m_xdTreeNodesAvailXml" instance.
             m_xdTreeNodesAvailXml = new XmlDocument();
             if (m_xdTreeNodesAvailXml == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             m_cdiDeviceInfo = cdiDeviceInfo;
 
@@ -167,27 +167,27 @@ namespace cpservices
                 {
                     // Every failure in decrypting or parsing, whatever its cause, is reported with
                     // this one code.
-                    CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                    CCustomException cce = CCustomExceptionHandler.CreateException(
                         (uint)CPSERVICESERROR.AVAILXML_NOT_LOADED, 
                         this.GetType().ToString(), "CFldRange",
                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw ccRetVal;
+                    throw cce;
                 }
             }
             else
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FILE_NOT_FOUND, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             m_xeTreeNodesAvailRoot = m_xdTreeNodesAvailXml.DocumentElement;
             if (m_xeTreeNodesAvailRoot == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
 
 
@@ -208,28 +208,28 @@ namespace cpservices
                 }
                 catch
                 {
-                    CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                    CCustomException cce = CCustomExceptionHandler.CreateException(
                         (uint)CPSERVICESERROR.AVAILXML_NOT_LOADED, this.GetType().ToString(), "CFldRange",
                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw ccRetVal;
+                    throw cce;
                 }
             }
             else
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FILE_NOT_FOUND, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             //Store the "DocumentElement" node
             //of the "m_xdAvailXml" instance.
             m_xeAvailXmlRoot = m_xdAvailXml.DocumentElement;
             if (m_xeAvailXmlRoot == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
 
 
@@ -250,28 +250,28 @@ namespace cpservices
                 }
                 catch
                 {
-                    CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                    CCustomException cce = CCustomExceptionHandler.CreateException(
                         (uint)CPSERVICESERROR.RANGEXML_NOT_LOADED, this.GetType().ToString(), "CFldRange",
                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw ccRetVal;
+                    throw cce;
                 }
             }
             else
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FILE_NOT_FOUND, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             //Store the "DocumentElement" node
             //of the "m_xdRangeXML" instance.
             m_xeRangeXmlRoot = m_xdRangeXML.DocumentElement;
             if (m_xeRangeXmlRoot == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
 
             //If the "Hashtable" "m_hsTagIDs" doesn't have any elements
@@ -285,20 +285,20 @@ namespace cpservices
             m_nodeCache = new RangeNodeCache(this);
             if (m_nodeCache == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
 
             //Instantiate the "m_availCache" instance.
             m_availCache = new AvailNodeCache(this);
             if (m_availCache == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
 		}
 
@@ -321,10 +321,10 @@ namespace cpservices
 
             if (xdFixedRangeXML == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "ValidateFixedRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             //Select the "RANGE" nodes.
             XmlNodeList xnlRangeNodeList = xdFixedRangeXML.DocumentElement.SelectNodes(CPRangeXML.RANGE);
@@ -350,10 +350,10 @@ namespace cpservices
                     {
                         if (xnRangeNode.Attributes[CPRangeXML.TYPE] == null)
                         {
-                            CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                            CCustomException cce = CCustomExceptionHandler.CreateException(
                                 (uint)CPSERVICESERROR.ATTRIBUTE_ERROR, this.GetType().ToString(), "ValidateFixedRange",
                                 Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                            throw ccRetVal;
+                            throw cce;
                         }
                         else if (xnRangeNode.Attributes[CPRangeXML.TYPE].Value.Equals(CPRangeXML.VALUE))
                         {
@@ -367,10 +367,10 @@ namespace cpservices
                         }
                         else
                         {
-                            CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                            CCustomException cce = CCustomExceptionHandler.CreateException(
                                 (uint)CPSERVICESERROR.MISSING_FIELD_INRANGENODE, this.GetType().ToString(), "ValidateFixedRange",
                                 Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                            throw ccRetVal;
+                            throw cce;
                         }
                     }
                 }
@@ -399,10 +399,10 @@ namespace cpservices
 
                                 if (xnRangeNode.Attributes[CPRangeXML.TYPE] == null)
                                 {
-                                    CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                                    CCustomException cce = CCustomExceptionHandler.CreateException(
                                         (uint)CPSERVICESERROR.ATTRIBUTE_ERROR, this.GetType().ToString(), "ValidateFixedRange",
                                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                                    throw ccRetVal;
+                                    throw cce;
                                 }
                                 else if (xnRangeNode.Attributes[CPRangeXML.TYPE].Value.Equals(CPRangeXML.VALUE))
                                 {
@@ -430,11 +430,11 @@ namespace cpservices
                                         }
                                         else
                                         {
-                                            CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                                            CCustomException cce = CCustomExceptionHandler.CreateException(
                                                 (uint)CPSERVICESERROR.SPECIAL_CHAR_NOT_SET,
                                                 this.GetType().ToString(), "ValidateFixedRange",
                                                 Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                                            throw ccRetVal;
+                                            throw cce;
                                         }
                                     }
 
@@ -443,20 +443,20 @@ namespace cpservices
                                 }
                                 else
                                 {
-                                    CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                                    CCustomException cce = CCustomExceptionHandler.CreateException(
                                         (uint)CPSERVICESERROR.MISSING_FIELD_INRANGENODE, this.GetType().ToString(), "ValidateFixedRange",
                                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                                    throw ccRetVal;
+                                    throw cce;
                                 }
                             }
 
                         }
                         if (!blFoundRange)
                         {
-                            CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                            CCustomException cce = CCustomExceptionHandler.CreateException(
                                 (uint)CPSERVICESERROR.OFFSET_LENGTH_OUTRANGE, this.GetType().ToString(), "ValidateFixedRange",
                                 Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                            throw ccRetVal;
+                            throw cce;
                         }
 
                         if (!blSuccess)
@@ -469,10 +469,10 @@ namespace cpservices
             }
             else
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.RANGE_NOT_FOUND, this.GetType().ToString(), "ValidateFixedRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             return blSuccess;
         }
@@ -611,10 +611,10 @@ namespace cpservices
             // node returns false.
             if (xnlTagNodeList.Count == 0)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                    (uint)CPSERVICESERROR.TAG_NOT_FOUND, this.GetType().ToString(), "ValidateAvail",
                    Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             // The VALID nodes are read through the cache with a path key. Their order in the file
             // matters, because the first one that matches every condition makes the tag available.
@@ -672,10 +672,10 @@ namespace cpservices
             XmlNodeList xnlTagNodeList = m_availCache.GetNodeList(sTagName);
             if (xnlTagNodeList.Count == 0)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                    (uint)CPSERVICESERROR.TAG_NOT_FOUND, this.GetType().ToString(), "ValidateAvail",
                    Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             XmlNodeList xnlListOfValidNodes = m_availCache.GetNodeList(sTagName + "/" + "VALID");
             bool blFound = false;
@@ -703,10 +703,10 @@ namespace cpservices
             // are both errors.
             if (xnlTagNodeList.Count != 1)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                    (uint)CPSERVICESERROR.VALIDATE_AVAIL_ERROR, this.GetType().ToString(), "ValidateAvail",
                    Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             // For an ANALOG or DIGITAL request, the tag must carry a TYPE. Its TYPE must equal the
             // requested one or be NA; any other TYPE gives false without an error.
@@ -714,10 +714,10 @@ namespace cpservices
             {
                 if (xnlTagNodeList[0].Attributes[CPValidateAvailXML.TYPE] == null)
                 {
-                    CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                    CCustomException cce = CCustomExceptionHandler.CreateException(
                    (uint)CPSERVICESERROR.VALIDATE_AVAIL_ERROR, this.GetType().ToString(), "ValidateAvail",
                    Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw ccRetVal;
+                    throw cce;
                 }
                 string sTypeFromXML = xnlTagNodeList[0].Attributes[CPValidateAvailXML.TYPE].Value;
                 if (sTypeFromXML.Equals(sType) || sTypeFromXML.Equals(CPValidateAvailXML.NA))
@@ -739,10 +739,10 @@ namespace cpservices
                     }
                     else
                     {
-                        CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                        CCustomException cce = CCustomExceptionHandler.CreateException(
                             (uint)CPSERVICESERROR.VALIDATE_AVAIL_ERROR, this.GetType().ToString(), "ValidateAvail",
                             Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                        throw ccRetVal;
+                        throw cce;
                     }
                 }
                 else
@@ -752,10 +752,10 @@ namespace cpservices
             }
             else
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.VALIDATE_AVAIL_ERROR, this.GetType().ToString(), "ValidateAvail",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
         }
 
@@ -862,10 +862,10 @@ namespace cpservices
             }
             catch
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.TAG_NOT_FOUND, this.GetType().ToString(), "CFldRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
         }
 		//================================================================
@@ -879,10 +879,10 @@ namespace cpservices
             xdRange = new XmlDocument();
             if (xdRange == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "GetFixedRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
 
             //Variable to store the root node of a new XmlDocument
@@ -890,10 +890,10 @@ namespace cpservices
             XmlNode xnFixedRange = xdRange.CreateNode(ELEMENT, sTagName, string.Empty);
             if (xnFixedRange == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "GetFixedRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             //Store node in the XmlDocument created.
             xdRange.AppendChild(xnFixedRange);
@@ -920,10 +920,10 @@ namespace cpservices
             m_nodeCache.GetNode(sTagName, out xnFieldNode);
             if (xnFieldNode == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.TAG_NOT_FOUND, this.GetType().ToString(), "GetFixedRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             //Select all the default nodes.
             XmlNodeList xnlDefaultNodes = xnFieldNode.SelectNodes(CPRangeXML.RANGE_DEFAULT);
@@ -982,10 +982,10 @@ namespace cpservices
                         XmlNode xnRangeImport = xdRange.ImportNode(xnRangeNode, true);
                         if (xnRangeImport == null)
                         {
-                            CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                            CCustomException cce = CCustomExceptionHandler.CreateException(
                                 (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "GetFixedRange",
                                 Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                            throw ccRetVal;
+                            throw cce;
                         }
 
                         xnFixedRange.AppendChild(xnRangeImport);
@@ -998,10 +998,10 @@ namespace cpservices
             // get an empty xdRange.
             if (!blFound)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.RANGE_DEFAULT_NOT_FOUND, this.GetType().ToString(), "GetFixedRange",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
         }
         /// <summary>
@@ -1018,10 +1018,10 @@ namespace cpservices
             {
                 if (xdRange == null)
                 {
-                    CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                    CCustomException cce = CCustomExceptionHandler.CreateException(
                         (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "GetFixedRange",
                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw ccRetVal;
+                    throw cce;
                 }
 
                 //Variable to store the root node of a new XmlDocument
@@ -1029,10 +1029,10 @@ namespace cpservices
                 XmlNode xnFixedRange = xdRange.CreateNode(ELEMENT, sTagName, string.Empty);
                 if (xnFixedRange == null)
                 {
-                    CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                    CCustomException cce = CCustomExceptionHandler.CreateException(
                         (uint)CPSERVICESERROR.FLD_RANGE_ERROR, this.GetType().ToString(), "GetFixedRange",
                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw ccRetVal;
+                    throw cce;
                 }
                 //Store node in the XmlDocument created.
                 xdRange.AppendChild(xnFixedRange);
@@ -1058,10 +1058,10 @@ namespace cpservices
                 XmlNode xnFieldNode = m_xeRangeXmlRoot.SelectSingleNode(sTagName);
                 if (xnFieldNode == null)
                 {
-                    CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                    CCustomException cce = CCustomExceptionHandler.CreateException(
                         (uint)CPSERVICESERROR.TAG_NOT_FOUND, this.GetType().ToString(), "GetFixedRange",
                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw ccRetVal;
+                    throw cce;
                 }
                 //Select all the default nodes.
                 XmlNodeList xnlDefaultNodes = xnFieldNode.SelectNodes(CPRangeXML.RANGE_DEFAULT);
@@ -1117,10 +1117,10 @@ namespace cpservices
                             XmlNode xnRangeImport = xdRange.ImportNode(xnRangeNode, true);
                             if (xnRangeImport == null)
                             {
-                                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                                CCustomException cce = CCustomExceptionHandler.CreateException(
                                     (uint)CPSERVICESERROR.TAG_NOT_FOUND, this.GetType().ToString(), "GetFixedRange",
                                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                                throw ccRetVal;
+                                throw cce;
                             }
 
                             xnFixedRange.AppendChild(xnRangeImport);
@@ -1131,10 +1131,10 @@ namespace cpservices
 
                 if (!blFound)
                 {
-                    CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                    CCustomException cce = CCustomExceptionHandler.CreateException(
                         (uint)CPSERVICESERROR.RANGE_DEFAULT_NOT_FOUND, this.GetType().ToString(), "GetFixedRange",
                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw ccRetVal;
+                    throw cce;
                 }
             }
             catch (CCustomException e)
@@ -1174,10 +1174,10 @@ namespace cpservices
             XmlNode xnPictureNode = m_xeRangeXmlRoot.SelectSingleNode(sPictureID);
             if (xnPictureNode == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.TAG_NOT_FOUND, this.GetType().ToString(), "GetImageName",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             XmlNodeList xnlImageInfo = xnPictureNode.SelectNodes(CPRangeXML.IMAGE_INFO);
             // The first IMAGE_INFO matching region, model and version decides. Band and MDF are
@@ -1196,10 +1196,10 @@ namespace cpservices
                     XmlNode xnImageInResourceNode = xnValidFieldNode.SelectSingleNode(CPRangeXML.IMAGE);
                     if (xnImageInResourceNode == null)
                     {
-                        CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                        CCustomException cce = CCustomExceptionHandler.CreateException(
                             (uint)CPSERVICESERROR.ATTRIBUTE_ERROR, this.GetType().ToString(), "GetImageName",
                             Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                        throw ccRetVal;
+                        throw cce;
                     }
                     blFound = true;
                     sImageInResource = xnImageInResourceNode.InnerText;
@@ -1217,10 +1217,10 @@ namespace cpservices
             }
             if (!blFound)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.IMAGE_ATTRIBUTE_NOT_FOUND, this.GetType().ToString(), "GetImageName",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
         }
 		//================================================================
@@ -1253,10 +1253,10 @@ namespace cpservices
             XmlNode xnFieldNode = m_xeRangeXmlRoot.SelectSingleNode(sFieldID);
             if (xnFieldNode == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.TAG_NOT_FOUND, this.GetType().ToString(), "GetDefaultValue",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             //Select all the default nodes.
             XmlNodeList xnlDefaultNodes = xnFieldNode.SelectNodes(CPRangeXML.RANGE_DEFAULT);
@@ -1294,10 +1294,10 @@ namespace cpservices
                     XmlNode xnRangeNode = xnValidFieldNode.SelectSingleNode(CPRangeXML.RANGE);
                     if (xnRangeNode == null || xnRangeNode.Attributes[CPRangeXML.TYPE] == null)
                     {
-                        CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                        CCustomException cce = CCustomExceptionHandler.CreateException(
                             (uint)CPSERVICESERROR.ATTRIBUTE_ERROR, this.GetType().ToString(), "GetDefaultValue",
                             Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                        throw ccRetVal;
+                        throw cce;
                     }
                     // Multi-choice fields (OFFSET and LENGTH present) and VALUE fields take their
                     // default from the DEFAULT element's text. The loop stops at this node even if
@@ -1342,20 +1342,20 @@ namespace cpservices
                     }
                     else
                     {
-                        CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                        CCustomException cce = CCustomExceptionHandler.CreateException(
                             (uint)CPSERVICESERROR.MISSING_FIELD_INRANGENODE, this.GetType().ToString(), "GetDefaultValue",
                             Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                        throw ccRetVal;
+                        throw cce;
                     }
                 }
             }
 
             if (!blFound)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.DEFAULT_NOT_FOUND, this.GetType().ToString(), "GetDefaultValue",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
         }
         public void GetDefault(string sFieldID, out string sFieldDefault)
@@ -1410,32 +1410,32 @@ namespace cpservices
             // have several, are rejected.
             if (xdFixedRange.DocumentElement.ChildNodes.Count != 1)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.INVALID_RANGE_NODE, this.GetType().ToString(), "CvtCPToGUIChoice",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             XmlNode xnChoice = xdFixedRange.DocumentElement.SelectSingleNode(CPRangeXML.RANGE);
             if (xnChoice == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.INVALID_RANGE_NODE, this.GetType().ToString(), "CvtCPToGUIChoice",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             if (xnChoice.Attributes[CPRangeXML.TYPE] == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.ATTRIBUTE_ERROR, this.GetType().ToString(), "CvtCPToGUIChoice",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             if (!xnChoice.Attributes[CPRangeXML.TYPE].Value.Equals(CPRangeXML.CHOICE))
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.MISSING_FIELD_INRANGENODE, this.GetType().ToString(), "CvtCPToGUIChoice",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             XmlNodeList xnlChildNodes = xnChoice.ChildNodes;
             for (int i = 0; i < xnlChildNodes.Count; i++)
@@ -1460,10 +1460,10 @@ namespace cpservices
                     }
                     else
                     {
-                        CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                        CCustomException cce = CCustomExceptionHandler.CreateException(
                             (uint)CPSERVICESERROR.CP_ATTRIBUTE_NOT_FOUND, this.GetType().ToString(), "CvtCPToGUIChoice",
                             Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                        throw ccRetVal;
+                        throw cce;
                     }
                 }
             }
@@ -1476,10 +1476,10 @@ namespace cpservices
                 }
                 if (AutoCorrectionReq == false)
                 {
-                    CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                    CCustomException cce = CCustomExceptionHandler.CreateException(
                         (uint)CPSERVICESERROR.CP_VALUE_NOT_FOUND, this.GetType().ToString(), "CvtCPToGUIChoice",
                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw ccRetVal;
+                    throw cce;
                 }
                 else
                 {
@@ -1502,10 +1502,10 @@ namespace cpservices
                     }
                     if (!blTempSuccess)
                     {
-                        CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                        CCustomException cce = CCustomExceptionHandler.CreateException(
                             (uint)CPSERVICESERROR.ATTRIBUTE_ERROR, this.GetType().ToString(), "CvtCPToGUIChoice",
                             Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                        throw ccRetVal;
+                        throw cce;
                     }
                 }
             }
@@ -1526,17 +1526,17 @@ namespace cpservices
             XmlNode xnChoice = xdFixedRange.DocumentElement.SelectSingleNode(CPRangeXML.RANGE);
             if (xnChoice == null)
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.INVALID_RANGE_NODE, this.GetType().ToString(), "CvtGUIChoiceToCP",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             if (!xnChoice.Attributes[CPRangeXML.TYPE].Value.Equals(CPRangeXML.CHOICE))
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.MISSING_FIELD_INRANGENODE, this.GetType().ToString(), "CvtGUIChoiceToCP",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
             XmlNodeList xnlChildNodes = xnChoice.ChildNodes;
             bool blFound = false;
@@ -1562,10 +1562,10 @@ namespace cpservices
                 }
                 else
                 {
-                    CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                    CCustomException cce = CCustomExceptionHandler.CreateException(
                     (uint)CPSERVICESERROR.GUI_VALUE_NOT_FOUND, this.GetType().ToString(), "CvtGUIChoiceToCP",
                     Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                    throw ccRetVal;
+                    throw cce;
                 }
             }
         }
@@ -1583,28 +1583,28 @@ namespace cpservices
                 {
                     if (!char.IsDigit(sTemplateVersion[i]))
                     {
-                        CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                        CCustomException cce = CCustomExceptionHandler.CreateException(
                         (uint)CPSERVICESERROR.INVALID_TEMPLATE_VERSION, this.GetType().ToString(), FTN_CHECKCPVERSION,
                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                        throw ccRetVal;
+                        throw cce;
                     }
                 }
                 // A version too large for Int32 makes Convert.ToInt32 throw OverflowException, not
                 // INVALID_TEMPLATE_VERSION.
                 if(Convert.ToInt32(sTemplateVersion) > Convert.ToInt32(CPRangeXML.CUR_VERSION))
                 {
-                        CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                        CCustomException cce = CCustomExceptionHandler.CreateException(
                         (uint)CPSERVICESERROR.INVALID_TEMPLATE_VERSION, this.GetType().ToString(), FTN_CHECKCPVERSION,
                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                        throw ccRetVal;
+                        throw cce;
                 }
             }
             else
             {
-                CCustomException ccRetVal = CCustomExceptionHandler.CreateException(
+                CCustomException cce = CCustomExceptionHandler.CreateException(
                         (uint)CPSERVICESERROR.INVALID_TEMPLATE_VERSION, this.GetType().ToString(), FTN_CHECKCPVERSION,
                         Environment.StackTrace.ToString(NumberFormatInfo.InvariantInfo));
-                throw ccRetVal;
+                throw cce;
             }
         }
         /// <summary>
