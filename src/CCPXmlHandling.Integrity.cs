@@ -572,39 +572,37 @@ namespace cpservices
                     case "RWS_FB2SHORT":
                     case "RWS_FB3SHORT":
                         {
-                            string depFieldName = "";
-                            string depDefault = "";
+                            string sShortField = "";
+                            string sLongField = "";
 
-                            // depFieldName is always the short-press field and depDefault the
-                            // long-press field of the same button.
                             switch (fldName)
                             {
                                 case "RWS_SB1SHORT":
-                                    depFieldName = "RWS_SB1SHORT";
-                                    depDefault = "RWS_SB1LONG";
+                                    sShortField = "RWS_SB1SHORT";
+                                    sLongField = "RWS_SB1LONG";
                                     break;
                                 case "RWS_SB2SHORT":
-                                    depFieldName = "RWS_SB2SHORT";
-                                    depDefault = "RWS_SB2LONG";
+                                    sShortField = "RWS_SB2SHORT";
+                                    sLongField = "RWS_SB2LONG";
                                     break;
                                 case "RWS_FB1SHORT":
-                                    depFieldName = "RWS_FB1SHORT";
-                                    depDefault = "RWS_FB1LONG";
+                                    sShortField = "RWS_FB1SHORT";
+                                    sLongField = "RWS_FB1LONG";
                                     break;
                                 case "RWS_FB2SHORT":
-                                    depFieldName = "RWS_FB2SHORT";
-                                    depDefault = "RWS_FB2LONG";
+                                    sShortField = "RWS_FB2SHORT";
+                                    sLongField = "RWS_FB2LONG";
                                     break;
                                 case "RWS_FB3SHORT":
-                                    depFieldName = "RWS_FB3SHORT";
-                                    depDefault = "RWS_FB3LONG";
+                                    sShortField = "RWS_FB3SHORT";
+                                    sLongField = "RWS_FB3LONG";
                                     break;
                             }
 
                             XmlNode xnShort = null;
                             XmlNode xnLong = null;
-                            GetPtrToSpecificNode(depFieldName, listId, listLetId, out xnShort);
-                            GetPtrToSpecificNode(depDefault, listId, listLetId, out xnLong);
+                            GetPtrToSpecificNode(sShortField, listId, listLetId, out xnShort);
+                            GetPtrToSpecificNode(sLongField, listId, listLetId, out xnLong);
                             //if Monitor assigned to short press then unassign long press unless it is sticky monitor
                             if (fldValue.Equals("MONITOR"))
                             {
@@ -656,37 +654,37 @@ namespace cpservices
                             {
                                 break;
                             }
-                            string depFieldName = "";
-                            string depDefault = "";
+                            string sShortField = "";
+                            string sLongField = "";
 
                             switch (fldName)
                             {
                                 case "RWS_SB1LONG":
-                                    depFieldName = "RWS_SB1SHORT";
-                                    depDefault = "RWS_SB1LONG";
+                                    sShortField = "RWS_SB1SHORT";
+                                    sLongField = "RWS_SB1LONG";
                                     break;
                                 case "RWS_SB2LONG":
-                                    depFieldName = "RWS_SB2SHORT";
-                                    depDefault = "RWS_SB2LONG";
+                                    sShortField = "RWS_SB2SHORT";
+                                    sLongField = "RWS_SB2LONG";
                                     break;
                                 case "RWS_FB1LONG":
-                                    depFieldName = "RWS_FB1SHORT";
-                                    depDefault = "RWS_FB1LONG";
+                                    sShortField = "RWS_FB1SHORT";
+                                    sLongField = "RWS_FB1LONG";
                                     break;
                                 case "RWS_FB2LONG":
-                                    depFieldName = "RWS_FB2SHORT";
-                                    depDefault = "RWS_FB2LONG";
+                                    sShortField = "RWS_FB2SHORT";
+                                    sLongField = "RWS_FB2LONG";
                                     break;
                                 case "RWS_FB3LONG":
-                                    depFieldName = "RWS_FB3SHORT";
-                                    depDefault = "RWS_FB3LONG";
+                                    sShortField = "RWS_FB3SHORT";
+                                    sLongField = "RWS_FB3LONG";
                                     break;
                             }
 
                             XmlNode xnShort = null;
                             XmlNode xnLong = null;
-                            GetPtrToSpecificNode(depFieldName, listId, listLetId, out xnShort);
-                            GetPtrToSpecificNode(depDefault, listId, listLetId, out xnLong);
+                            GetPtrToSpecificNode(sShortField, listId, listLetId, out xnShort);
+                            GetPtrToSpecificNode(sLongField, listId, listLetId, out xnLong);
                             //if Sticky Monitor assigned to long press then assign short press to monitor
                             if (fldValue.Equals("STICKY_MONITOR"))
                             {
