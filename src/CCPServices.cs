@@ -48,7 +48,7 @@ namespace cpservices
 		const string FTN_DELLANGPACKREQUEST			= "DelLangPackRequest";
 
 		CDeviceInfo			m_cdiDeviceInfo		= null;
-		CXMLProcess			m_xpXmlProcecss		= null;
+		CXMLProcess			m_xpXmlProcess		= null;
 		XmlDocument			m_xdTypeIDDoc		= null;
 		XmlDocument			m_xdPackUnpackDoc	= null;
 
@@ -64,7 +64,7 @@ namespace cpservices
 			try
 			{
 				m_cdiDeviceInfo		= new CDeviceInfo(ref sInstallPath);
-				m_xpXmlProcecss		= new CXMLProcess();
+				m_xpXmlProcess		= new CXMLProcess();
 
 				m_beaconApp = new CBeaconApp(ref m_cdiDeviceInfo, ref sInstallPath);
 			}
