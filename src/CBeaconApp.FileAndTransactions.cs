@@ -517,7 +517,7 @@ namespace cpservices
 				m_cdiDeviceInfo.GetMDFFdValue(strTagName, out value,out bExist);
 				if(bExist)
 				{
-					bEnabled = m_xpXmlProcecss.CompareFdValue(strValueRange,value);
+					bEnabled = m_xpXmlProcess.CompareFdValue(strValueRange,value);
 				}
 			}
 			catch ( CCustomException e )

@@ -216,7 +216,6 @@ namespace cpservices
         private bool blDisListExist		= false;
 		private string	m_sInstallPath = null;
 
-        private CXMLProcess		m_xpXmlProcecss		=	null		;
 
 		#endregion
         #region public member functions
@@ -233,7 +232,6 @@ namespace cpservices
 			    m_cdiDeviceInfo				=	cdiDeviceInfo		;
 				m_cfrFldRange				=	new CFldRange(ref cdiDeviceInfo, ref sInstallPath);
 
-		        m_xpXmlProcecss				=	new CXMLProcess		();
 				m_xdUnpackPackDoc			=	new System.Xml.XmlDocument	();
 				m_xdTypeIDDoc				=	new System.Xml.XmlDocument	();
 		       
